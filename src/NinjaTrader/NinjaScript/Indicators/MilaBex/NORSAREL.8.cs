@@ -1,0 +1,546 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.ComponentModel.DataAnnotations;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Xml.Serialization;
+using Localization;
+using NinjaTrader.Cbi;
+using NinjaTrader.Core.FloatingPoint;
+using NinjaTrader.Data;
+using NinjaTrader.Gui;
+using NinjaTrader.Gui.Chart;
+using NinjaTrader.NinjaScript;
+
+/// <summary>
+/// The UiText resource names only set the text shown in the property grid. If a property of one of
+/// these enums is saved through XML serialization, the member name is written instead, so renaming
+/// a member breaks saved settings that hold it.
+/// </summary>
+[TypeConverter(typeof(ChoiceConverter))]
+public enum NORSARELBreakMode
+{
+    [Display(ResourceType = typeof(UiText), Name = "E_Brk_Periode")] Periodenschluss,
+    [Display(ResourceType = typeof(UiText), Name = "E_Brk_Minute")]  Minutenschluss
+}
+[TypeConverter(typeof(ChoiceConverter))]
+public enum NORSARELSessionMode
+{
+    [Display(ResourceType = typeof(UiText), Name = "E_Session_Full")]   GanzeSession,
+    [Display(ResourceType = typeof(UiText), Name = "E_Session_Window")] Zeitfenster
+}
+[TypeConverter(typeof(ChoiceConverter))]
+public enum NORSARELZoneMode
+{
+    [Display(ResourceType = typeof(UiText), Name = "E_Zone_Sofort")]        Sofort,
+    [Display(ResourceType = typeof(UiText), Name = "E_Zone_Vorlaeufig")]    Vorläufig,
+    [Display(ResourceType = typeof(UiText), Name = "E_Zone_NachFolge") ] NachFolgeperiode
+}
+[TypeConverter(typeof(ChoiceConverter))]
+public enum NORSARELExtendMode
+{
+    [Display(ResourceType = typeof(UiText), Name = "E_Ext_Bar")]  BisAktuellerBar,
+    [Display(ResourceType = typeof(UiText), Name = "E_Ext_Rand")] BisRechterRand
+}
+[TypeConverter(typeof(ChoiceConverter))]
+public enum NORSARELPanelPos
+{
+    [Display(ResourceType = typeof(UiText), Name = "E_Pos_OL")] ObenLinks,
+    [Display(ResourceType = typeof(UiText), Name = "E_Pos_OR")] ObenRechts,
+    [Display(ResourceType = typeof(UiText), Name = "E_Pos_UL")] UntenLinks,
+    [Display(ResourceType = typeof(UiText), Name = "E_Pos_UR")] UntenRechts
+}
+[TypeConverter(typeof(ChoiceConverter))]
+public enum NORSARELTimeFormat
+{
+    [Display(ResourceType = typeof(UiText), Name = "E_Time_Auto")] Automatisch,
+    [Display(ResourceType = typeof(UiText), Name = "E_Time_24")]   H24,
+    [Display(ResourceType = typeof(UiText), Name = "E_Time_12")]   H12
+}
+
+namespace NinjaTrader.NinjaScript.Indicators.MilaBex
+{
+    // --------------------------------------------------------------------------
+    public partial class NORSAREL : NinjaTrader.Gui.NinjaScript.IndicatorRenderBase
+    {
+        [XmlIgnore]
+        [Display(ResourceType = typeof(UiText), Name = "OvernightBrush", Order = 28, GroupName = "Grp_Darstellung")]
+        public System.Windows.Media.Brush OvernightBrush
+        { get { return overnightBrush; } set { overnightBrush = value; } }
+
+        /// <summary>
+        /// Brush is marked XmlIgnore, so this string form is what gets saved and restored. It is
+        /// hidden from the grid so the user edits only the brush.
+        /// </summary>
+        [Browsable(false)]
+        public string OvernightBrushSerializable
+        { get { return Serialize.BrushToString(OvernightBrush); } set { OvernightBrush = Serialize.StringToBrush(value); } }
+
+        [XmlIgnore]
+        [Display(ResourceType = typeof(UiText), Name = "AsiaBrush", Order = 29, GroupName = "Grp_Darstellung")]
+        public System.Windows.Media.Brush AsiaBrush
+        { get { return asiaBrush; } set { asiaBrush = value; } }
+
+        [Browsable(false)]
+        public string AsiaBrushSerializable
+        { get { return Serialize.BrushToString(AsiaBrush); } set { AsiaBrush = Serialize.StringToBrush(value); } }
+
+        [XmlIgnore]
+        [Display(ResourceType = typeof(UiText), Name = "EuropeBrush", Order = 30, GroupName = "Grp_Darstellung")]
+        public System.Windows.Media.Brush EuropeBrush
+        { get { return europeBrush; } set { europeBrush = value; } }
+
+        [Browsable(false)]
+        public string EuropeBrushSerializable
+        { get { return Serialize.BrushToString(EuropeBrush); } set { EuropeBrush = Serialize.StringToBrush(value); } }
+
+        /// <summary>
+        /// This property reads and writes alertBrushCache, so any code reading that field gets the
+        /// open-range brush.
+        /// </summary>
+        [XmlIgnore]
+        [Display(ResourceType = typeof(UiText), Name = "OpenRangeBrush", Order = 31, GroupName = "Grp_Darstellung")]
+        public System.Windows.Media.Brush OpenRangeBrush
+        { get { return alertBrushCache; } set { alertBrushCache = value; } }
+
+        [Browsable(false)]
+        public string OpenRangeBrushSerializable
+        { get { return Serialize.BrushToString(OpenRangeBrush); } set { OpenRangeBrush = Serialize.StringToBrush(value); } }
+
+        // ---------------- Alerts (Gruppe 8) ----------------
+        [Display(ResourceType = typeof(UiText), Name = "AlertOnTest", Order = 1, GroupName = "Grp_Alerts")]
+        public bool AlertOnTest { get { return alertOnTest; } set { alertOnTest = value; } }
+
+        // ---------------- Variablen ----------------
+        private List<SessionRecord> sessions = new List<SessionRecord>();
+        /// <summary>
+        /// HashSet.Add returns false for a key it already holds, so each key is taken only once.
+        /// </summary>
+        private HashSet<string> seenKeys = new HashSet<string>();
+        private List<ExtendedZoneData> labels = new List<ExtendedZoneData>();
+        private HashSet<string> KnownZoneNames = new HashSet<string>();
+        private BiasReport BiasInfo = new BiasReport();
+        private int lastProcessedBar = -2;
+        private List<LedgeRecord> PanelLines = new List<LedgeRecord>();
+        /// <summary>
+        /// Deletions live only in this instance's memory, which is why the delete button's tooltip
+        /// says a zone stays deleted only until reload.
+        /// </summary>
+        private List<AlertRecord> DeletedZones = new List<AlertRecord>();
+
+        /// <summary>
+        /// Static, so every NORSAREL instance in the process shares this value, and it outlives any
+        /// single instance.
+        /// </summary>
+        private static int TwelveHourCache = -1;
+
+        /// <summary>
+        /// If the chart control is not yet hosted in a Chart window, this returns before adding
+        /// anything, so DetachFromChart must cope with null buttons and a null OwnerChart.
+        /// </summary>
+        private void AttachToChart()
+        {
+            OwnerChart = Window.GetWindow(ChartControl.Parent) as NinjaTrader.Gui.Chart.Chart;
+            if (OwnerChart == null) return;
+
+            // The tooltip is the user-facing rule for delete mode: one click deletes one zone or
+            // mountain, and Esc or another button click cancels.
+            DrawButton = CreateButton(
+                UiText.Localize("Zone löschen", "Delete Zone"),
+                UiText.Localize("Lösch-Modus: der nächste Klick auf eine Zone oder einen Berg löscht sie bis zum Neuladen. Esc oder erneuter Klick bricht ab.",
+                      "Delete mode: the next click on a zone or mountain deletes it until reload. Esc or another click cancels."));
+            DrawButton.Click += OnDrawButtonClick;
+            ExtraButton = CreateButton(
+                UiText.Localize("Rückgängig", "Undo"),
+                UiText.Localize("Zuletzt gelöschte Zone wiederherstellen", "Restore last deleted zone"));
+            ExtraButton.Click += OnCancelButtonClick;
+
+            OwnerChart.MainMenu.Add(DrawButton);
+            OwnerChart.MainMenu.Add(ExtraButton);
+            OwnerChart.MainTabControl.SelectionChanged += OnTabSelectionChanged;
+            // Preview events tunnel from the window down, so these handlers see clicks and keys
+            // before the chart's own handlers do.
+            ChartControl.PreviewMouseLeftButtonDown += OnChartMouseDown;
+            ChartControl.PreviewKeyDown += OnKeyDown;
+
+            // Called last so visibility is set only after both buttons are in the menu.
+            UpdateButtonVisibility();
+        }
+
+        /// <summary>
+        /// Removes every handler and button that AttachToChart added. Each step checks for null and
+        /// the references are cleared at the end, so a second call, or a call after a failed
+        /// attach, does nothing harmful.
+        /// </summary>
+        private void DetachFromChart()
+        {
+            if (ChartControl != null)
+            {
+                ChartControl.PreviewMouseLeftButtonDown -= OnChartMouseDown;
+                ChartControl.PreviewKeyDown -= OnKeyDown;
+                // Only delete mode changes the cursor, so it is reset only while that mode is
+                // active.
+                if (IsDrawing) ChartControl.Cursor = null;
+            }
+            IsDrawing = false;
+            if (OwnerChart != null)
+            {
+                OwnerChart.MainTabControl.SelectionChanged -= OnTabSelectionChanged;
+                // Unsubscribe before removing, so the removed button no longer keeps this instance
+                // reachable through its Click handler.
+                if (DrawButton != null) { DrawButton.Click -= OnDrawButtonClick; OwnerChart.MainMenu.Remove(DrawButton); }
+                if (ExtraButton != null) { ExtraButton.Click -= OnCancelButtonClick; OwnerChart.MainMenu.Remove(ExtraButton); }
+            }
+            DrawButton = null; ExtraButton = null; OwnerChart = null;
+        }
+
+        /// <summary>
+        /// The state argument is ignored; every call undoes one deletion.
+        /// </summary>
+        private void OnChartEvent(object state)
+        {
+            UndoLastDelete();
+        }
+
+        /// <summary>
+        /// Any exception from ForceRefresh is discarded, so callers never see a failed refresh.
+        /// </summary>
+        private void RefreshChart() { try { ForceRefresh(); } catch { } }
+
+        /// <summary>
+        /// If the dialog is cancelled, licenseMessage keeps its previous value. Any exception, from
+        /// the dialog or from reading the file, is turned into a message instead of being thrown.
+        /// </summary>
+        private void ImportLicenseFile()
+        {
+            try
+            {
+                using (var dlg = new System.Windows.Forms.OpenFileDialog())
+                {
+                    // The filter holds description|pattern pairs, so the .lic entry is the default
+                    // and "all files" is the second choice.
+                    dlg.Filter = UiText.Localize("NORSAREL-Lizenz (*.lic)|*.lic|Alle Dateien (*.*)|*.*",
+                                       "NORSAREL license (*.lic)|*.lic|All files (*.*)|*.*");
+                    // With this set, OK is only returned for a file that exists.
+                    dlg.CheckFileExists = true;
+                    dlg.Title = UiText.Localize("NORSAREL-Lizenzdatei wählen", "Choose NORSAREL license file");
+                    if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                        licenseMessage = LicenseFileReader.B(dlg.FileName).c;
+                }
+            }
+            catch (Exception ex)
+            {
+                licenseMessage = "Import fehlgeschlagen: " + ex.Message;
+            }
+        }
+
+        private class ProfileZone
+        {
+            public string Id;
+            public string Label;
+            public ZoneKind Kind;
+            public double High;
+            public double Low;
+            public DateTime StartTime;
+            public bool IsFilled;
+            public DateTime LastTouch;
+            public int TouchCount;
+            public bool IsConfirmed;
+            public int FirstBarIndex;
+            public int LastBarIndex;
+            public int Volume;
+            public bool IsLocked;
+            public int Rank;
+            public string Note;
+            public bool IsShort;
+            public int Score;
+            public bool IsExtended;
+            public DateTime ExpiresAt;
+            public bool IsHidden;
+            public int TailLength;
+            public bool IsPending;
+            public double Price;
+            public bool IsDeleted;
+            public bool IsStale;
+            public DateTime CreatedAt;
+            public int Width;
+            public int Depth;
+            public int Offset;
+            public bool IsVisible;
+            public bool IsLabelShown;
+            public bool IsSelected;
+            public bool IsAlerted;
+            public int Priority;
+            public int Span;
+            public int Reach;
+            public int Anchor;
+            public int Gap;
+            public int Total;
+            public DateTime UpdatedAt;
+
+            /// <summary>
+            /// Covers both the full-session and the Rth levels. IsLine repeats the same six kinds,
+            /// so a new level kind must be added to both properties.
+            /// </summary>
+            public bool IsLevel
+            {
+                get
+                {
+                    return Kind == ZoneKind.POC || Kind == ZoneKind.VAH || Kind == ZoneKind.VAL
+                        || Kind == ZoneKind.RthPOC || Kind == ZoneKind.RthVAH || Kind == ZoneKind.RthVAL;
+                }
+            }
+
+            public bool IsSpike
+            {
+                get { return Kind == ZoneKind.SpikeHigh || Kind == ZoneKind.SpikeLow; }
+            }
+
+            public bool IsTailKind
+            {
+                get
+                {
+                    return Kind == ZoneKind.BuyingTail || Kind == ZoneKind.SellingTail
+                        || Kind == ZoneKind.HiddenBuyingTail || Kind == ZoneKind.HiddenSellingTail
+                        || Kind == ZoneKind.DoubleTailHigh || Kind == ZoneKind.DoubleTailLow;
+                }
+            }
+
+            /// <summary>
+            /// Counts DoubleTailLow as buying side along with the two buying tails. DoubleTailHigh
+            /// falls on the selling side.
+            /// </summary>
+            public bool IsBuyingSide
+            {
+                get { return Kind == ZoneKind.BuyingTail || Kind == ZoneKind.HiddenBuyingTail || Kind == ZoneKind.DoubleTailLow; }
+            }
+
+            /// <summary>
+            /// Every level kind, plus poor highs and lows and ledge edges. Spikes, tails, single
+            /// prints and Berg are not lines.
+            /// </summary>
+            public bool IsLine
+            {
+                get
+                {
+                    return Kind == ZoneKind.POC || Kind == ZoneKind.VAH || Kind == ZoneKind.VAL
+                        || Kind == ZoneKind.RthPOC || Kind == ZoneKind.RthVAH || Kind == ZoneKind.RthVAL
+                        || Kind == ZoneKind.PoorHigh || Kind == ZoneKind.PoorLow
+                        || Kind == ZoneKind.LedgeTop || Kind == ZoneKind.LedgeBottom;
+                }
+            }
+
+            /// <summary>
+            /// -1 means the zone is not assigned to a session or group. NaN prices mean "not set",
+            /// and any comparison with NaN is false, so test these with double.IsNaN.
+            /// </summary>
+            public int SessionId = -1;
+            public bool IsEnabled = true;
+            public int Group = -1;
+            public string Tag = "";
+            public double Top = double.NaN;
+            public double ProjectedPrice = double.NaN;
+        }
+
+        private class SessionData
+        {
+            public string SessionKey;
+            public DateTime SessionStart;
+            public DateTime SessionEnd;
+            public DateTime WindowStart2;
+            public DateTime WindowEnd2;
+            public double TotalVolume;
+            public bool IsComplete;
+            public int StartIndex;
+            public int EndIndex;
+            public bool IsRollover;
+            public SessionData Parent;
+            public bool IsClosedOut;
+            public bool IsOpenRange;
+            public bool IsRthOnly;
+            public bool IsActive;
+            public DateTime RthStart;
+            public DateTime RthEnd;
+            public bool HasSpikes;
+            public bool HasTails;
+            public DateTime EarliestBar;
+            public DateTime LatestBar;
+            public bool IsDeveloping;
+            public bool IsProvisional;
+            public DateTime OpenTime;
+            public DateTime CloseTime;
+            /// <summary>
+            /// Max starts at double.MinValue and Min at double.MaxValue, so the first real value
+            /// replaces each one. A session that never sees a value keeps these extremes.
+            /// </summary>
+            public double MaxPrice = double.MinValue;
+            public double MinPrice = double.MaxValue;
+            /// <summary>
+            /// Price fields start as NaN until they are computed. Check them with double.IsNaN,
+            /// because NaN compared with anything is false.
+            /// </summary>
+            public double PocPrice = double.NaN;
+            public double HighestHigh = double.MinValue;
+            public double LowestLow = double.MaxValue;
+            public double VahPrice = double.NaN;
+            public double ValPrice = double.NaN;
+            public double OpenPrice = double.NaN;
+            public double ClosePrice = double.NaN;
+            public int PocBar = -1;
+            public int HighBar = -1;
+            public int LowBar = -1;
+            /// <summary>
+            /// Keyed by price level, so each level appears at most once per session.
+            /// </summary>
+            public Dictionary<int, int> VolumeByLevel = new Dictionary<int, int>();
+            public Dictionary<int, List<int>> BarsByLevel = new Dictionary<int, List<int>>();
+            public Dictionary<int, double> PriceByLevel = new Dictionary<int, double>();
+            public Dictionary<int, double> PriceSums = new Dictionary<int, double>();
+            public Dictionary<int, double> TimeWeights = new Dictionary<int, double>();
+            public bool IsFirstSession = true;
+            public DateTime FirstTimestamp = DateTime.MinValue;
+            public DateTime LastTimestamp = DateTime.MaxValue;
+            public double ProfileHigh = double.NaN;
+            public double ProfileLow = double.NaN;
+            public double MidPrice = double.NaN;
+            public double MedianPrice = double.NaN;
+            public double AverageVolume = double.NaN;
+            public double SpreadPrice = double.NaN;
+            public double MeanPrice = double.NaN;
+            public double MaxVolume = double.MinValue;
+            public double MinVolume = double.MaxValue;
+            public double MaxDelta = double.MinValue;
+            public double MinDelta = double.MaxValue;
+            public double MaxRange = double.MinValue;
+            public double MinRange = double.MaxValue;
+            public double MaxGap = double.MinValue;
+            public double MinGap = double.MaxValue;
+        }
+
+        private class BucketBuffer
+        {
+            public int FirstBucket;
+            public int LastBucket;
+            public int[] BucketCounts;
+            public int[] BucketIndexes;
+            public int MinBucket;
+            public int MaxBucket;
+            public int LowLevel;
+            public int HighLevel;
+            public bool IsDirty;
+            public int Cursor;
+            public int Steps;
+            public bool IsReady;
+            public int Left;
+            public int Right;
+            public bool IsInverted;
+            public int Shift;
+            public bool IsRecalculated;
+            public int Revision;
+            public List<int[]> Ranges = new List<int[]>();
+            public List<int[]> Spans = new List<int[]>();
+            public List<int[]> Gaps = new List<int[]>();
+        }
+
+        private class ExtendedZoneData
+        {
+            public DateTime Time;
+            public double Price;
+            public double Height;
+            public bool IsFilled;
+            public System.Windows.Media.Brush Fill;
+            public string Caption;
+            public bool IsHighlighted;
+            public bool IsDashed;
+            public bool IsBold;
+            public int Size;
+        }
+
+        private class BiasReport
+        {
+            public int Count;
+            public int Version;
+
+            /// <summary>
+            /// Appends to DeletedNames and DeletedBars together, so entry i in one list matches
+            /// entry i in the other. Any removal must take from both lists.
+            /// </summary>
+            public void Record(string name, int bar)
+            {
+                DeletedNames.Add(name);
+                DeletedBars.Add(bar);
+            }
+
+            public string LastDeleted = "";
+            public string LastRestored = "";
+            /// <summary>
+            /// Fixed at six slots. Indexes 0 to 5 are valid, and writing to a seventh index throws.
+            /// </summary>
+            public int[] ZoneIndexes = new int[6];
+            public string[] ZoneNames = new string[6];
+            public List<string> DeletedNames = new List<string>();
+            public List<int> DeletedBars = new List<int>();
+        }
+
+        private class LedgeRecord
+        {
+            public string Text;
+            public System.Windows.Media.Brush TextBrush;
+            public bool IsHeader;
+        }
+
+        private class SessionRecord
+        {
+            public SessionData Profile;
+            public BucketBuffer Buckets;
+            public bool IsFinal;
+            public bool IsValid;
+            public int BarCount;
+            public int ZoneCount;
+            public BucketBuffer ScratchBuckets;
+            public List<ProfileZone> Zones = new List<ProfileZone>();
+            public List<double[]> PriceRanges = new List<double[]>();
+        }
+
+        private class AlertRecord
+        {
+            public SessionRecord Session;
+            public ProfileZone Zone;
+            public bool IsTriggered;
+            public DateTime TriggeredAt;
+            public double[] Levels;
+        }
+
+        /// <summary>
+        /// The property checks in ProfileZone list kinds by name, so a new kind has no category
+        /// until it is added to IsLevel, IsLine, IsTailKind, IsSpike or IsBuyingSide as needed.
+        /// </summary>
+        private enum ZoneKind
+        {
+            POC,
+            VAH,
+            VAL,
+            BuyingTail,
+            SellingTail,
+            HiddenBuyingTail,
+            HiddenSellingTail,
+            SinglePrint,
+            PoorHigh,
+            PoorLow,
+            LedgeTop,
+            LedgeBottom,
+            SpikeHigh,
+            SpikeLow,
+            DoubleTailHigh,
+            DoubleTailLow,
+            HiddenSinglePrint,
+            Berg,
+            RthPOC,
+            RthVAH,
+            RthVAL
+        }
+    }
+}
