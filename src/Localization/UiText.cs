@@ -92,6 +92,28 @@ namespace Localization
 		public static string Lic_OnlineRemove    { get { return Pick("▶ Online-Lizenz von diesem Rechner entfernen (anklicken)", "▶ Remove online license from this computer (click)"); } }
 		public static string Lic_OnlineRemove_Desc { get { return Pick("Entfernt Lizenzschlüssel und Online-Lizenz von diesem Rechner (z. B. vor einem Rechnerwechsel).", "Removes the license key and online license from this computer (e.g. before moving to another computer)."); } }
 
+		// Lizenz-Meldungen (LicenseFileReader, LicenseKey). {0} = Datum yyyy-MM-dd (UTC).
+		public static string Lic_St_None        { get { return Pick("Keine Lizenz auf diesem Rechner.", "No license on this computer."); } }
+		public static string Lic_St_Full        { get { return Pick("Lizenz gültig.", "License valid."); } }
+		public static string Lic_St_FullUntil   { get { return Pick("Lizenz gültig bis {0}.", "License valid until {0}."); } }
+		public static string Lic_St_Trial       { get { return Pick("Testlizenz gültig bis {0}.", "Trial license valid until {0}."); } }
+		public static string Lic_St_Online      { get { return Pick("Online-Lizenz aktiv (gültig bis {0}, verlängert sich automatisch).", "Online license active (valid until {0}, renews automatically)."); } }
+		public static string Lic_St_Offline     { get { return Pick("Online-Lizenz: seit über 7 Tagen keine Verbindung zum Lizenzserver.", "Online license: no contact with the license server for more than 7 days."); } }
+		public static string Lic_St_ReadFailed  { get { return Pick("Lizenzordner nicht lesbar: ", "License folder not readable: "); } }
+		public static string Lic_Imported       { get { return Pick("Lizenz importiert.", "License imported."); } }
+		public static string Lic_Err_Missing    { get { return Pick("Lizenzdatei nicht gefunden.", "License file not found."); } }
+		public static string Lic_Err_Malformed  { get { return Pick("Lizenzdatei beschädigt oder im falschen Format.", "License file damaged or in the wrong format."); } }
+		public static string Lic_Err_Signature  { get { return Pick("Signatur ungültig – die Lizenz stammt nicht vom Hersteller.", "Invalid signature – the license was not issued by the vendor."); } }
+		public static string Lic_Err_Product    { get { return Pick("Die Lizenz gilt nicht für NORSAREL.", "The license is not for NORSAREL."); } }
+		public static string Lic_Err_Device     { get { return Pick("Die Lizenz gilt für einen anderen Rechner.", "The license is for another computer."); } }
+		public static string Lic_Err_Expired    { get { return Pick("Die Lizenz ist abgelaufen.", "The license has expired."); } }
+		public static string Lic_Err_File       { get { return Pick("Lizenzdatei nicht lesbar oder nicht speicherbar: ", "License file could not be read or saved: "); } }
+		public static string Lic_Key_Format     { get { return Pick("Ungültiger Lizenzschlüssel – erwartet ASP-XXXXX-XXXXX-XXXXX-XXXXX.", "Invalid license key – expected ASP-XXXXX-XXXXX-XXXXX-XXXXX."); } }
+		public static string Lic_Key_Refused    { get { return Pick("Der Lizenzserver hat den Lizenzschlüssel abgelehnt.", "The license server refused the license key."); } }
+		public static string Lic_Key_NoServer   { get { return Pick("Lizenzserver nicht erreichbar. Der Schlüssel ist gespeichert, die Aktivierung wird automatisch wiederholt.", "License server not reachable. The key is saved, activation is retried automatically."); } }
+		public static string Lic_Key_Activated  { get { return Pick("Online-Lizenz aktiviert.", "Online license activated."); } }
+		public static string Lic_Key_Removed    { get { return Pick("Lizenzschlüssel und Online-Lizenz entfernt.", "License key and online license removed."); } }
+
 		// Enum-Anzeigenamen
 		public static string E_Session_Full   { get { return Pick("Ganze Session", "Whole session"); } }
 		public static string E_Session_Window { get { return Pick("Zeitfenster", "Time window"); } }

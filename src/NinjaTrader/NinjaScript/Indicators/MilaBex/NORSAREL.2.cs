@@ -453,15 +453,15 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                             // period's full height so that a period made only of isolated rows
                             // does not qualify.
                             if (rows >= DoubleTailMinRows && rows < highest[period] - lowest[period] + 1) {
-                                candidate.Kind = buying ? NORSAREL.ZoneKind.DoubleBuyingTail : NORSAREL.ZoneKind.DoubleSellingTail;
+                                candidate.Kind = buying ? NORSAREL.ZoneKind.DoubleTailLow : NORSAREL.ZoneKind.DoubleTailHigh;
                                 // SessionId 2000 + period, together with the kind, identifies a
                                 // double tail, so each period yields at most one per side.
                                 candidate.Session = 2000 + period;
                                 if (!System.Linq.Enumerable.Any<NORSAREL.ProfileZone>(record.Zones, new System.Func<NORSAREL.ProfileZone, bool>(candidate.MatchesKindAndSession))) {
-                                    // A mountain-gap dot zone of the same period and side is
+                                    // A hidden tail of the same period and side is
                                     // replaced. Its id is period * 2 plus 1 for buying. Example:
                                     // period 5 buying removes id 11.
-                                    NORSAREL.ZoneKind oldKind = buying ? NORSAREL.ZoneKind.MountainGapBuyingDots : NORSAREL.ZoneKind.MountainGapSellingDots;
+                                    NORSAREL.ZoneKind oldKind = buying ? NORSAREL.ZoneKind.HiddenBuyingTail : NORSAREL.ZoneKind.HiddenSellingTail;
                                     int bottomRow, topRow;
                                     NORSAREL.ProfileZone zone;
                                     // alte Marke derselben Periode entfernen

@@ -515,7 +515,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 report.ZoneNames[5] = DescribeSessionStatus(session);
             if (prior != null && !double.IsNaN(session.PocPrice))
             {
-                List<ProfileZone> spikes = prior.Zones.Where(z => z.Kind == ZoneKind.Spike && !z.IsFilled).ToList();
+                List<ProfileZone> spikes = prior.Zones.Where(z => z.IsSpike && !z.IsFilled).ToList();
                 if (spikes.Count == 0)
                     report.ZoneNames[5] = UiText.Localize("– kein Spike in der letzten Periode des Vortags", "– no spike in the last period of the prior day");
                 if (spikes.Count > 0)

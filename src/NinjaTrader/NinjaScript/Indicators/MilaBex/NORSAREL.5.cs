@@ -110,7 +110,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         {
             // Tests the minute before time, so a bar stamped exactly at the window end still
             // counts as inside; the window end is exclusive.
-            bool inWindow = BreakMode == BreakMode.OnSlice && IsInSessionWindow(time.AddMinutes(-1));
+            bool inWindow = BreakMode == NORSARELBreakMode.Periodenschluss && IsInSessionWindow(time.AddMinutes(-1));
             for (int i = 0; i < sessions.Count; i++)
             {
                 SessionRecord session = sessions[i];
@@ -195,7 +195,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
         private bool IsInSessionWindow(DateTime t)
         {
-            if (SessionMode == SessionMode.Full)
+            if (SessionMode == NORSARELSessionMode.GanzeSession)
                 return true;
             TimeSpan ws = WindowStart.TimeOfDay, we = WindowEnd.TimeOfDay, tt = t.TimeOfDay;
             // When the end is not after the start, the window spans midnight. For 18:00–09:30,
@@ -227,7 +227,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             // overlap marking. This way Bergs see the bar after the zones have been settled.
             if (BreakOnTraverse)
                 TestZonesInRange(time, GetBarTime(session, ci), barHigh, barLow);
-            if (BreakMode == BreakMode.OnSlice)
+            if (BreakMode == NORSARELBreakMode.Periodenschluss)
                 TestZonesAtPrice(time, barClose);
             UpdateBergAcceptance(time, barHigh, barLow, barClose);
             MarkOverlappedBergs();

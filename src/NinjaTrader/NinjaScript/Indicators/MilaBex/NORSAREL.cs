@@ -423,6 +423,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             var localBarOpenTime = localTime.AddMinutes(-1);
             double high = Highs[1][0], low = Lows[1][0], close = Closes[1][0];
             barOpen = Opens[1][0];
+            // The minute bar's index; a level traded on this bar stays visible up to it.
+            CachedBarIndex = CurrentBars[1];
 
             // True in realtime or on the last two historical minute bars. With 500 bars, that is
             // indices 498 and 499. The heavier zone, drawing and panel work below is skipped for

@@ -1,0 +1,172 @@
+#region Using declarations
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel;
+using System.Xml.Serialization;
+using NinjaTrader.Cbi;
+using NinjaTrader.Gui;
+using NinjaTrader.Gui.Chart;
+using NinjaTrader.NinjaScript;
+using NinjaTrader.NinjaScript.DrawingTools;
+using SharpDX;
+using SharpDX.Direct2D1;
+using SharpDX.DirectWrite;
+using Brush = System.Windows.Media.Brush;
+using Brushes = System.Windows.Media.Brushes;
+using DashStyleHelper = NinjaTrader.Gui.DashStyleHelper;
+#endregion
+
+namespace NinjaTrader.NinjaScript.Indicators.MilaBex
+{
+    public partial class NORSAREL : NinjaTrader.Gui.NinjaScript.IndicatorRenderBase
+    {
+        // New York (RTH, Asia-Start), Tokio (Asia-Ende), deutsche Zeit (Europa-Range).
+        // Windows ids first, IANA ids on Linux.
+        private void InitializeTimeZones()
+        {
+            etZone = FindTimeZone("Eastern Standard Time", "America/New_York");
+            easternTimeZone = etZone;
+            jstZone = FindTimeZone("Tokyo Standard Time", "Asia/Tokyo");
+            europeTimeZone = FindTimeZone("W. Europe Standard Time", "Europe/Berlin");
+        }
+
+        private static TimeZoneInfo FindTimeZone(string windowsId, string ianaId)
+        {
+            try { return TimeZoneInfo.FindSystemTimeZoneById(windowsId); }
+            catch (TimeZoneNotFoundException) { }
+            catch (InvalidTimeZoneException) { }
+            return TimeZoneInfo.FindSystemTimeZoneById(ianaId);
+        }
+
+        // Wall clock time in one zone to the same instant in another. A time in the
+        // spring-forward gap counts one hour later; an ambiguous one as standard time.
+        private static DateTime ConvertZoneTime(DateTime wall, TimeZoneInfo from, TimeZoneInfo to)
+        {
+            wall = DateTime.SpecifyKind(wall, DateTimeKind.Unspecified);
+            if (from.IsInvalidTime(wall)) wall = wall.AddHours(1);
+            return DateTime.SpecifyKind(TimeZoneInfo.ConvertTime(wall, from, to), DateTimeKind.Unspecified);
+        }
+
+        // First window whose start lies in the session [SessionEnd, WindowStart2). The start is
+        // startTime's time of day in startZone, the end the next endTime time of day in endZone
+        // after it. Both are returned in NinjaTrader time (TimeZoneInfo.Local).
+        private static bool FindWindow(SessionData session, TimeZoneInfo startZone, DateTime startTime,
+            TimeZoneInfo endZone, DateTime endTime, out DateTime start, out DateTime end)
+        {
+            // Zone dates differ from local dates by up to two days.
+            for (DateTime d = session.SessionEnd.Date.AddDays(-2); d <= session.WindowStart2.Date.AddDays(2); d = d.AddDays(1))
+            {
+                DateTime wall = d + startTime.TimeOfDay;
+                start = ConvertZoneTime(wall, startZone, TimeZoneInfo.Local);
+                if (start < session.SessionEnd || start >= session.WindowStart2)
+                    continue;
+                DateTime there = ConvertZoneTime(wall, startZone, endZone);
+                DateTime endWall = there.Date + endTime.TimeOfDay;
+                if (endWall <= there) endWall = endWall.AddDays(1);
+                end = ConvertZoneTime(endWall, endZone, TimeZoneInfo.Local);
+                return true;
+            }
+            start = end = DateTime.MinValue;
+            return false;
+        }
+
+        // RTH, Range-Fenster und Vortagsreferenzen der neuen Session.
+        private void InitRanges(SessionData session)
+        {
+            DateTime start, end;
+            // IsFirstSession: the session holds an RTH open. FirstTimestamp/LastTimestamp = RTH
+            // open/end, EndIndex = the open's period.
+            session.IsFirstSession = FindWindow(session, etZone, RthStartEt, etZone, RthEndEt, out start, out end);
+            if (session.IsFirstSession)
+            {
+                session.FirstTimestamp = start;
+                session.LastTimestamp = end;
+                session.EndIndex = (int)((start - session.SessionEnd).TotalMinutes / PeriodMinutes);
+                session.IsRollover = session.WindowStart2 > end;
+                // IsOpenRange: overnight part before the RTH open.
+                session.IsOpenRange = session.SessionEnd < start;
+                // RTH-Teilprofil, Perioden ab RTH-Open.
+                session.Parent = new SessionData();
+                session.Parent.SessionEnd = start;
+                session.Parent.WindowStart2 = end;
+                session.Parent.SessionStart = session.SessionStart;
+                session.Parent.SessionKey = session.SessionKey;
+                // Open Range: OpenRangeMinutes from the RTH open.
+                session.IsDeveloping = ShowOpenRange;
+                session.OpenTime = start;
+                session.CloseTime = start.AddMinutes(OpenRangeMinutes);
+            }
+            // Asia: AsiaStartEt (New York) to AsiaEndJst (Tokyo).
+            session.IsRthOnly = ShowAsiaRange && FindWindow(session, etZone, AsiaStartEt, jstZone, AsiaEndJst, out start, out end);
+            if (session.IsRthOnly)
+            {
+                session.RthStart = start;
+                session.RthEnd = end;
+            }
+            // Europa: EuropeStart–EuropeEnd, deutsche Zeit.
+            session.HasSpikes = ShowEuropeRange && FindWindow(session, europeTimeZone, EuropeStart, europeTimeZone, EuropeEnd, out start, out end);
+            if (session.HasSpikes)
+            {
+                session.EarliestBar = start;
+                session.LatestBar = end;
+            }
+
+            // Vortag: High/Low der Session, RTH-High/-Low und RTH-VAH/-VAL (ComputeSessionLevels).
+            SessionRecord prior = FindPreviousSession();
+            if (prior == null || prior.Profile == null)
+                return;
+            session.VahPrice = prior.Profile.MaxPrice;
+            session.ValPrice = prior.Profile.MinPrice;
+            SessionData rth = prior.Profile.Parent;
+            if (rth != null && rth.MaxPrice != double.MinValue)
+            {
+                session.MedianPrice = rth.MaxPrice;
+                session.AverageVolume = rth.MinPrice;
+                session.SpreadPrice = prior.Profile.ProfileLow;
+                session.MeanPrice = prior.Profile.MidPrice;
+            }
+        }
+
+        // Range-Werte je Minutenbar der laufenden Session. A bar is in a window when its open
+        // time barTime is in [start, end); a range is complete once a bar closes at or after
+        // its end and it has prices.
+        private void UpdateRangeStats(SessionData session, SessionRecord day, DateTime barTime, DateTime localTime, double high, double low, double close)
+        {
+            bool done = false;
+            if (session.IsFirstSession)
+            {
+                bool inRth = barTime >= session.FirstTimestamp && barTime < session.LastTimestamp;
+                // Open = Eröffnung des ersten Bars ab RTH-Open.
+                if (inRth && double.IsNaN(session.PocPrice))
+                    session.PocPrice = barOpen;
+                if (inRth && session.Parent != null)
+                    UpdateSessionProfile(session.Parent, barTime, localTime, high, low, close);
+                DateTime ibEnd = GetBarTime(session, session.EndIndex + IbPeriods);
+                TrackRange(session.FirstTimestamp, ibEnd, barTime, localTime, high, low, ref session.HighestHigh, ref session.LowestLow, ref session.IsComplete);
+            }
+            if (session.IsOpenRange)
+                TrackRange(session.SessionEnd, session.FirstTimestamp, barTime, localTime, high, low, ref session.MaxVolume, ref session.MinVolume, ref done);
+            if (session.IsRthOnly)
+                TrackRange(session.RthStart, session.RthEnd, barTime, localTime, high, low, ref session.MaxDelta, ref session.MinDelta, ref session.IsActive);
+            if (session.HasSpikes)
+                TrackRange(session.EarliestBar, session.LatestBar, barTime, localTime, high, low, ref session.MaxRange, ref session.MinRange, ref session.HasTails);
+            if (session.IsDeveloping)
+                TrackRange(session.OpenTime, session.CloseTime, barTime, localTime, high, low, ref session.MaxGap, ref session.MinGap, ref session.IsProvisional);
+        }
+
+        private static void TrackRange(DateTime start, DateTime end, DateTime barTime, DateTime localTime, double high, double low, ref double max, ref double min, ref bool complete)
+        {
+            if (barTime >= start && barTime < end)
+            {
+                max = Math.Max(max, high);
+                min = Math.Min(min, low);
+            }
+            if (localTime >= end && max != double.MinValue)
+                complete = true;
+        }
+    }
+}
