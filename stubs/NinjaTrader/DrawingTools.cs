@@ -31,18 +31,9 @@ namespace NinjaTrader.NinjaScript.DrawingTools
         public int Width { get; internal set; }
     }
 
-    public class Rectangle : DrawingTool
+    // Kept like a line from its start to its end corner, with an area fill.
+    public class Rectangle : Line
     {
-        public DateTime StartTime { get; internal set; }
-
-        public double StartY { get; internal set; }
-
-        public DateTime EndTime { get; internal set; }
-
-        public double EndY { get; internal set; }
-
-        public Brush Brush { get; internal set; }
-
         public Brush AreaBrush { get; internal set; }
 
         public int AreaOpacity { get; internal set; }

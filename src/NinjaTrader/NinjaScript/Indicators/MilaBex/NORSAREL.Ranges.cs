@@ -1,23 +1,5 @@
 #region Using declarations
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Globalization;
-using System.Linq;
-using System.ComponentModel.DataAnnotations;
-using System.ComponentModel;
-using System.Xml.Serialization;
-using NinjaTrader.Cbi;
-using NinjaTrader.Gui;
-using NinjaTrader.Gui.Chart;
-using NinjaTrader.NinjaScript;
-using NinjaTrader.NinjaScript.DrawingTools;
-using SharpDX;
-using SharpDX.Direct2D1;
-using SharpDX.DirectWrite;
-using Brush = System.Windows.Media.Brush;
-using Brushes = System.Windows.Media.Brushes;
-using DashStyleHelper = NinjaTrader.Gui.DashStyleHelper;
 #endregion
 
 namespace NinjaTrader.NinjaScript.Indicators.MilaBex

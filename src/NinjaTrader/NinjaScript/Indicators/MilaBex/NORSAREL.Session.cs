@@ -85,13 +85,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 currentSession.SessionKey = currentSession.SessionStart.ToString("yyyyMMdd");
                 StartNewProfile();
             }
-            UpdateSessionProfile(currentSession, barTime, localTime, high, low, close);
-            UpdateRangeStats(currentSession, currentDay, barTime, localTime, high, low, close);
-            ResolveZones();
-            UpdateZones();
-            RefreshReport();
-            AdvanceProfileCursor();
-            if (localTime >= currentSession.WindowStart2) CloseSession();
+            ProcessRunningBar(barTime, localTime, high, low, close);
         }
 
         private static bool IsPeriodAtLevel(SessionData session, int level, int period)

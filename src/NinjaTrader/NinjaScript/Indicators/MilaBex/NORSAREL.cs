@@ -658,7 +658,13 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             // Minute bars that arrive before the first session start are not assigned to any
             // profile.
             if (currentSession == null) return;
+            ProcessRunningBar(barTime, localTime, high, low, close);
+        }
 
+        // The running session takes the bar; used by both session modes.
+        private void ProcessRunningBar(DateTime barTime, DateTime localTime,
+            double high, double low, double close)
+        {
             // The profile and range statistics take this bar first, so zone resolution, the report
             // and the cursor all see its prices.
             UpdateSessionProfile(currentSession, barTime, localTime, high, low, close);
