@@ -257,7 +257,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             // Any kind other than HiddenBuyingTail is matched against SellingTail.
             ZoneKind tailKind = kind == ZoneKind.HiddenBuyingTail ? ZoneKind.BuyingTail : ZoneKind.SellingTail;
             return record.Zones.Any(r => r.Kind == tailKind
-                && r.Low >= bottom - GetTolerance() && r.High <= top + GetTolerance());
+                && r.Low >= bottom - GetTolerance() * TickSize && r.High <= top + GetTolerance() * TickSize);
         }
 
         private void RemoveHiddenTails(SessionRecord record)
@@ -275,7 +275,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 if (zone.Kind != ZoneKind.HiddenBuyingTail && zone.Kind != ZoneKind.HiddenSellingTail)
                     continue;
                 ZoneKind tailKind = zone.Kind == ZoneKind.HiddenBuyingTail ? ZoneKind.BuyingTail : ZoneKind.SellingTail;
-                if (tails.Any(t => t.Kind == tailKind && t.Low >= zone.High - GetTolerance() && t.High <= zone.Low + GetTolerance()))
+                if (tails.Any(t => t.Kind == tailKind && t.Low >= zone.High - GetTolerance() * TickSize && t.High <= zone.Low + GetTolerance() * TickSize))
                 {
                     EraseZone(zone);
                     record.Zones.RemoveAt(i);

@@ -50,12 +50,12 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 					bool shortCandidate = zone.Kind == ZoneKind.SellingTail || zone.Kind == ZoneKind.HiddenSellingTail || zone.Kind == ZoneKind.DoubleTailHigh
 						|| (isSinglePrint && !zone.IsShort && session.IsValid);
 
-					if (isLong && longCandidate && zone.High < price && (best == null || zone.Low > best.Low))
+					if (isLong && longCandidate && zone.Low < price && (best == null || zone.Low > best.Low))
 					{
 						best = zone;
 						owner = session;
 					}
-					if (!isLong && shortCandidate && zone.Low > price && (best == null || zone.High < best.High))
+					if (!isLong && shortCandidate && zone.High > price && (best == null || zone.High < best.High))
 					{
 						best = zone;
 						owner = session;

@@ -56,7 +56,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             {
                 record.Buckets = BuildProfile(currentSession, false);
                 ConfirmZones(record);
-                AddProfileZones(record, record.Buckets, false, false, new HashSet<ProfileZone>());
+                AddProfileZones(record, record.Buckets, true, false, new HashSet<ProfileZone>());
                 DrawValueAreaLevels(record, "TELLETRO_", "");
                 AddSpikeZones(record, currentSession, record.Buckets);
                 ComputeSessionLevels(record);
