@@ -1,5 +1,4 @@
-// Stand-in for NinjaTrader 8 (not NinjaTrader's code): global folders and factories, and the
-// floating-point comparisons.
+// Stand-in for NinjaTrader 8 (not NinjaTrader's code): global folders and factories.
 using System;
 using System.IO;
 
@@ -53,15 +52,8 @@ namespace NinjaTrader.Core
 
 namespace NinjaTrader.Core.FloatingPoint
 {
+    // The indicator imports this namespace but calls none of its members.
     public static class Extensions
     {
-        private const double Epsilon = 1e-10;
-
-        /// <summary>0 when a and b differ by less than 1e-10, otherwise -1 or 1 as a is below or above b.</summary>
-        public static int ApproxCompare(this double a, double b)
-        {
-            if (Math.Abs(a - b) < Epsilon) return 0;
-            return a < b ? -1 : 1;
-        }
     }
 }
