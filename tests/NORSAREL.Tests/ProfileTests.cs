@@ -69,6 +69,8 @@ namespace NORSAREL.Tests
                     .Append(Harness.Get(h.Sessions[0], "IsFinal")));
             Assert.Equal(d.AddHours(46), Harness.Get(second, "SessionEnd"));
             Assert.True((bool)Harness.Get(h.Sessions[1], "IsValid"));
+            // The running session's zones are drawn as they form.
+            Assert.True((bool)Harness.Get(h.Sessions[1], "IsFinal"));
         }
 
         // Issue 8: profile rules on a profile given row by row (from 100 up) as the periods that traded each row.

@@ -86,6 +86,14 @@ namespace NORSAREL.Tests
         }
 
         [Fact]
+        public void DataFromTheRthOpenHaveNoOvernightRange()
+        {
+            var h = Day(2025, 1, 15);
+            h.Bar(Jan(15, 9, 31), 105, 105.5, 104.75, 105.25);
+            Assert.False(S<bool>(h, "IsOpenRange"));
+        }
+
+        [Fact]
         public void NewSessionTakesThePriorDaysReferences()
         {
             // One-point rows: the prior RTH profile (two periods on rows 100 and 101) has VAH 101, VAL 100.

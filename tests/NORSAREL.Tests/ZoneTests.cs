@@ -76,20 +76,21 @@ namespace NORSAREL.Tests
         private static string Kinds(Harness h) => string.Join(", ", h.Zones()
             .Where(z => !Levels.Contains(z.Kind)).Select(ZoneKit.Show).OrderBy(s => s, StringComparer.Ordinal));
 
-        // Issue 6: each kind from a shaped session, at its prices and period, then closed at the last
-        // close. First: buying and selling tail, single prints, ledge, spike, two mountains split by the
-        // single prints. Second: poor high, hidden selling tail, double tail, hidden single print.
+        // Issue 6: each kind from a shaped session, at its prices and period, then closed at end, where
+        // the last period's close breaks no zone (traverse tests off). First: buying and selling tail,
+        // single prints, ledge, spike, two mountains split by the single prints. Second: poor high,
+        // hidden selling tail, double tail, hidden single print.
         [Theory]
-        [InlineData("100-103:102 96-104:102 101-105:103 102-112:111 109-113:111 109-114:112 111-118:113 109-112:110 92-100:95",
+        [InlineData("100-103:102 96-104:102 101-105:103 102-112:111 109-113:111 109-114:112 111-118:113 109-112:110 92-100:95", 110,
             "Berg 109-113.75@10:30, Berg 97-105.75@09:00, BuyingTail 96-99.75@09:30, LedgeBottom 109-109@11:00, SellingTail 115-118.75@12:00, SinglePrint 106-108.75@10:30, SpikeLow 92-95.75@13:00")]
-        [InlineData("98-110:104 97-108:103 92-101:100 98-103:101 94-100:99 100-110:106 99-104:101 103-108:105 96-110:100 97-99:98 98-101:100",
+        [InlineData("98-110:104 97-108:103 92-101:100 98-103:101 94-100:99 100-110:106 99-104:101 103-108:105 96-110:100 97-99:98 98-101:100", 100,
             "Berg 97-108.75@09:00, BuyingTail 92-96.75@10:00, DoubleTailLow 94-97.75@11:00, HiddenSellingTail 105-110.75@11:30, HiddenSinglePrint 100-102.75@13:00, PoorHigh 110.75-110.75@09:00, PoorLow 92-92@10:00")]
-        public void ShapedSessionYieldsEachKindAtItsPrices(string periods, string zones)
+        public void ShapedSessionYieldsEachKindAtItsPrices(string periods, double end, string zones)
         {
             int count = periods.Split(' ').Length;
-            var h = ZoneKit.Session(count);
+            var h = ZoneKit.Session(count, i => i.BreakOnTraverse = false);
             ZoneKit.Play(h, 0, periods);
-            ZoneKit.End(h, count, double.Parse(periods.Split(':').Last(), CultureInfo.InvariantCulture));
+            ZoneKit.End(h, count, end);
             Assert.Equal(zones, Kinds(h));
         }
 
@@ -124,6 +125,29 @@ namespace NORSAREL.Tests
             Assert.Equal(second, Tail(h));
             h.Bar(ZoneKit.Day.AddMinutes(50), 107, 107, 102, 106);
             Assert.Equal(third, Tail(h));
+        }
+
+        // While Q runs the tail recounts its marks: VAL 104 lies in 100-104.75, not in 100-103.75.
+        [Fact]
+        public void ProvisionalTailRecountsItsMarksWhileItFollows()
+        {
+            var h = ZoneKit.Session(4);
+            ZoneKit.Play(h, 0, "100-112:106 105-112:108");
+            Assert.StartsWith("BT*? ", h.Zones().Single(z => z.Kind == "BuyingTail").Label);
+            h.Bar(ZoneKit.Day.AddMinutes(45), 107, 108, 104, 107);
+            Assert.StartsWith("BT? ", h.Zones().Single(z => z.Kind == "BuyingTail").Label);
+        }
+
+        // A double tail of P3 waits for P4 to close: P4's first bar (108-112) leaves rows 104-107
+        // free, the whole of P4 only row 104, fewer than DoubleTailMinRows.
+        [Fact]
+        public void DoubleTailWaitsForTheNextPeriodToClose()
+        {
+            var h = ZoneKit.Session(6, i => i.BreakOnTraverse = false);
+            ZoneKit.Play(h, 0, "100-110 105-112:110 106-111:108 104-109:108 108-112:110");
+            h.Bar(ZoneKit.Day.AddMinutes(135), 109, 109, 105, 108);
+            ZoneKit.Play(h, 5, "107-110");
+            Assert.DoesNotContain(h.Zones(), z => z.Kind == "DoubleTailLow");
         }
 
         // The hidden buying tail of period 1 lies inside its buying tail: none while the tail is
@@ -187,15 +211,18 @@ namespace NORSAREL.Tests
             Assert.Equal(2, Harness.Get(h.Zones(0).Single(z => z.Kind == "VAH").Raw, "Group"));
         }
 
+        // The mark lasts until the period closes back inside, the last one at the session's close.
         [Fact]
         public void MinuteCloseBeyondTailInsideWindowMarksItViolated()
         {
-            var h = ZoneKit.Session(4);
+            var h = ZoneKit.Session(3, i => i.BreakOnTraverse = false);
             ZoneKit.Play(h, 0, "100-108:106 104-110:107 105-109:107");
             h.Bar(ZoneKit.Day.AddMinutes(65), 106, 106, 99.5, 99.75);
             Zone tail = h.Zones().Single(z => z.Kind == "BuyingTail");
             Assert.True(tail.IsStale);
             Assert.False(tail.IsFilled);
+            ZoneKit.End(h, 3, 107);
+            Assert.False(tail.IsStale);
         }
 
         // Issue 8: zone rules.

@@ -467,8 +467,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			SessionRecord hitSession = null;
 			foreach (SessionRecord session in sessions)
 			{
-				// Only finalized sessions and visible non-level zones can be hit, with 5 px of
-				// tolerance.
+				// Only drawn sessions (the running one too) and visible non-level zones can be hit,
+				// with 5 px of tolerance.
 				if (!session.IsFinal)
 					continue;
 				foreach (ProfileZone zone in session.Zones)

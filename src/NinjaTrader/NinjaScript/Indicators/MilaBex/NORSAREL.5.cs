@@ -184,7 +184,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             zone.IsStale = false;
             if (ZonesEnabled && session.IsFinal)
                 DrawZoneIfVisible(session, zone, time);
-            // Alerts go out only in realtime and only for finished sessions. Each zone has its own
+            // Alerts go out only in realtime and only for drawn sessions. Each zone has its own
             // alert id, so NinjaTrader's 10-second re-arm suppresses repeats per zone rather than
             // for all zones together.
             if (State == State.Realtime && AlertOnTest && session.IsFinal && IsKindEnabled(zone.Kind) && !zone.IsDeleted)
@@ -269,7 +269,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         }
 
         /// <summary>
-        /// Redraws every zone of finished sessions at time.
+        /// Redraws every zone of drawn sessions, the running one included, at time.
         /// </summary>
         private void TestAllZones(DateTime time)
         {

@@ -69,8 +69,6 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 session.LastTimestamp = end;
                 session.EndIndex = (int)((start - session.SessionEnd).TotalMinutes / PeriodMinutes);
                 session.IsRollover = session.WindowStart2 > end;
-                // IsOpenRange: overnight part before the RTH open.
-                session.IsOpenRange = session.SessionEnd < start;
                 // RTH-Teilprofil, Perioden ab RTH-Open.
                 session.Parent = new SessionData();
                 session.Parent.SessionEnd = start;
@@ -130,6 +128,9 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 DateTime ibEnd = GetBarTime(session, session.EndIndex + IbPeriods);
                 TrackRange(session.FirstTimestamp, ibEnd, barTime, localTime, high, low, ref session.HighestHigh, ref session.LowestLow, ref session.IsComplete);
             }
+            // IsOpenRange: an overnight bar, open before the RTH open, has been taken.
+            if (session.IsFirstSession && barTime < session.FirstTimestamp)
+                session.IsOpenRange = true;
             if (session.IsOpenRange)
                 TrackRange(session.SessionEnd, session.FirstTimestamp, barTime, localTime, high, low, ref session.MaxVolume, ref session.MinVolume, ref done);
             if (session.IsRthOnly)

@@ -14,7 +14,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             // Levels of sessions further back than NakedLookbackSessions from the newest closed
             // session are hidden before the new one is added.
             MarkNakedLevels(sessions.Count - 1);
-            currentDay = new SessionRecord { Profile = currentSession, IsValid = true, ZoneCount = sessions.Count };
+            // IsFinal: its zones are drawn while it runs, as after its close.
+            currentDay = new SessionRecord { Profile = currentSession, IsValid = true, IsFinal = true, ZoneCount = sessions.Count };
             sessions.Add(currentDay);
             InitRanges(currentSession);
         }
@@ -50,8 +51,13 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         {
             SessionRecord record = currentDay;
             if (record == null || currentSession == null) return;
+            // The last period closes once, as AdvanceProfileCursor closes the others.
+            if (currentSession.PocBar < currentSession.HighBar)
+            {
+                currentSession.PocBar = currentSession.HighBar;
+                ProcessProfileBar(currentSession, currentSession.HighBar);
+            }
             record.IsValid = false;
-            record.IsFinal = true;
             if (currentSession.BarsByLevel.Count > 0)
             {
                 record.Buckets = BuildProfile(currentSession, false);
@@ -142,7 +148,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
         /// <summary>
         /// Turns a profile into zones. create false only updates the provisional tails and poor
-        /// highs/lows; provisional marks new ones with '?'.
+        /// highs/lows and recounts the tails' marks; provisional marks new ones with '?'.
         /// </summary>
         private void AddProfileZones(SessionRecord record, BucketBuffer buckets, bool create, bool provisional, HashSet<ProfileZone> seen)
         {
@@ -156,7 +162,11 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 AddZone(record, ZoneKind.PoorLow, GetBucketLowPrice(first), GetBucketLowPrice(first), buckets.Revision, create, provisional, seen);
             if (buckets.IsInverted)
                 AddZone(record, ZoneKind.PoorHigh, GetBucketHighPrice(buckets.LastBucket), GetBucketHighPrice(buckets.LastBucket), buckets.Shift, create, provisional, seen);
-            if (!create) return;
+            if (!create)
+            {
+                RecountTailTouches(record, buckets, false);
+                return;
+            }
 
             foreach (int[] range in buckets.Ranges)
                 AddZone(record, ZoneKind.SinglePrint, GetBucketLowPrice(first + range[0]), GetBucketHighPrice(first + range[1]), range[2], true, false, seen);
@@ -177,9 +187,9 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 ProfileZone zone = AddZone(record, gap[2] == 1 ? ZoneKind.LedgeTop : ZoneKind.LedgeBottom, price, price, gap[0], true, false, seen);
                 if (zone != null) zone.IsExtended = gap[1] >= StrongLedgePeriods;
             }
-            // A running session takes only closed periods.
-            int lastPeriod = record.IsFinal ? session.HighBar : session.HighBar - 1;
-            AddDoubleTailZones(record, lastPeriod, false);
+            // A running session takes only closed periods; a double tail of P also needs P + 1 closed.
+            int lastPeriod = record.IsValid ? session.HighBar - 1 : session.HighBar;
+            AddDoubleTailZones(record, record.IsValid ? lastPeriod - 1 : lastPeriod, false);
             AddSinglePrintZones(record, lastPeriod - 1, false);
             AddBergZones(record, buckets, false);
             RecountTailTouches(record, buckets, false);
