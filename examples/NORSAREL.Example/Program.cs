@@ -22,7 +22,7 @@ static class Program
             return 2;
         }
         var indicator = new NORSAREL { Instrument = new Instrument(new MasterInstrument("ES", 0.25)) };
-        // Print still writes to the console; PrintLog keeps the lines for the summary below.
+        // Print writes only to PrintLog, which the summary below shows.
         indicator.Output = TextWriter.Null;
         try
         {

@@ -19,7 +19,8 @@ namespace Localization
 	///   binding=&lt;Hardware-Bindung, DeviceRequest.a()&gt;   (optional; wenn vorhanden, muss sie passen)
 	///   type=trial | full
 	///   expires=&lt;UTC, yyyy-MM-dd oder yyyy-MM-ddTHH:mm:ssZ&gt; | never   (never nur bei full)
-	///   issued=&lt;UTC&gt;   (nur online.lic: Zeitpunkt der letzten Server-Antwort, Pflicht)
+	///   issued=&lt;UTC&gt;   (Online-Lizenz: Zeitpunkt der letzten Server-Antwort, Pflicht in online.lic;
+	///                    eine .lic mit issued gilt unter jedem Namen als Online-Lizenz)
 	///   signature=&lt;Base64, ECDSA P-256 / SHA-256, r||s (64 Bytes)&gt;
 	/// Signiert sind alle nichtleeren Zeilen außer signature, je ohne Rand-Leerzeichen, in Dateireihenfolge,
 	/// mit "\n" verbunden (ohne abschließendes "\n"). Weitere Angaben sind erlaubt und mitsigniert.
@@ -192,6 +193,8 @@ namespace Localization
 				|| !v.TryGetValue("type", out type) || !v.TryGetValue("expires", out expires))
 				return UiText.Lic_Err_Malformed;
 			if (type != "trial" && type != "full") return UiText.Lic_Err_Malformed;
+			// issued trägt nur die Online-Lizenz: sie bleibt es unter jedem Namen und nach einem Import.
+			online = online || v.ContainsKey("issued");
 			if (expires == "never" ? type != "full" : !ParseUtc(expires, out until)) return UiText.Lic_Err_Malformed;
 			if (online && (!v.TryGetValue("issued", out issuedText) || !ParseUtc(issuedText, out issued))) return UiText.Lic_Err_Malformed;
 			try { sigBytes = Convert.FromBase64String(sig); }

@@ -14,13 +14,10 @@ namespace LicenseServer
 		public const string RefusalText = "Activation refused (licence server stand-in, no licences are issued).";
 
 		private readonly HttpListener listener;
-		private int requests;
 
 		public int Port { get; }
 		/// <summary>Base address, e.g. http://127.0.0.1:5123 – the value for NORSAREL_LICENSE_SERVER.</summary>
 		public string Url { get { return "http://127.0.0.1:" + Port; } }
-		/// <summary>Number of requests answered so far.</summary>
-		public int Requests { get { return Volatile.Read(ref requests); } }
 
 		private LicenseServerStandIn(HttpListener listener, int port)
 		{
@@ -29,12 +26,12 @@ namespace LicenseServer
 			new Thread(Serve) { IsBackground = true, Name = "LicenseServerStandIn" }.Start();
 		}
 
-		/// <summary>Listens on 127.0.0.1:port; port 0 takes a free port.</summary>
-		public static LicenseServerStandIn Start(int port = 0)
+		/// <summary>Listens on a free port of 127.0.0.1.</summary>
+		public static LicenseServerStandIn Start()
 		{
 			for (int attempt = 0; ; attempt++)
 			{
-				int p = port != 0 ? port : FreePort();
+				int p = FreePort();
 				HttpListener l = new HttpListener();
 				l.Prefixes.Add("http://127.0.0.1:" + p + "/");
 				try
@@ -42,7 +39,7 @@ namespace LicenseServer
 					l.Start();
 					return new LicenseServerStandIn(l, p);
 				}
-				catch (HttpListenerException) when (port == 0 && attempt < 5)
+				catch (HttpListenerException) when (attempt < 5)
 				{
 					// the free port was taken in between, try another
 					l.Close();
@@ -67,7 +64,6 @@ namespace LicenseServer
 				HttpListenerContext ctx;
 				try { ctx = listener.GetContext(); }
 				catch { return; }	// stopped
-				Interlocked.Increment(ref requests);
 				try
 				{
 					ctx.Request.InputStream.CopyTo(System.IO.Stream.Null);
@@ -84,28 +80,6 @@ namespace LicenseServer
 		public void Dispose()
 		{
 			try { listener.Close(); } catch { }
-		}
-	}
-
-	internal static class Program
-	{
-		// dotnet run -- [port]   (no port or 0 = free port); stops on Ctrl+C
-		private static int Main(string[] args)
-		{
-			int port = 0;
-			if (args.Length > 0 && !int.TryParse(args[0], out port))
-			{
-				Console.Error.WriteLine("usage: LicenseServer [port]");
-				return 2;
-			}
-			using (LicenseServerStandIn server = LicenseServerStandIn.Start(port))
-			using (ManualResetEvent stop = new ManualResetEvent(false))
-			{
-				Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
-				Console.WriteLine(server.Url + "  (licence server stand-in, refuses every activation)");
-				stop.WaitOne();
-			}
-			return 0;
 		}
 	}
 }

@@ -29,25 +29,14 @@ namespace NinjaTrader.Gui.NinjaScript
         /// <summary>Set by the host for the frames it renders; null without Direct2D.</summary>
         public RenderTarget RenderTarget { get; set; }
 
-        /// <summary>Set by ForceRefresh; the host renders again and HostRender clears it.</summary>
-        public bool RefreshRequested { get; set; }
-
-        /// <summary>Asks the host for a new frame.</summary>
+        /// <summary>Asks the host for a new frame; this stand-in renders none.</summary>
         public void ForceRefresh()
         {
-            RefreshRequested = true;
         }
 
         /// <summary>The base draws the plots; this stand-in has none.</summary>
         protected virtual void OnRender(ChartControl chartControl, ChartScale chartScale)
         {
-        }
-
-        /// <summary>Host: renders one frame with ChartControl, ChartPanel and RenderTarget as set.</summary>
-        public void HostRender(ChartScale chartScale)
-        {
-            RefreshRequested = false;
-            OnRender(ChartControl, chartScale);
         }
     }
 }

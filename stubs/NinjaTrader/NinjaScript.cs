@@ -204,13 +204,6 @@ namespace NinjaTrader.NinjaScript
             OnBarUpdate();
         }
 
-        /// <summary>Host: appends a bar to series barsIndex and calls OnBarUpdate for it (realtime).</summary>
-        public void HostAddBar(int barsIndex, DateTime time, double open, double high, double low, double close)
-        {
-            BarsArray[barsIndex].Add(time, open, high, low, close);
-            HostBarUpdate(barsIndex, BarsArray[barsIndex].Count - 1);
-        }
-
         private void SetSeriesArrays()
         {
             int n = BarsArray.Length;

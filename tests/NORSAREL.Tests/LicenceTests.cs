@@ -40,23 +40,28 @@ namespace NORSAREL.Tests
             Assert.Null(LicenseFileReader.TrialUntilUtc);
         }
 
-        // A full licence for this device; signed with a key of our own, or not at all.
-        private static string Licence(bool signed)
+        // A full licence for this device, with the online licence's issued entry when given; signed
+        // with a key of our own, or not at all.
+        private static string Licence(bool signed, string issued = null)
         {
-            string body = "product=NORSAREL\ndevice=" + DeviceRequest.A() + "\nbinding=" + DeviceRequest.a() + "\ntype=full\nexpires=never";
+            string body = "product=NORSAREL\ndevice=" + DeviceRequest.A() + "\nbinding=" + DeviceRequest.a() + "\ntype=full\nexpires=never"
+                + (issued == null ? "" : "\nissued=" + issued);
             if (!signed) return body;
             using var own = ECDsa.Create(ECCurve.NamedCurves.nistP256);
             return body + "\nsignature=" + Convert.ToBase64String(own.SignData(Encoding.UTF8.GetBytes(body), HashAlgorithmName.SHA256));
         }
 
+        // An issued entry makes any file an online licence, whose issued must be a time.
         [Theory]
-        [InlineData("missing", nameof(UiText.Lic_Err_Missing))]
-        [InlineData("unsigned", nameof(UiText.Lic_Err_Malformed))]
-        [InlineData("foreign", nameof(UiText.Lic_Err_Signature))]
-        public void ImportRefusesFile(string file, string message)
+        [InlineData("missing", null, nameof(UiText.Lic_Err_Missing))]
+        [InlineData("unsigned", null, nameof(UiText.Lic_Err_Malformed))]
+        [InlineData("foreign", null, nameof(UiText.Lic_Err_Signature))]
+        [InlineData("foreign", "yesterday", nameof(UiText.Lic_Err_Malformed))]
+        [InlineData("foreign", "2026-01-01", nameof(UiText.Lic_Err_Signature))]
+        public void ImportRefusesFile(string file, string issued, string message)
         {
             string path = Path.Combine(temp, file + ".lic");
-            if (file != "missing") File.WriteAllText(path, Licence(file == "foreign"));
+            if (file != "missing") File.WriteAllText(path, Licence(file == "foreign", issued));
 
             LicenseFileReader.Result r = LicenseFileReader.B(path);
 
