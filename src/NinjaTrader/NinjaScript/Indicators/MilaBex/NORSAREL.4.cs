@@ -483,8 +483,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 					if (x < xStart - 5f || x > xEnd + 5f || y < yLow - 5f || y > yHigh + 5f)
 						continue;
 
-					// size is Low minus High, so with High above Low it is negative, and the
-					// comparisons below rank by that value as it stands. Half a tick of slack
+					// size is Low minus High, which is not negative since Low holds the higher
+					// price (CreateZone), so the smallest zone ranks first. Half a tick of slack
 					// treats sizes that differ only by rounding as equal.
 					double size = zone.Low - zone.High;
 					if (hit == null
