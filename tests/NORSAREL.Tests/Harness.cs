@@ -118,13 +118,13 @@ namespace NORSAREL.Tests
         public Zone(object raw) { Raw = raw; }
         private T F<T>(string name) => (T)Harness.Get(Raw, name);
         public string Kind => F<object>("Kind").ToString();
-        public double High => F<double>("High");
-        public double Low => F<double>("Low");
+        public double Bottom => F<double>("Bottom");
+        public double Top => F<double>("Top");
         public string Label => F<string>("Label");
         public bool IsFilled => F<bool>("IsFilled");
         public bool IsConfirmed => F<bool>("IsConfirmed");
         public bool IsStale => F<bool>("IsStale");
         public DateTime StartTime => F<DateTime>("StartTime");
-        public override string ToString() => Kind + " " + High + "-" + Low + " " + Label;
+        public override string ToString() => Kind + " " + Bottom + "-" + Top + " " + Label;
     }
 }

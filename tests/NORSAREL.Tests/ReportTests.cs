@@ -60,8 +60,8 @@ namespace NORSAREL.Tests
             Type type = h.I.GetType().GetNestedType("ProfileZone", BindingFlags.NonPublic);
             object z = Activator.CreateInstance(type);
             Put(z, "Kind", Enum.Parse(type.GetField("Kind").FieldType, kind));
-            Put(z, "High", low);   // High holds the lower price, as in CreateZone
-            Put(z, "Low", high);
+            Put(z, "Bottom", low);
+            Put(z, "Top", high);
             Put(z, "StartTime", start);
             return z;
         }

@@ -37,7 +37,7 @@ namespace NORSAREL.Tests
         /// <summary>The bar stamped at the end of period count - 1, which closes a session of count periods.</summary>
         public static void End(Harness h, int count, double price) => h.Bar(Day.AddMinutes(30 * count), price, price, price, price);
 
-        public static string Show(Zone z) => string.Format(CultureInfo.InvariantCulture, "{0} {1}-{2}@{3:HH:mm}", z.Kind, z.High, z.Low, z.StartTime);
+        public static string Show(Zone z) => string.Format(CultureInfo.InvariantCulture, "{0} {1}-{2}@{3:HH:mm}", z.Kind, z.Bottom, z.Top, z.StartTime);
 
         public static object New(string type, params object[] fields)
         {
@@ -55,7 +55,7 @@ namespace NORSAREL.Tests
 
         /// <summary>A ProfileZone from lower to upper price (High holds the lower one).</summary>
         public static object Zone(string kind, double lower, double upper, params object[] fields) =>
-            New("ProfileZone", new object[] { "Kind", kind, "High", lower, "Low", upper, "Id", kind + lower }.Concat(fields).ToArray());
+            New("ProfileZone", new object[] { "Kind", kind, "Bottom", lower, "Top", upper, "Id", kind + lower }.Concat(fields).ToArray());
 
         /// <summary>A session record holding the zones, added to the indicator's sessions.</summary>
         public static object Record(Harness h, bool valid, params object[] zones)
@@ -110,7 +110,7 @@ namespace NORSAREL.Tests
         }
 
         private static string Tail(Harness h) => string.Concat(h.Zones().Where(z => z.Kind == "BuyingTail")
-            .Select(z => string.Format(CultureInfo.InvariantCulture, "{0}-{1}{2}", z.High, z.Low, z.IsConfirmed ? "?" : "")));
+            .Select(z => string.Format(CultureInfo.InvariantCulture, "{0}-{1}{2}", z.Bottom, z.Top, z.IsConfirmed ? "?" : "")));
 
         // Vorläufig follows the profile while Q runs (shrinks, then removes); Sofort keeps what formed.
         [Theory]

@@ -186,32 +186,32 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 zone.Price = 0;
 
                 // The source is the nearest other zone on the breakout side. For short zones that
-                // is the highest Low at or below zone.High; otherwise it is the lowest High at or
-                // above zone.Low.
+                // is the highest Top at or below zone.Bottom; otherwise it is the lowest Bottom at
+                // or above zone.Top.
                 ProfileZone source = zone.IsShort
-                    ? zones.Where(x => x != zone && x.Low <= zone.High).OrderByDescending(x => x.Low).FirstOrDefault()
-                    : zones.Where(x => x != zone && x.High >= zone.Low).OrderBy(x => x.High).FirstOrDefault();
+                    ? zones.Where(x => x != zone && x.Top <= zone.Bottom).OrderByDescending(x => x.Top).FirstOrDefault()
+                    : zones.Where(x => x != zone && x.Bottom >= zone.Top).OrderBy(x => x.Bottom).FirstOrDefault();
 
                 // The calculation is skipped when another unfilled single-print zone of the same
                 // direction lies between this zone and its source.
                 if (source != null && !singles.Any(x => x != zone && x.IsShort == zone.IsShort
-                        && (zone.IsShort ? x.Low <= zone.High && x.High >= source.Low : x.High >= zone.Low && x.Low <= source.High)))
+                        && (zone.IsShort ? x.Top <= zone.Bottom && x.Bottom >= source.Top : x.Bottom >= zone.Top && x.Top <= source.Bottom)))
                 {
                     // Minutes from SessionEnd are converted to a period index. For example, 90
                     // minutes with 30-minute periods gives 3.
                     int shift = (int)Math.Round((zone.StartTime - profile.SessionEnd).TotalMinutes / PeriodMinutes);
                     double shiftPrice;
-                    double span = source.Low - source.High;
+                    double span = source.Top - source.Bottom;
                     if ((zone.IsShort ? profile.PriceByLevel.TryGetValue(shift, out shiftPrice) : profile.PriceSums.TryGetValue(shift, out shiftPrice)) && span > 0)
                     {
-                        double dist = zone.IsShort ? shiftPrice - source.Low : source.High - shiftPrice;
+                        double dist = zone.IsShort ? shiftPrice - source.Top : source.Bottom - shiftPrice;
                         // The result is the distance past the source edge as a percentage of span
-                        // (Low minus High, which must be positive), floored at 0. For example,
+                        // (Top minus Bottom, which must be positive), floored at 0. For example,
                         // dist 2 over span 8 gives 25.
                         zone.Price = Math.Max(0, dist / span * 100.0);
                         zone.IsPending = zone.Price >= BreakoutMinPercent;
-                        zone.Top = source.High;
-                        zone.ProjectedPrice = source.Low;
+                        zone.SourceBottom = source.Bottom;
+                        zone.SourceTop = source.Top;
                     }
                 }
 
@@ -230,13 +230,13 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             foreach (ProfileZone target in singles.Where(z => !z.IsPending))
             {
                 ProfileZone match = singles.FirstOrDefault(x => x.IsPending && x.IsShort == target.IsShort
-                    && x.Low >= target.High && x.High <= target.Low);
+                    && x.Top >= target.Bottom && x.Bottom <= target.Top);
                 if (match == null)
                     continue;
                 target.IsPending = true;
                 target.Price = match.Price;
-                target.Top = match.Top;
-                target.ProjectedPrice = match.ProjectedPrice;
+                target.SourceBottom = match.SourceBottom;
+                target.SourceTop = match.SourceTop;
                 RefreshZoneLabels(target);
                 if (notify && record.IsFinal)
                     DrawZoneIfVisible(record, target, profile.WindowEnd2);
@@ -257,7 +257,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             // Any kind other than HiddenBuyingTail is matched against SellingTail.
             ZoneKind tailKind = kind == ZoneKind.HiddenBuyingTail ? ZoneKind.BuyingTail : ZoneKind.SellingTail;
             return record.Zones.Any(r => r.Kind == tailKind
-                && r.Low >= bottom - GetTolerance() * TickSize && r.High <= top + GetTolerance() * TickSize);
+                && r.Top >= bottom - GetTolerance() * TickSize && r.Bottom <= top + GetTolerance() * TickSize);
         }
 
         private void RemoveHiddenTails(SessionRecord record)
@@ -275,7 +275,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 if (zone.Kind != ZoneKind.HiddenBuyingTail && zone.Kind != ZoneKind.HiddenSellingTail)
                     continue;
                 ZoneKind tailKind = zone.Kind == ZoneKind.HiddenBuyingTail ? ZoneKind.BuyingTail : ZoneKind.SellingTail;
-                if (tails.Any(t => t.Kind == tailKind && t.Low >= zone.High - GetTolerance() * TickSize && t.High <= zone.Low + GetTolerance() * TickSize))
+                if (tails.Any(t => t.Kind == tailKind && t.Top >= zone.Bottom - GetTolerance() * TickSize && t.Bottom <= zone.Top + GetTolerance() * TickSize))
                 {
                     EraseZone(zone);
                     record.Zones.RemoveAt(i);
@@ -305,7 +305,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         private double GetZonePrice(SessionRecord mp, ZoneKind kind)
         {
             ProfileZone r = mp == null ? null : FindZoneOfKind(mp, kind);
-            return r == null ? double.NaN : r.High;
+            return r == null ? double.NaN : r.Bottom;
         }
 
         private static string GetBiasName(int d)
@@ -347,7 +347,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             // Trend Day: jüngste bestätigte Single-Print-Zone, die noch nicht gebrochen ist.
             ProfileZone trendZone = null;
             // Zones are tried newest first, and the first one no later close has broken wins.
-            // Short zones break below Top; others break above ProjectedPrice.
+            // Short zones break below SourceBottom; others break above SourceTop.
             foreach (ProfileZone zone in day.Zones.Where(z => z.IsPending).OrderByDescending(z => z.StartTime))
             {
                 int start = (int)Math.Round((zone.StartTime - session.SessionEnd).TotalMinutes / PeriodMinutes);
@@ -356,7 +356,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 {
                     double close;
                     if (session.TimeWeights.TryGetValue(k, out close))
-                        broken = zone.IsShort ? close < zone.Top - tol : close > zone.ProjectedPrice + tol;
+                        broken = zone.IsShort ? close < zone.SourceBottom - tol : close > zone.SourceTop + tol;
                 }
                 if (!broken)
                 {
@@ -369,10 +369,10 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 // A short zone gives 1 with label SPL; any other gives -1 with SPS.
                 report.ZoneIndexes[1] = trendZone.IsShort ? 1 : -1;
                 report.ZoneNames[1] = string.Format("{0} – {1} {2}–{3} ({4})", GetBiasName(report.ZoneIndexes[1]), trendZone.IsShort ? "SPL" : "SPS",
-                    FormatPrice(trendZone.High), FormatPrice(trendZone.Low), FormatTime(trendZone.StartTime));
+                    FormatPrice(trendZone.Bottom), FormatPrice(trendZone.Top), FormatTime(trendZone.StartTime));
                 flipTrend = string.Format(UiText.Localize("Kontextwechsel bei Schluss {0} {1}", "Context change on close {0} {1}"),
                     trendZone.IsShort ? UiText.Localize("unter", "below") : UiText.Localize("über", "above"),
-                    FormatPrice(trendZone.IsShort ? trendZone.Top : trendZone.ProjectedPrice));
+                    FormatPrice(trendZone.IsShort ? trendZone.SourceBottom : trendZone.SourceTop));
             }
 
             // IB-Ausbruch
@@ -449,10 +449,10 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                     continue;
                 structureBias = tail.Kind == ZoneKind.BuyingTail ? 1 : -1;
                 structureTime = tail.StartTime;
-                structureText = BuildZoneLabel(tail) + UiText.Localize(" an Marke ", " at mark ") + FormatPrice(tail.High) + "–" + FormatPrice(tail.Low);
+                structureText = BuildZoneLabel(tail) + UiText.Localize(" an Marke ", " at mark ") + FormatPrice(tail.Bottom) + "–" + FormatPrice(tail.Top);
                 flipStructure = UiText.Localize("kippt bei Bruch ", "flips on break ") + (structureBias == 1
-                    ? UiText.Localize("unter ", "below ") + FormatPrice(tail.High)
-                    : UiText.Localize("über ", "above ") + FormatPrice(tail.Low));
+                    ? UiText.Localize("unter ", "below ") + FormatPrice(tail.Bottom)
+                    : UiText.Localize("über ", "above ") + FormatPrice(tail.Top));
             }
             if (structureBias != 0)
             {
@@ -464,7 +464,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 {
                     report.ZoneIndexes[3] = 2;
                     report.ZoneNames[3] = "BALANCE – " + structureText + UiText.Localize(" und Gegen-", " and counter-") + BuildZoneLabel(counter)
-                        + " " + FormatPrice(counter.High) + "–" + FormatPrice(counter.Low);
+                        + " " + FormatPrice(counter.Bottom) + "–" + FormatPrice(counter.Top);
                     flipStructure = UiText.Localize("kippt bei IB-Ausbruch", "flips on IB breakout");
                 }
                 else
@@ -521,8 +521,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 if (spikes.Count > 0)
                 {
                     // The zone spans the whole union of unfilled prior-day spikes.
-                    double spikeLow = spikes.Min(z => z.High);
-                    double spikeHigh = spikes.Max(z => z.Low);
+                    double spikeLow = spikes.Min(z => z.Bottom);
+                    double spikeHigh = spikes.Max(z => z.Top);
                     int spikeBias = 0;
                     string spikeText = "";
                     if (session.PocPrice > spikeHigh + tol)

@@ -50,12 +50,12 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 					bool shortCandidate = zone.Kind == ZoneKind.SellingTail || zone.Kind == ZoneKind.HiddenSellingTail || zone.Kind == ZoneKind.DoubleTailHigh
 						|| (isSinglePrint && !zone.IsShort && session.IsValid);
 
-					if (isLong && longCandidate && zone.Low < price && (best == null || zone.Low > best.Low))
+					if (isLong && longCandidate && zone.Top < price && (best == null || zone.Top > best.Top))
 					{
 						best = zone;
 						owner = session;
 					}
-					if (!isLong && shortCandidate && zone.High > price && (best == null || zone.High < best.High))
+					if (!isLong && shortCandidate && zone.Bottom > price && (best == null || zone.Bottom < best.Bottom))
 					{
 						best = zone;
 						owner = session;
@@ -272,8 +272,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			return string.Format("{0}: {1} {2}–{3}{4}{5}{6}",
 				title,
 				zone.Label,
-				FormatPrice(zone.High),
-				FormatPrice(zone.Low),
+				FormatPrice(zone.Bottom),
+				FormatPrice(zone.Top),
 				zone.IsStale ? UiText.Localize(" (verletzt)", " (violated)") : "",
 				againstBias ? UiText.Localize("  (gegen Bias)", "  (against bias)") : "",
 				born);
@@ -478,18 +478,18 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
 					float xStart = ChartControl.GetXByTime(zone.StartTime);
 					float xEnd = IsExtendedToRightEdge(zone) ? rightEdge : ChartControl.GetXByTime(GetZoneEndTime(session, zone, endTime));
-					float yLow = scale.GetYByValue(zone.Low);
-					float yHigh = scale.GetYByValue(zone.High);
+					float yLow = scale.GetYByValue(zone.Top);
+					float yHigh = scale.GetYByValue(zone.Bottom);
 					if (x < xStart - 5f || x > xEnd + 5f || y < yLow - 5f || y > yHigh + 5f)
 						continue;
 
-					// size is Low minus High, which is not negative since Low holds the higher
-					// price (CreateZone), so the smallest zone ranks first. Half a tick of slack
+					// size is Top minus Bottom, which is not negative, so the smallest zone ranks
+					// first. Half a tick of slack
 					// treats sizes that differ only by rounding as equal.
-					double size = zone.Low - zone.High;
+					double size = zone.Top - zone.Bottom;
 					if (hit == null
-						|| size < hit.Low - hit.High - TickSize * 0.5
-						|| Math.Abs(size - (hit.Low - hit.High)) < TickSize * 0.5 && zone.StartTime > hit.StartTime)
+						|| size < hit.Top - hit.Bottom - TickSize * 0.5
+						|| Math.Abs(size - (hit.Top - hit.Bottom)) < TickSize * 0.5 && zone.StartTime > hit.StartTime)
 					{
 						hit = zone;
 						hitSession = session;
@@ -515,13 +515,13 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			{
 				// The same array is added to PriceRanges and kept in the record, because undo
 				// removes it by reference and double[] has no value equality.
-				record.Levels = new double[] { hit.High, hit.Low };
+				record.Levels = new double[] { hit.Bottom, hit.Top };
 				hitSession.PriceRanges.Add(record.Levels);
 				RecalculateSession(hitSession);
 			}
 			DeletedZones.Add(record);
 			Print(string.Format(UiText.Localize("NORSAREL {0}: {1} {2}–{3} gelöscht", "NORSAREL {0}: {1} {2}–{3} deleted"),
-				Instrument.MasterInstrument.Name, hit.Label, FormatPrice(hit.High), FormatPrice(hit.Low)));
+				Instrument.MasterInstrument.Name, hit.Label, FormatPrice(hit.Bottom), FormatPrice(hit.Top)));
 			RefreshAll();
 		}
 

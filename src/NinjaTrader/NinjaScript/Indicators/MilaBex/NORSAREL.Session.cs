@@ -205,7 +205,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             DateTime start = GetBarTime(session, period);
             double low = Math.Min(price1, price2), high = Math.Max(price1, price2);
             double slack = TickSize * 0.5;
-            ProfileZone zone = record.Zones.FirstOrDefault(z => z.Kind == kind && z.StartTime == start && z.High <= high + slack && z.Low >= low - slack);
+            ProfileZone zone = record.Zones.FirstOrDefault(z => z.Kind == kind && z.StartTime == start && z.Bottom <= high + slack && z.Top >= low - slack);
             if (zone == null)
             {
                 if (!create) return null;
@@ -213,11 +213,10 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 zone.IsConfirmed = provisional;
                 RefreshZoneLabels(zone);
             }
-            else if (zone.IsConfirmed && (zone.High != low || zone.Low != high))
+            else if (zone.IsConfirmed && (zone.Bottom != low || zone.Top != high))
             {
-                // High holds the lower price and Low the higher one, as in CreateZone.
-                zone.High = low;
-                zone.Low = high;
+                zone.Bottom = low;
+                zone.Top = high;
                 RefreshZoneLabels(zone);
             }
             seen.Add(zone);
@@ -276,7 +275,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             // A hidden single print of the same period that spans the run already covers it.
             public bool IsHiddenInRange(ProfileZone zone)
             {
-                return zone.Kind == ZoneKind.HiddenSinglePrint && zone.SessionId == Session && zone.High <= Low && zone.Low >= High;
+                return zone.Kind == ZoneKind.HiddenSinglePrint && zone.SessionId == Session && zone.Bottom <= Low && zone.Top >= High;
             }
         }
 
@@ -284,7 +283,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         {
             public double Bottom;
             public double Top;
-            // A deleted mountain {High, Low} covering at least half of the smaller of the two.
+            // A deleted mountain {Bottom, Top} covering at least half of the smaller of the two.
             public bool IsSufficientOverlap(double[] deleted)
             {
                 double overlap = Math.Min(Top, deleted[1]) - Math.Max(Bottom, deleted[0]);

@@ -242,8 +242,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             public string Id;
             public string Label;
             public ZoneKind Kind;
-            public double High;
-            public double Low;
+            public double Bottom;
+            public double Top;
             public DateTime StartTime;
             public bool IsFilled;
             public DateTime LastTouch;
@@ -341,8 +341,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             public bool IsEnabled = true;
             public int Group = -1;
             public string Tag = "";
-            public double Top = double.NaN;
-            public double ProjectedPrice = double.NaN;
+            public double SourceBottom = double.NaN;
+            public double SourceTop = double.NaN;
         }
 
         private class SessionData

@@ -302,9 +302,9 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                     foreach (NORSAREL.ProfileZone level in earlier.Zones) {
                         if (level.IsLevel && !level.IsHidden) {
                             // A level counts while it is enabled or its expiry lies after the
-                            // given time. Only its High is used.
+                            // given time. Only its Bottom is used.
                             if (level.IsEnabled || level.ExpiresAt > time) {
-                                marks.Add(level.High);
+                                marks.Add(level.Bottom);
                             }
                         }
                     }
@@ -355,11 +355,11 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             foreach (NORSAREL.ProfileZone zone in record.Zones) {
                 if (zone.IsTailKind && !zone.IsFilled) {
                     System.Collections.Generic.List<double> marks = this.CollectMarkLevels(record, buckets, zone.StartTime);
-                    // For tail zones this window runs from zone.High up to zone.Low. A buying tail
+                    // For tail zones this window runs from zone.Bottom up to zone.Top. A buying tail
                     // widens it one tolerance downward, a selling tail one tolerance upward.
                     // Example: tolerance 4 ticks at TickSize 0.25 widens it by 1.0.
-                    double lower = zone.IsBuyingSide ? zone.High - tolerance : zone.High;
-                    double upper = zone.IsBuyingSide ? zone.Low : zone.Low + tolerance;
+                    double lower = zone.IsBuyingSide ? zone.Bottom - tolerance : zone.Bottom;
+                    double upper = zone.IsBuyingSide ? zone.Top : zone.Top + tolerance;
                     int touches = 0;
                     System.Collections.Generic.List<double> counted = new System.Collections.Generic.List<double>();
                     foreach (double mark in marks) {
@@ -440,7 +440,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                         // the tail window, with half a tick of slack.
                         int edge = buying ? lowest[period] : highest[period];
                         double edgePrice = buying ? GetBucketLowPrice(edge) : GetBucketHighPrice(edge);
-                        if (!(edgePrice < tail.High - base.TickSize * 0.5) && !(edgePrice > tail.Low + base.TickSize * 0.5)) {
+                        if (!(edgePrice < tail.Bottom - base.TickSize * 0.5) && !(edgePrice > tail.Top + base.TickSize * 0.5)) {
                             int rows = 0;
                             int level = edge;
                             // This counts consecutive rows from the edge inward, within the
@@ -710,29 +710,29 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 foreach (NORSAREL.ProfileZone zone in System.Linq.Enumerable.ToList<NORSAREL.ProfileZone>(System.Linq.Enumerable.Where<NORSAREL.ProfileZone>(record.Zones, NORSAREL.ZoneFilterCache.SinglePrintFilter ?? (NORSAREL.ZoneFilterCache.SinglePrintFilter = new System.Func<NORSAREL.ProfileZone, bool>(NORSAREL.ZoneFilterCache.Instance.IsOpenBerg)))))
                 {
                     // TouchCount 0 means the zone's side has not been fixed yet. The first bar
-                    // fixes it from the close: 1 when the close is above zone.Low, otherwise -1
-                    // when it is below zone.High. If neither holds, it stays 0 and the next bar
+                    // fixes it from the close: 1 when the close is above zone.Top, otherwise -1
+                    // when it is below zone.Bottom. If neither holds, it stays 0 and the next bar
                     // tries again.
                     if (zone.TouchCount == 0)
                     {
-                        if (close > zone.Low)
+                        if (close > zone.Top)
                         {
                             zone.TouchCount = 1;
                         }
-                        else if (close < zone.High)
+                        else if (close < zone.Bottom)
                         {
                             zone.TouchCount = -1;
                         }
                     }
                     else
                     {
-                        bool outsideOpposite = zone.TouchCount == 1 ? close < zone.High : close > zone.Low;
+                        bool outsideOpposite = zone.TouchCount == 1 ? close < zone.Bottom : close > zone.Top;
                         // A test is a bar whose close stays on the current side while its extreme
                         // reaches the zone edge. When Anchor reaches BergTestsConfirm, IsAlerted
                         // is set. Example: with BergTestsConfirm 3, the third such bar sets it.
-                        if (zone.TouchCount == 1 ? close > zone.Low : close < zone.High)
+                        if (zone.TouchCount == 1 ? close > zone.Top : close < zone.Bottom)
                         {
-                            if (zone.TouchCount == 1 ? barLow <= zone.Low : barHigh >= zone.High)
+                            if (zone.TouchCount == 1 ? barLow <= zone.Top : barHigh >= zone.Bottom)
                             {
                                 zone.Anchor++;
                                 if (zone.Anchor >= BergTestsConfirm)
@@ -801,7 +801,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 {
                     if (!object.ReferenceEquals(other, zone) && other.Kind == NORSAREL.ZoneKind.Berg && !other.IsFilled && !other.IsDeleted && other.IsLabelShown && !(other.StartTime < since))
                     {
-                        if (zone.Span == -1 ? other.Low < zone.High : other.High > zone.Low)
+                        if (zone.Span == -1 ? other.Top < zone.Bottom : other.Bottom > zone.Top)
                         {
                             return true;
                         }

@@ -34,14 +34,14 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             ProfileZone zone = new ProfileZone();
             zone.Id             = prefix + kind + "_" + index;
             zone.Kind           = kind;
-            // High always holds the smaller of the two prices and Low the larger. The breach and
+            // Bottom always holds the smaller of the two prices and Top the larger. The breach and
             // hit tests below rely on that order.
-            zone.High         = Math.Min(price1, price2);
-            zone.Low          = Math.Max(price1, price2);
+            zone.Bottom         = Math.Min(price1, price2);
+            zone.Top            = Math.Max(price1, price2);
             zone.StartTime      = time;
             // IsShort has to be set before the label is built, because BuildZoneLabel reads it.
             if (kind == ZoneKind.SinglePrint && session.Profile != null)
-                zone.IsShort = ResolveSessionBias(session.Profile, GetPriceBucketIndex(zone.High), GetPriceBucketIndex(zone.Low), (zone.High + zone.Low) / 2.0);
+                zone.IsShort = ResolveSessionBias(session.Profile, GetPriceBucketIndex(zone.Bottom), GetPriceBucketIndex(zone.Top), (zone.Bottom + zone.Top) / 2.0);
             zone.Tag            = tag;
             // A zone is never tested against bars at or before CreatedAt. Without a current
             // session it gets MinValue, so no bar is excluded.
@@ -122,7 +122,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                     {
                         // A level is traded once a bar's range contains it. Group keeps the bar
                         // index, and IsZoneVisible uses it to hide traded levels after that bar.
-                        if (z.IsEnabled && barLow <= z.High && barHigh >= z.High)
+                        if (z.IsEnabled && barLow <= z.Bottom && barHigh >= z.Bottom)
                         {
                             z.IsEnabled  = false;
                             z.ExpiresAt = time;
@@ -158,19 +158,19 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             case ZoneKind.PoorLow:
             case ZoneKind.LedgeBottom:
             case ZoneKind.DoubleTailLow:
-                // Lower-side kinds break when price closes below the zone's lower edge (High).
-                return price < zone.High;
+                // Lower-side kinds break when price closes below the zone's lower edge (Bottom).
+                return price < zone.Bottom;
             case ZoneKind.SellingTail: case ZoneKind.HiddenSellingTail:
             case ZoneKind.PoorHigh:
             case ZoneKind.LedgeTop:
             case ZoneKind.DoubleTailHigh:
-                // Upper-side kinds break when price closes above the upper edge (Low).
-                return price > zone.Low;
+                // Upper-side kinds break when price closes above the upper edge (Top).
+                return price > zone.Top;
             default:
                 // Two-sided zones only break on a later exit to the opposite side. For zone
                 // 100–102, a close at 103 records +1, and a later close at 99 (-1) breaks it. A
                 // close inside returns false.
-                int side = price > zone.Low ? 1 : price < zone.High ? -1 : 0;
+                int side = price > zone.Top ? 1 : price < zone.Bottom ? -1 : 0;
                 if (side == 0) return false;
                 if (zone.TouchCount == 0) { if (commit) zone.TouchCount = side; return false; }
                 return side != zone.TouchCount;
@@ -189,7 +189,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             // for all zones together.
             if (State == State.Realtime && AlertOnTest && session.IsFinal && IsKindEnabled(zone.Kind) && !zone.IsDeleted)
                 Alert("ASPTPS_Alert_" + zone.Id, Priority.Low,
-                    String.Format("NORSAREL {0}: {1} {2} ({3})", Instrument.MasterInstrument.Name, zone.Label, "durchbrochen", zone.IsLine ? FormatPrice(zone.High) : FormatPrice(zone.High) + " - " + FormatPrice(zone.Low)),
+                    String.Format("NORSAREL {0}: {1} {2} ({3})", Instrument.MasterInstrument.Name, zone.Label, "durchbrochen", zone.IsLine ? FormatPrice(zone.Bottom) : FormatPrice(zone.Bottom) + " - " + FormatPrice(zone.Top)),
                     NinjaTrader.Core.Globals.InstallDir + @"\sounds\Alert2.wav", 10, Brushes.Black, GetZoneBrush(zone));
         }
 
@@ -247,8 +247,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 // cannot break the zone it formed.
                 if (z.StartTime >= barStart || z.CreatedAt >= time) continue;
                 bool hit = z.IsLine
-                    ? (barLow < z.High - tolerance && barHigh > z.Low + tolerance)
-                    : (barLow <= z.High + tolerance && barHigh >= z.Low - tolerance);
+                    ? (barLow < z.Bottom - tolerance && barHigh > z.Top + tolerance)
+                    : (barLow <= z.Bottom + tolerance && barHigh >= z.Top - tolerance);
                 if (hit) MarkZoneTested(session, z, time);
             }
         }
@@ -310,8 +310,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                     if (!IsZoneVisible(z) || !IsExtendedToRightEdge(z)) continue;
                     ExtendedZoneData item = new ExtendedZoneData();
                     item.Time  = z.StartTime;
-                    item.Price  = z.High;
-                    item.Height  = z.Low;
+                    item.Price  = z.Bottom;
+                    item.Height  = z.Top;
                     item.IsFilled   = z.IsLine;
                     item.Fill = GetZoneBrush(z);
                     item.Caption    = FormatZoneLabel(z);
@@ -399,19 +399,19 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                     ds = DashStyleHelper.DashDot;
                 // A traded level drops to width 1.
                 int w = zone.IsLevel && !zone.IsEnabled && !isDeveloping ? 1 : GetZoneLineWidth(zone);
-                Draw.Line(this, zone.Id, false, zone.StartTime, zone.High, t1, zone.High, b, ds, w);
+                Draw.Line(this, zone.Id, false, zone.StartTime, zone.Bottom, t1, zone.Bottom, b, ds, w);
             }
             else
             {
                 // The faded opacity is half of AreaOpacity but at least 1, so 40 gives 20 and 1
                 // stays 1.
                 int op = isDeveloping || zone.IsFilled || zone.IsConfirmed || zone.IsStale ? Math.Max(1, AreaOpacity / 2) : AreaOpacity;
-                Draw.Rectangle(this, zone.Id, false, zone.StartTime, zone.High, t1, zone.Low, b, b, op);
+                Draw.Rectangle(this, zone.Id, false, zone.StartTime, zone.Bottom, t1, zone.Top, b, b, op);
             }
             // The "_L" suffix must match EraseZone and RemoveStaleDrawings, or labels are left
             // behind.
             if (ShowLabels)
-                Draw.Text(this, zone.Id + "_L", false, FormatZoneLabel(zone), t1, zone.Low, 10, b, labelFont, System.Windows.TextAlignment.Right, Brushes.Transparent, Brushes.Transparent, 0);
+                Draw.Text(this, zone.Id + "_L", false, FormatZoneLabel(zone), t1, zone.Top, 10, b, labelFont, System.Windows.TextAlignment.Right, Brushes.Transparent, Brushes.Transparent, 0);
             else
                 RemoveDrawObject(zone.Id + "_L");
         }

@@ -576,9 +576,9 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             if (x1 >= right) return;
             if (x1 < left) x1 = left;
 
-            float yLo = chartScale.GetYByValue(zone.Low);
-            float yHi = chartScale.GetYByValue(zone.High);
-            // Where Low and High coincide, moving the two y values apart by HighlightWidth each
+            float yLo = chartScale.GetYByValue(zone.Top);
+            float yHi = chartScale.GetYByValue(zone.Bottom);
+            // Where Top and Bottom coincide, moving the two y values apart by HighlightWidth each
             // way makes a band 2 × HighlightWidth tall. That is 6 px at width 3.
             if (zone.IsLine) { yLo -= HighlightWidth; yHi += HighlightWidth; }
             float top = Math.Min(yLo, yHi);
