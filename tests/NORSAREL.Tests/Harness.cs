@@ -122,8 +122,8 @@ namespace NORSAREL.Tests
         public double Top => F<double>("Top");
         public string Label => F<string>("Label");
         public bool IsFilled => F<bool>("IsFilled");
-        public bool IsConfirmed => F<bool>("IsConfirmed");
-        public bool IsStale => F<bool>("IsStale");
+        public bool IsProvisional => F<bool>("IsProvisional");
+        public bool IsViolated => F<bool>("IsViolated");
         public DateTime StartTime => F<DateTime>("StartTime");
         public override string ToString() => Kind + " " + Bottom + "-" + Top + " " + Label;
     }

@@ -196,12 +196,12 @@ namespace NORSAREL.Tests
             object zone = NewZone(h, "BuyingTail", 103, 104, new DateTime(2025, 1, 14, 10, 30, 0));
             string Label() => (string)h.Call("FormatZoneLabel", zone);
             Put(zone, "Label", "BT 14.01.");
-            Put(zone, "Tag", "14.01.");
+            Put(zone, "DayLabel", "14.01.");
 
             Assert.Equal("BT 14.01. 10:30", Label());
             Put(zone, "CreatedAt", new DateTime(2025, 1, 15, 9, 0, 0));   // born when created, the next day
             Assert.Equal("BT 14.01. 15.01. 09:00", Label());
-            Put(zone, "IsStale", true);
+            Put(zone, "IsViolated", true);
             Assert.Equal("BT 14.01. 15.01. 09:00 viol.", Label());
             Put(zone, "Kind", Enum.Parse(zone.GetType().GetField("Kind").FieldType, "POC"));
             Assert.Equal("BT 14.01. viol.", Label());   // levels show no birth time

@@ -110,7 +110,7 @@ namespace NORSAREL.Tests
         }
 
         private static string Tail(Harness h) => string.Concat(h.Zones().Where(z => z.Kind == "BuyingTail")
-            .Select(z => string.Format(CultureInfo.InvariantCulture, "{0}-{1}{2}", z.Bottom, z.Top, z.IsConfirmed ? "?" : "")));
+            .Select(z => string.Format(CultureInfo.InvariantCulture, "{0}-{1}{2}", z.Bottom, z.Top, z.IsProvisional ? "?" : "")));
 
         // Vorläufig follows the profile while Q runs (shrinks, then removes); Sofort keeps what formed.
         [Theory]
@@ -204,11 +204,11 @@ namespace NORSAREL.Tests
         {
             var h = Days(1);
             h.Bar(ZoneKit.Day.AddDays(1).AddMinutes(1), 104, 105, 103, 104);
-            Func<string, bool> naked = k => (bool)Harness.Get(h.Zones(0).Single(z => z.Kind == k).Raw, "IsEnabled");
+            Func<string, bool> naked = k => (bool)Harness.Get(h.Zones(0).Single(z => z.Kind == k).Raw, "IsNaked");
             Assert.False(naked("VAH"));
             Assert.True(naked("POC"));
             Assert.True(naked("VAL"));
-            Assert.Equal(2, Harness.Get(h.Zones(0).Single(z => z.Kind == "VAH").Raw, "Group"));
+            Assert.Equal(2, Harness.Get(h.Zones(0).Single(z => z.Kind == "VAH").Raw, "TradedBarIndex"));
         }
 
         // The mark lasts until the period closes back inside, the last one at the session's close.
@@ -219,10 +219,10 @@ namespace NORSAREL.Tests
             ZoneKit.Play(h, 0, "100-108:106 104-110:107 105-109:107");
             h.Bar(ZoneKit.Day.AddMinutes(65), 106, 106, 99.5, 99.75);
             Zone tail = h.Zones().Single(z => z.Kind == "BuyingTail");
-            Assert.True(tail.IsStale);
+            Assert.True(tail.IsViolated);
             Assert.False(tail.IsFilled);
             ZoneKit.End(h, 3, 107);
-            Assert.False(tail.IsStale);
+            Assert.False(tail.IsViolated);
         }
 
         // Issue 8: zone rules.
@@ -253,9 +253,9 @@ namespace NORSAREL.Tests
             var h = ZoneKit.Session(1);
             object sp = ZoneKit.Zone("SinglePrint", 100, 104);
             Assert.False(Breached(h, sp, 99, false));
-            Assert.Equal(0, Harness.Get(sp, "TouchCount"));
+            Assert.Equal(0, Harness.Get(sp, "Side"));
             Assert.False(Breached(h, sp, 105, true));
-            Assert.Equal(1, Harness.Get(sp, "TouchCount"));
+            Assert.Equal(1, Harness.Get(sp, "Side"));
             Assert.False(Breached(h, sp, 106, true));
             Assert.False(Breached(h, sp, 102, true));
             Assert.True(Breached(h, sp, 99, true));
@@ -292,7 +292,7 @@ namespace NORSAREL.Tests
             Func<string, object> f = name => Harness.Get(berg, name);
             Action<double, double, double> bar = (hi, lo, c) => h.Call("UpdateBergAcceptance", ZoneKit.Day, hi, lo, c);
             bar(108, 106, 107);
-            Assert.Equal(1, f("TouchCount"));
+            Assert.Equal(1, f("Side"));
             bar(107, 104.5, 106);
             Assert.False((bool)f("IsAlerted"));
             bar(107, 104.5, 106);
@@ -301,20 +301,20 @@ namespace NORSAREL.Tests
             bar(103, 101, 102);
             bar(101, 98, 99);
             bar(101, 98, 99);
-            Assert.Equal(1, f("TouchCount"));
-            Assert.True((bool)f("IsStale"));
+            Assert.Equal(1, f("Side"));
+            Assert.True((bool)f("IsViolated"));
             bar(101, 98, 99);
-            Assert.Equal(new object[] { -1, 1, false, false }, new[] { f("TouchCount"), f("Priority"), f("IsAlerted"), f("IsStale") });
+            Assert.Equal(new object[] { -1, 1, false, false }, new[] { f("Side"), f("Priority"), f("IsAlerted"), f("IsViolated") });
         }
 
         [Fact]
         public void RelevantMountainBeyondAcceptsTheCrossingAtOnce()
         {
             var h = ZoneKit.Session(1);
-            object berg = ZoneKit.Zone("Berg", 100, 105, "TouchCount", 1);
+            object berg = ZoneKit.Zone("Berg", 100, 105, "Side", 1);
             ZoneKit.Record(h, false, berg, ZoneKit.Zone("Berg", 90, 95, "IsLabelShown", true, "StartTime", ZoneKit.Day));
             h.Call("UpdateBergAcceptance", ZoneKit.Day, 101.0, 98.0, 99.0);
-            Assert.Equal(-1, Harness.Get(berg, "TouchCount"));
+            Assert.Equal(-1, Harness.Get(berg, "Side"));
         }
 
         // Issue 8: nearest Long/Short zones at price 100.
@@ -322,10 +322,10 @@ namespace NORSAREL.Tests
         public void NearestZonesAreTheClosestQualifyingBelowAndAbove()
         {
             var h = ZoneKit.Session(1);
-            ZoneKit.Record(h, false, ZoneKit.Zone("BuyingTail", 90, 92), ZoneKit.Zone("SinglePrint", 98, 99, "IsShort", true), ZoneKit.Zone("SellingTail", 110, 112));
+            ZoneKit.Record(h, false, ZoneKit.Zone("BuyingTail", 90, 92), ZoneKit.Zone("SinglePrint", 98, 99, "IsLong", true), ZoneKit.Zone("SellingTail", 110, 112));
             ZoneKit.Record(h, true, ZoneKit.Zone("BuyingTail", 95, 97), ZoneKit.Zone("BuyingTail", 97.5, 98.5, "IsFilled", true),
-                ZoneKit.Zone("BuyingTail", 98, 99.5, "IsConfirmed", true), ZoneKit.Zone("SinglePrint", 99, 99.5),
-                ZoneKit.Zone("SinglePrint", 103, 104), ZoneKit.Zone("SellingTail", 101, 102, "IsConfirmed", true),
+                ZoneKit.Zone("BuyingTail", 98, 99.5, "IsProvisional", true), ZoneKit.Zone("SinglePrint", 99, 99.5),
+                ZoneKit.Zone("SinglePrint", 103, 104), ZoneKit.Zone("SellingTail", 101, 102, "IsProvisional", true),
                 ZoneKit.Zone("SellingTail", 102, 102.5, "IsFilled", true), ZoneKit.Zone("SellingTail", 105, 107),
                 ZoneKit.Zone("BuyingTail", 99.75, 100.5), ZoneKit.Zone("SellingTail", 99.5, 100.25));
             h.Call("UpdateNearestZones", 100.0);

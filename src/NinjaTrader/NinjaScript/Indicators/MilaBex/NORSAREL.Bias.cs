@@ -180,36 +180,36 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
             foreach (ProfileZone zone in singles)
             {
-                bool wasPending = zone.IsPending;
-                double oldPrice = zone.Price;
-                zone.IsPending = false;
-                zone.Price = 0;
+                bool wasPending = zone.IsBreakout;
+                double oldPrice = zone.BreakoutPercent;
+                zone.IsBreakout = false;
+                zone.BreakoutPercent = 0;
 
-                // The source is the nearest other zone on the breakout side. For short zones that
+                // The source is the nearest other zone on the breakout side. For long zones that
                 // is the highest Top at or below zone.Bottom; otherwise it is the lowest Bottom at
                 // or above zone.Top.
-                ProfileZone source = zone.IsShort
+                ProfileZone source = zone.IsLong
                     ? zones.Where(x => x != zone && x.Top <= zone.Bottom).OrderByDescending(x => x.Top).FirstOrDefault()
                     : zones.Where(x => x != zone && x.Bottom >= zone.Top).OrderBy(x => x.Bottom).FirstOrDefault();
 
                 // The calculation is skipped when another unfilled single-print zone of the same
                 // direction lies between this zone and its source.
-                if (source != null && !singles.Any(x => x != zone && x.IsShort == zone.IsShort
-                        && (zone.IsShort ? x.Top <= zone.Bottom && x.Bottom >= source.Top : x.Bottom >= zone.Top && x.Top <= source.Bottom)))
+                if (source != null && !singles.Any(x => x != zone && x.IsLong == zone.IsLong
+                        && (zone.IsLong ? x.Top <= zone.Bottom && x.Bottom >= source.Top : x.Bottom >= zone.Top && x.Top <= source.Bottom)))
                 {
                     // Minutes from SessionEnd are converted to a period index. For example, 90
                     // minutes with 30-minute periods gives 3.
                     int shift = (int)Math.Round((zone.StartTime - profile.SessionEnd).TotalMinutes / PeriodMinutes);
                     double shiftPrice;
                     double span = source.Top - source.Bottom;
-                    if ((zone.IsShort ? profile.PriceByLevel.TryGetValue(shift, out shiftPrice) : profile.PriceSums.TryGetValue(shift, out shiftPrice)) && span > 0)
+                    if ((zone.IsLong ? profile.PriceByLevel.TryGetValue(shift, out shiftPrice) : profile.PriceSums.TryGetValue(shift, out shiftPrice)) && span > 0)
                     {
-                        double dist = zone.IsShort ? shiftPrice - source.Top : source.Bottom - shiftPrice;
+                        double dist = zone.IsLong ? shiftPrice - source.Top : source.Bottom - shiftPrice;
                         // The result is the distance past the source edge as a percentage of span
                         // (Top minus Bottom, which must be positive), floored at 0. For example,
                         // dist 2 over span 8 gives 25.
-                        zone.Price = Math.Max(0, dist / span * 100.0);
-                        zone.IsPending = zone.Price >= BreakoutMinPercent;
+                        zone.BreakoutPercent = Math.Max(0, dist / span * 100.0);
+                        zone.IsBreakout = zone.BreakoutPercent >= BreakoutMinPercent;
                         zone.SourceBottom = source.Bottom;
                         zone.SourceTop = source.Top;
                     }
@@ -217,7 +217,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
                 // Labels are refreshed only when pending state flips or the percentage moves by
                 // more than half a point.
-                if (wasPending != zone.IsPending || Math.Abs(oldPrice - zone.Price) > 0.5)
+                if (wasPending != zone.IsBreakout || Math.Abs(oldPrice - zone.BreakoutPercent) > 0.5)
                 {
                     RefreshZoneLabels(zone);
                     if (notify && record.IsFinal)
@@ -227,14 +227,14 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
             // Zones that are not pending take over the result of a pending same-direction zone
             // lying within their bounds.
-            foreach (ProfileZone target in singles.Where(z => !z.IsPending))
+            foreach (ProfileZone target in singles.Where(z => !z.IsBreakout))
             {
-                ProfileZone match = singles.FirstOrDefault(x => x.IsPending && x.IsShort == target.IsShort
+                ProfileZone match = singles.FirstOrDefault(x => x.IsBreakout && x.IsLong == target.IsLong
                     && x.Top >= target.Bottom && x.Bottom <= target.Top);
                 if (match == null)
                     continue;
-                target.IsPending = true;
-                target.Price = match.Price;
+                target.IsBreakout = true;
+                target.BreakoutPercent = match.BreakoutPercent;
                 target.SourceBottom = match.SourceBottom;
                 target.SourceTop = match.SourceTop;
                 RefreshZoneLabels(target);
@@ -347,8 +347,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             // Trend Day: jüngste bestätigte Single-Print-Zone, die noch nicht gebrochen ist.
             ProfileZone trendZone = null;
             // Zones are tried newest first, and the first one no later close has broken wins.
-            // Short zones break below SourceBottom; others break above SourceTop.
-            foreach (ProfileZone zone in day.Zones.Where(z => z.IsPending).OrderByDescending(z => z.StartTime))
+            // Long zones break below SourceBottom; others break above SourceTop.
+            foreach (ProfileZone zone in day.Zones.Where(z => z.IsBreakout).OrderByDescending(z => z.StartTime))
             {
                 int start = (int)Math.Round((zone.StartTime - session.SessionEnd).TotalMinutes / PeriodMinutes);
                 bool broken = false;
@@ -356,7 +356,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 {
                     double close;
                     if (session.TimeWeights.TryGetValue(k, out close))
-                        broken = zone.IsShort ? close < zone.SourceBottom - tol : close > zone.SourceTop + tol;
+                        broken = zone.IsLong ? close < zone.SourceBottom - tol : close > zone.SourceTop + tol;
                 }
                 if (!broken)
                 {
@@ -366,13 +366,13 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             }
             if (trendZone != null)
             {
-                // A short zone gives 1 with label SPL; any other gives -1 with SPS.
-                report.ZoneIndexes[1] = trendZone.IsShort ? 1 : -1;
-                report.ZoneNames[1] = string.Format("{0} – {1} {2}–{3} ({4})", GetBiasName(report.ZoneIndexes[1]), trendZone.IsShort ? "SPL" : "SPS",
+                // A long zone gives 1 with label SPL; any other gives -1 with SPS.
+                report.ZoneIndexes[1] = trendZone.IsLong ? 1 : -1;
+                report.ZoneNames[1] = string.Format("{0} – {1} {2}–{3} ({4})", GetBiasName(report.ZoneIndexes[1]), trendZone.IsLong ? "SPL" : "SPS",
                     FormatPrice(trendZone.Bottom), FormatPrice(trendZone.Top), FormatTime(trendZone.StartTime));
                 flipTrend = string.Format(UiText.Localize("Kontextwechsel bei Schluss {0} {1}", "Context change on close {0} {1}"),
-                    trendZone.IsShort ? UiText.Localize("unter", "below") : UiText.Localize("über", "above"),
-                    FormatPrice(trendZone.IsShort ? trendZone.SourceBottom : trendZone.SourceTop));
+                    trendZone.IsLong ? UiText.Localize("unter", "below") : UiText.Localize("über", "above"),
+                    FormatPrice(trendZone.IsLong ? trendZone.SourceBottom : trendZone.SourceTop));
             }
 
             // IB-Ausbruch

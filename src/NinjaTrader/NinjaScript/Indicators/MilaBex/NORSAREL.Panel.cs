@@ -32,23 +32,22 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		{
 			// Returns null with a null owner when no zone fits. Long candidates lie wholly below
 			// the price and the highest one wins; short candidates lie wholly above it and the
-			// lowest one wins. Filled and confirmed zones never count.
+			// lowest one wins. Filled and provisional zones never count.
 			owner = null;
 			ProfileZone best = null;
 			foreach (SessionRecord session in sessions)
 			{
 				foreach (ProfileZone zone in session.Zones)
 				{
-					if (zone.IsFilled || zone.IsConfirmed)
+					if (zone.IsFilled || zone.IsProvisional)
 						continue;
 
 					bool isSinglePrint = zone.Kind == ZoneKind.SinglePrint || zone.Kind == ZoneKind.HiddenSinglePrint;
-					// A single print marked short is a long candidate and the reverse, and only in
-					// a valid session.
+					// A single print counts by its side, and only in a valid session.
 					bool longCandidate = zone.Kind == ZoneKind.BuyingTail || zone.Kind == ZoneKind.HiddenBuyingTail || zone.Kind == ZoneKind.DoubleTailLow
-						|| (isSinglePrint && zone.IsShort && session.IsValid);
+						|| (isSinglePrint && zone.IsLong && session.IsValid);
 					bool shortCandidate = zone.Kind == ZoneKind.SellingTail || zone.Kind == ZoneKind.HiddenSellingTail || zone.Kind == ZoneKind.DoubleTailHigh
-						|| (isSinglePrint && !zone.IsShort && session.IsValid);
+						|| (isSinglePrint && !zone.IsLong && session.IsValid);
 
 					if (isLong && longCandidate && zone.Top < price && (best == null || zone.Top > best.Top))
 					{
@@ -256,11 +255,11 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 				if (born != DateTime.MinValue)
 				{
 					string day = born.ToString("dd.MM.");
-					// The date is left out when it equals the zone's Tag.
-					label = label + " " + (day == zone.Tag ? FormatTime(born) : day + " " + FormatTime(born));
+					// The date is left out when it equals the zone's DayLabel.
+					label = label + " " + (day == zone.DayLabel ? FormatTime(born) : day + " " + FormatTime(born));
 				}
 			}
-			return label + (zone.IsStale ? UiText.Localize(" verl.", " viol.") : "");
+			return label + (zone.IsViolated ? UiText.Localize(" verl.", " viol.") : "");
 		}
 
 		private string FormatZoneLine(string title, ProfileZone zone, bool againstBias, DateTime since)
@@ -274,7 +273,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 				zone.Label,
 				FormatPrice(zone.Bottom),
 				FormatPrice(zone.Top),
-				zone.IsStale ? UiText.Localize(" (verletzt)", " (violated)") : "",
+				zone.IsViolated ? UiText.Localize(" (verletzt)", " (violated)") : "",
 				againstBias ? UiText.Localize("  (gegen Bias)", "  (against bias)") : "",
 				born);
 		}
@@ -501,14 +500,14 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
 			// Keeps the zone's earlier fill state and last touch so that UndoLastDelete can put
 			// them back exactly.
-			AlertRecord record = new AlertRecord { Session = hitSession, Zone = hit, IsTriggered = hit.IsFilled, TriggeredAt = hit.LastTouch };
+			AlertRecord record = new AlertRecord { Session = hitSession, Zone = hit, IsTriggered = hit.IsFilled, TriggeredAt = hit.TestedAt };
 			hit.IsDeleted = true;
 			if (!hit.IsFilled)
 			{
 				// A deleted zone is marked filled at the window end, which takes it out of
 				// FindNearestZone.
 				hit.IsFilled = true;
-				hit.LastTouch = endTime;
+				hit.TestedAt = endTime;
 			}
 			EraseZone(hit);
 			if (hit.Kind == ZoneKind.Berg)
@@ -535,7 +534,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			DeletedZones.RemoveAt(DeletedZones.Count - 1);
 			record.Zone.IsDeleted = false;
 			record.Zone.IsFilled = record.IsTriggered;
-			record.Zone.LastTouch = record.TriggeredAt;
+			record.Zone.TestedAt = record.TriggeredAt;
 			if (record.Levels != null)
 			{
 				// Recalculation may have dropped the zone from the session, so it is put back

@@ -118,9 +118,9 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         // Provisional zones lose their '?'.
         private void ConfirmZones(SessionRecord record)
         {
-            foreach (ProfileZone zone in record.Zones.Where(z => z.IsConfirmed))
+            foreach (ProfileZone zone in record.Zones.Where(z => z.IsProvisional))
             {
-                zone.IsConfirmed = false;
+                zone.IsProvisional = false;
                 RefreshZoneLabels(zone);
             }
         }
@@ -138,7 +138,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             for (int i = currentDay.Zones.Count - 1; i >= 0; i--)
             {
                 ProfileZone zone = currentDay.Zones[i];
-                if (zone.IsConfirmed && !seen.Contains(zone))
+                if (zone.IsProvisional && !seen.Contains(zone))
                 {
                     EraseZone(zone);
                     currentDay.Zones.RemoveAt(i);
@@ -177,7 +177,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 double bottom = GetBucketLowPrice(first + span[0]), top = GetBucketHighPrice(first + span[1]);
                 if (NoHiddenFromTails && HasZoneTouching(record, kind, top, bottom)) continue;
                 ProfileZone zone = AddZone(record, kind, bottom, top, span[2], true, false, seen);
-                if (zone != null) zone.SessionId = span[2] * 2 + span[3];
+                if (zone != null) zone.PeriodKey = span[2] * 2 + span[3];
             }
             RemoveHiddenTails(record);
             foreach (int[] gap in buckets.Gaps)
@@ -185,7 +185,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 // {first period, length, side, row}: side 1 is a run of equal highs.
                 double price = gap[2] == 1 ? GetBucketHighPrice(gap[3]) : GetBucketLowPrice(gap[3]);
                 ProfileZone zone = AddZone(record, gap[2] == 1 ? ZoneKind.LedgeTop : ZoneKind.LedgeBottom, price, price, gap[0], true, false, seen);
-                if (zone != null) zone.IsExtended = gap[1] >= StrongLedgePeriods;
+                if (zone != null) zone.IsStrong = gap[1] >= StrongLedgePeriods;
             }
             // A running session takes only closed periods; a double tail of P also needs P + 1 closed.
             int lastPeriod = record.IsValid ? session.HighBar - 1 : session.HighBar;
@@ -210,10 +210,10 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             {
                 if (!create) return null;
                 zone = CreateZone(record, "TELLETRO_" + session.SessionKey + "_", kind, record.BarCount++, low, high, start, "", session.SessionStart.ToString("dd.MM."));
-                zone.IsConfirmed = provisional;
+                zone.IsProvisional = provisional;
                 RefreshZoneLabels(zone);
             }
-            else if (zone.IsConfirmed && (zone.Bottom != low || zone.Top != high))
+            else if (zone.IsProvisional && (zone.Bottom != low || zone.Top != high))
             {
                 zone.Bottom = low;
                 zone.Top = high;
@@ -264,7 +264,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         {
             public ZoneKind Kind;
             public int Session;
-            public bool MatchesKindAndSession(ProfileZone zone) { return zone.Kind == Kind && zone.SessionId == Session; }
+            public bool MatchesKindAndSession(ProfileZone zone) { return zone.Kind == Kind && zone.PeriodKey == Session; }
         }
 
         private class HiddenRangeFilter
@@ -275,7 +275,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             // A hidden single print of the same period that spans the run already covers it.
             public bool IsHiddenInRange(ProfileZone zone)
             {
-                return zone.Kind == ZoneKind.HiddenSinglePrint && zone.SessionId == Session && zone.Bottom <= Low && zone.Top >= High;
+                return zone.Kind == ZoneKind.HiddenSinglePrint && zone.PeriodKey == Session && zone.Bottom <= Low && zone.Top >= High;
             }
         }
 

@@ -246,25 +246,25 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             public double Top;
             public DateTime StartTime;
             public bool IsFilled;
-            public DateTime LastTouch;
-            public int TouchCount;
-            public bool IsConfirmed;
+            public DateTime TestedAt;
+            public int Side;
+            public bool IsProvisional;
             public int FirstBarIndex;
             public int LastBarIndex;
             public int Volume;
             public bool IsLocked;
             public int Rank;
-            public string Note;
-            public bool IsShort;
+            public string PlainLabel;
+            public bool IsLong;
             public int Score;
-            public bool IsExtended;
-            public DateTime ExpiresAt;
+            public bool IsStrong;
+            public DateTime TradedAt;
             public bool IsHidden;
-            public int TailLength;
-            public bool IsPending;
-            public double Price;
+            public int MarkCount;
+            public bool IsBreakout;
+            public double BreakoutPercent;
             public bool IsDeleted;
-            public bool IsStale;
+            public bool IsViolated;
             public DateTime CreatedAt;
             public int Width;
             public int Depth;
@@ -334,13 +334,13 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             }
 
             /// <summary>
-            /// -1 means the zone is not assigned to a session or group. NaN prices mean "not set",
-            /// and any comparison with NaN is false, so test these with double.IsNaN.
+            /// -1 means the zone has no period key or traded bar. NaN prices mean "not set", and any
+            /// comparison with NaN is false, so test these with double.IsNaN.
             /// </summary>
-            public int SessionId = -1;
-            public bool IsEnabled = true;
-            public int Group = -1;
-            public string Tag = "";
+            public int PeriodKey = -1;
+            public bool IsNaked = true;
+            public int TradedBarIndex = -1;
+            public string DayLabel = "";
             public double SourceBottom = double.NaN;
             public double SourceTop = double.NaN;
         }

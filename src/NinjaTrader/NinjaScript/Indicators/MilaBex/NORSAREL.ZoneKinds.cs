@@ -159,8 +159,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         {
             foreach (NORSAREL.SessionRecord record in sessions) {
                 foreach (NORSAREL.ProfileZone zone in record.Zones) {
-                    // Disabled levels are erased once CachedBarIndex passes the zone's Group.
-                    if (zone.IsLevel && !zone.IsEnabled && CachedBarIndex > zone.Group) {
+                    // Traded levels are erased once CachedBarIndex passes TradedBarIndex.
+                    if (zone.IsLevel && !zone.IsNaked && CachedBarIndex > zone.TradedBarIndex) {
                         EraseZone(zone);
                     }
                 }
@@ -303,7 +303,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                         if (level.IsLevel && !level.IsHidden) {
                             // A level counts while it is enabled or its expiry lies after the
                             // given time. Only its Bottom is used.
-                            if (level.IsEnabled || level.ExpiresAt > time) {
+                            if (level.IsNaked || level.TradedAt > time) {
                                 marks.Add(level.Bottom);
                             }
                         }
@@ -375,8 +375,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                         }
                     }
                     // Labels are refreshed and redrawn only when the touch count changes.
-                    if (touches != zone.TailLength) {
-                        zone.TailLength = touches;
+                    if (touches != zone.MarkCount) {
+                        zone.MarkCount = touches;
                         RefreshZoneLabels(zone);
                         if (draw && record.IsFinal) {
                             this.DrawZoneIfVisible(record, zone, record.Profile.WindowEnd2);
@@ -454,7 +454,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                             // does not qualify.
                             if (rows >= DoubleTailMinRows && rows < highest[period] - lowest[period] + 1) {
                                 candidate.Kind = buying ? NORSAREL.ZoneKind.DoubleTailLow : NORSAREL.ZoneKind.DoubleTailHigh;
-                                // SessionId 2000 + period, together with the kind, identifies a
+                                // PeriodKey 2000 + period, together with the kind, identifies a
                                 // double tail, so each period yields at most one per side.
                                 candidate.Session = 2000 + period;
                                 if (!System.Linq.Enumerable.Any<NORSAREL.ProfileZone>(record.Zones, new System.Func<NORSAREL.ProfileZone, bool>(candidate.MatchesKindAndSession))) {
@@ -466,7 +466,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                                     NORSAREL.ProfileZone zone;
                                     // alte Marke derselben Periode entfernen
                                     for (int i = record.Zones.Count - 1; i >= 0; i--) {
-                                        if (record.Zones[i].Kind == oldKind && record.Zones[i].SessionId == period * 2 + (buying ? 1 : 0)) {
+                                        if (record.Zones[i].Kind == oldKind && record.Zones[i].PeriodKey == period * 2 + (buying ? 1 : 0)) {
                                             EraseZone(record.Zones[i]);
                                             record.Zones.RemoveAt(i);
                                         }
@@ -477,7 +477,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                                     bottomRow = buying ? edge : edge - rows + 1;
                                     topRow = buying ? edge + rows - 1 : edge;
                                     zone = this.CreateZone(record, "TELLETRO_" + session.SessionKey + "_", candidate.Kind, record.BarCount++, GetBucketLowPrice(bottomRow), GetBucketHighPrice(topRow), this.GetBarTime(session, period), "", session.SessionStart.ToString("dd.MM."));
-                                    zone.SessionId = candidate.Session;
+                                    zone.PeriodKey = candidate.Session;
                                     if (draw && record.IsFinal) {
                                         this.DrawZoneIfVisible(record, zone, session.WindowEnd2);
                                     }
@@ -527,7 +527,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                             if (!covered) {
                                 continue;
                             }
-                            // SessionId 3000 + period marks hidden single prints.
+                            // PeriodKey 3000 + period marks hidden single prints.
                             // filter.IsHiddenInRange decides whether an existing zone already
                             // covers this run.
                             filter.Session = 3000 + period;
@@ -565,8 +565,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                             }
 
                             NORSAREL.ProfileZone zone = this.CreateZone(record, "TELLETRO_" + session.SessionKey + "_", NORSAREL.ZoneKind.HiddenSinglePrint, record.BarCount++, filter.Low, filter.High, this.GetBarTime(session, period), "", session.SessionStart.ToString("dd.MM."));
-                            zone.SessionId = filter.Session;
-                            zone.IsShort = upward;
+                            zone.PeriodKey = filter.Session;
+                            zone.IsLong = upward;
                             RefreshZoneLabels(zone);
                             if (draw && record.IsFinal) {
                                 this.DrawZoneIfVisible(record, zone, session.WindowEnd2);
@@ -678,7 +678,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 {
                     matched.Add(best);
                     zone.Width = best.Width;
-                    zone.TouchCount = best.TouchCount;
+                    zone.Side = best.Side;
                     zone.Priority = best.Priority;
                     zone.Span = best.Span;
                     zone.Reach = best.Reach;
@@ -686,8 +686,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                     zone.Anchor = best.Anchor;
                     zone.IsAlerted = best.IsAlerted;
                     zone.IsFilled = best.IsFilled;
-                    zone.LastTouch = best.LastTouch;
-                    zone.IsStale = best.IsStale;
+                    zone.TestedAt = best.TestedAt;
+                    zone.IsViolated = best.IsViolated;
                     zone.IsSelected = best.IsSelected;
                     zone.Gap = best.Gap;
                     zone.Total = best.Total;
@@ -709,30 +709,30 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             {
                 foreach (NORSAREL.ProfileZone zone in System.Linq.Enumerable.ToList<NORSAREL.ProfileZone>(System.Linq.Enumerable.Where<NORSAREL.ProfileZone>(record.Zones, NORSAREL.ZoneFilterCache.SinglePrintFilter ?? (NORSAREL.ZoneFilterCache.SinglePrintFilter = new System.Func<NORSAREL.ProfileZone, bool>(NORSAREL.ZoneFilterCache.Instance.IsOpenBerg)))))
                 {
-                    // TouchCount 0 means the zone's side has not been fixed yet. The first bar
+                    // Side 0 means the zone's side has not been fixed yet. The first bar
                     // fixes it from the close: 1 when the close is above zone.Top, otherwise -1
                     // when it is below zone.Bottom. If neither holds, it stays 0 and the next bar
                     // tries again.
-                    if (zone.TouchCount == 0)
+                    if (zone.Side == 0)
                     {
                         if (close > zone.Top)
                         {
-                            zone.TouchCount = 1;
+                            zone.Side = 1;
                         }
                         else if (close < zone.Bottom)
                         {
-                            zone.TouchCount = -1;
+                            zone.Side = -1;
                         }
                     }
                     else
                     {
-                        bool outsideOpposite = zone.TouchCount == 1 ? close < zone.Bottom : close > zone.Top;
+                        bool outsideOpposite = zone.Side == 1 ? close < zone.Bottom : close > zone.Top;
                         // A test is a bar whose close stays on the current side while its extreme
                         // reaches the zone edge. When Anchor reaches BergTestsConfirm, IsAlerted
                         // is set. Example: with BergTestsConfirm 3, the third such bar sets it.
-                        if (zone.TouchCount == 1 ? close > zone.Top : close < zone.Bottom)
+                        if (zone.Side == 1 ? close > zone.Top : close < zone.Bottom)
                         {
-                            if (zone.TouchCount == 1 ? barLow <= zone.Top : barHigh >= zone.Bottom)
+                            if (zone.Side == 1 ? barLow <= zone.Top : barHigh >= zone.Bottom)
                             {
                                 zone.Anchor++;
                                 if (zone.Anchor >= BergTestsConfirm)
@@ -746,9 +746,9 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                         // began. A bar back on the original side clears both.
                         if (outsideOpposite)
                         {
-                            if (zone.Span != -zone.TouchCount)
+                            if (zone.Span != -zone.Side)
                             {
-                                zone.Span = -zone.TouchCount;
+                                zone.Span = -zone.Side;
                                 zone.Reach = 0;
                                 zone.UpdatedAt = time;
                             }
@@ -760,12 +760,12 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                             zone.Reach = 0;
                         }
                         // Acceptance needs Reach to reach BergAcceptPeriods, or another relevant
-                        // mountain on the far side. Acceptance flips TouchCount to the new side,
+                        // mountain on the far side. Acceptance flips Side to the new side,
                         // raises Priority and resets the test state. After two acceptances the
                         // zone goes to MarkZoneTested instead of being redrawn.
                         if (zone.Span != 0 && (zone.Reach >= BergAcceptPeriods || this.IsBergContested(zone)))
                         {
-                            zone.TouchCount = zone.Span;
+                            zone.Side = zone.Span;
                             zone.Priority++;
                             zone.Span = 0;
                             zone.Reach = 0;
@@ -773,9 +773,9 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                             zone.IsAlerted = false;
                         }
                     }
-                    // IsStale is true only while a crossing is pending and at least one bar has
+                    // IsViolated is true only while a crossing is pending and at least one bar has
                     // been counted.
-                    zone.IsStale = zone.Span != 0 && zone.Reach > 0;
+                    zone.IsViolated = zone.Span != 0 && zone.Reach > 0;
                     RefreshZoneLabels(zone);
                     if (zone.Priority >= 2)
                     {

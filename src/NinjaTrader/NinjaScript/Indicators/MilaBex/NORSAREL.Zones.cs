@@ -29,7 +29,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         /// so prefix, kind and index must be unique. For example, prefix "ASPTPS_DEV_", kind POC
         /// and index 0 give "ASPTPS_DEV_POC_0".
         /// </summary>
-        private ProfileZone CreateZone(SessionRecord session, string prefix, ZoneKind kind, int index, double price1, double price2, DateTime time, string label, string tag)
+        private ProfileZone CreateZone(SessionRecord session, string prefix, ZoneKind kind, int index, double price1, double price2, DateTime time, string label, string dayLabel)
         {
             ProfileZone zone = new ProfileZone();
             zone.Id             = prefix + kind + "_" + index;
@@ -39,15 +39,15 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             zone.Bottom         = Math.Min(price1, price2);
             zone.Top            = Math.Max(price1, price2);
             zone.StartTime      = time;
-            // IsShort has to be set before the label is built, because BuildZoneLabel reads it.
+            // IsLong has to be set before the label is built, because BuildZoneLabel reads it.
             if (kind == ZoneKind.SinglePrint && session.Profile != null)
-                zone.IsShort = ResolveSessionBias(session.Profile, GetPriceBucketIndex(zone.Bottom), GetPriceBucketIndex(zone.Top), (zone.Bottom + zone.Top) / 2.0);
-            zone.Tag            = tag;
+                zone.IsLong = ResolveSessionBias(session.Profile, GetPriceBucketIndex(zone.Bottom), GetPriceBucketIndex(zone.Top), (zone.Bottom + zone.Top) / 2.0);
+            zone.DayLabel       = dayLabel;
             // A zone is never tested against bars at or before CreatedAt. Without a current
             // session it gets MinValue, so no bar is excluded.
             zone.CreatedAt      = currentSession != null ? currentSession.WindowEnd2 : DateTime.MinValue;
-            zone.Label          = String.Format("{0}{1} {2}", label, BuildZoneLabel(zone), tag);
-            zone.Note           = zone.Label;
+            zone.Label          = String.Format("{0}{1} {2}", label, BuildZoneLabel(zone), dayLabel);
+            zone.PlainLabel     = zone.Label;
             session.Zones.Add(zone);
             return zone;
         }
@@ -72,18 +72,18 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         private string BuildZoneLabel(ProfileZone zone)
         {
             if (zone.Kind == ZoneKind.SinglePrint)
-                return (zone.IsShort ? "SPL" : "SPS") + (zone.IsPending ? String.Format(" 2W {0:0}%", zone.Price) : "");
+                return (zone.IsLong ? "SPL" : "SPS") + (zone.IsBreakout ? String.Format(" 2W {0:0}%", zone.BreakoutPercent) : "");
             if (zone.Kind == ZoneKind.HiddenSinglePrint)
-                return zone.IsShort ? "vSPL" : "vSPS";
+                return zone.IsLong ? "vSPL" : "vSPS";
             String kindLabel;
             if (zone.Kind == ZoneKind.Berg)
             {
                 // Depth as a share of Offset, so Depth 3 and Offset 4 give 75%. An Offset of zero
                 // shows 100% and avoids dividing by zero.
                 int percent = zone.Offset > 0 ? (int)Math.Round(100.0 * zone.Depth / zone.Offset) : 100;
-                // TouchCount gives the side letter: positive is support, negative is resistance,
+                // Side gives the side letter: positive is support, negative is resistance,
                 // zero is neither yet.
-                return String.Format(global::Localization.UiText.Localize("BERG {0} {1}{2}{3}{4}", "MTN {0} {1}{2}{3}{4}"), zone.TouchCount > 0 ? "S" : zone.TouchCount < 0 ? global::Localization.UiText.Localize("W", "R") : "B",
+                return String.Format(global::Localization.UiText.Localize("BERG {0} {1}{2}{3}{4}", "MTN {0} {1}{2}{3}{4}"), zone.Side > 0 ? "S" : zone.Side < 0 ? global::Localization.UiText.Localize("W", "R") : "B",
                     zone.IsVisible ? "POC" : percent.ToString(CultureInfo.InvariantCulture) + "%",
                     !zone.IsLabelShown ? global::Localization.UiText.Localize(" klein", " small") : "",
                     zone.IsSelected ? global::Localization.UiText.Localize(" überdeckt", " covered") : "",
@@ -91,8 +91,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             }
             kindLabel = GetKindCode(zone.Kind);
             // A single star marks any tail. Two stars mark a tail at least ClusterMinLevels long.
-            if (zone.IsTailKind && zone.TailLength > 0)
-                kindLabel += zone.TailLength >= ClusterMinLevels ? "**" : "*";
+            if (zone.IsTailKind && zone.MarkCount > 0)
+                kindLabel += zone.MarkCount >= ClusterMinLevels ? "**" : "*";
             return kindLabel;
         }
 
@@ -100,10 +100,10 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         {
             // Levels keep the label they were created with.
             if (zone.IsLevel) return;
-            zone.Note = BuildZoneLabel(zone) + " " + zone.Tag;
-            // A confirmed zone shows "?" after its kind code in Label, while Note keeps the plain
-            // text.
-            zone.Label = zone.IsConfirmed ? BuildZoneLabel(zone) + "? " + zone.Tag : zone.Note;
+            zone.PlainLabel = BuildZoneLabel(zone) + " " + zone.DayLabel;
+            // A provisional zone shows "?" after its kind code in Label, while PlainLabel keeps
+            // the plain text.
+            zone.Label = zone.IsProvisional ? BuildZoneLabel(zone) + "? " + zone.DayLabel : zone.PlainLabel;
         }
 
         private void ProcessLevelTouches(DateTime time, double barHigh, double barLow, double closePrice)
@@ -120,13 +120,13 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                     if (z.IsFilled) continue;
                     if (z.IsLevel)
                     {
-                        // A level is traded once a bar's range contains it. Group keeps the bar
-                        // index, and IsZoneVisible uses it to hide traded levels after that bar.
-                        if (z.IsEnabled && barLow <= z.Bottom && barHigh >= z.Bottom)
+                        // A level is traded once a bar's range contains it. TradedBarIndex keeps the
+                        // bar index, and IsZoneVisible uses it to hide traded levels after that bar.
+                        if (z.IsNaked && barLow <= z.Bottom && barHigh >= z.Bottom)
                         {
-                            z.IsEnabled  = false;
-                            z.ExpiresAt = time;
-                            z.Group = CachedBarIndex;
+                            z.IsNaked = false;
+                            z.TradedAt = time;
+                            z.TradedBarIndex = CachedBarIndex;
                             if (ZonesEnabled && session.IsFinal)
                                 DrawZoneIfVisible(session, z, time);
                         }
@@ -134,12 +134,12 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                     }
                     // Spikes and Bergs never break here.
                     if (z.IsSpike || z.Kind == ZoneKind.Berg) continue;
-                    // Inside the window a close beyond the zone only marks it stale. commit is
+                    // Inside the window a close beyond the zone only marks it violated. commit is
                     // false, so no side is recorded for two-sided zones.
                     if (inWindow)
                     {
-                        if (!z.IsStale && IsZoneBreached(z, closePrice, false))
-                            z.IsStale = true;
+                        if (!z.IsViolated && IsZoneBreached(z, closePrice, false))
+                            z.IsViolated = true;
                     }
                     else if (IsZoneBreached(z, closePrice, true))
                         MarkZoneTested(session, z, time);
@@ -148,7 +148,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         }
 
         /// <summary>
-        /// With commit set, the first exit of a two-sided zone records its side in TouchCount.
+        /// With commit set, the first exit of a two-sided zone records it in Side.
         /// </summary>
         private bool IsZoneBreached(ProfileZone zone, double price, bool commit)
         {
@@ -172,16 +172,16 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 // close inside returns false.
                 int side = price > zone.Top ? 1 : price < zone.Bottom ? -1 : 0;
                 if (side == 0) return false;
-                if (zone.TouchCount == 0) { if (commit) zone.TouchCount = side; return false; }
-                return side != zone.TouchCount;
+                if (zone.Side == 0) { if (commit) zone.Side = side; return false; }
+                return side != zone.Side;
             }
         }
 
         private void MarkZoneTested(SessionRecord session, ProfileZone zone, DateTime time)
         {
             zone.IsFilled   = true;
-            zone.LastTouch = time;
-            zone.IsStale = false;
+            zone.TestedAt = time;
+            zone.IsViolated = false;
             if (ZonesEnabled && session.IsFinal)
                 DrawZoneIfVisible(session, zone, time);
             // Alerts go out only in realtime and only for drawn sessions. Each zone has its own
@@ -242,7 +242,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             for (int j = 0; j < session.Zones.Count; j++)
             {
                 ProfileZone z = session.Zones[j];
-                if (z.IsFilled || z.IsLevel || z.IsSpike || z.IsConfirmed || z.Kind == ZoneKind.Berg) continue;
+                if (z.IsFilled || z.IsLevel || z.IsSpike || z.IsProvisional || z.Kind == ZoneKind.Berg) continue;
                 // Skips zones that start in this bar or were created at or after its end, so a bar
                 // cannot break the zone it formed.
                 if (z.StartTime >= barStart || z.CreatedAt >= time) continue;
@@ -261,8 +261,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 ProfileZone z = session.Zones[j];
                 if (z.IsFilled || z.IsLevel || z.IsSpike || z.Kind == ZoneKind.Berg) continue;
                 bool beforeWindow = z.CreatedAt >= time;
-                // Clears stale marks on every untested zone, including ones too new to test yet.
-                z.IsStale = false;
+                // Clears violated marks on every untested zone, including ones too new to test yet.
+                z.IsViolated = false;
                 if (!beforeWindow && IsZoneBreached(z, price, true))
                     MarkZoneTested(session, z, time);
             }
@@ -315,9 +315,9 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                     item.IsFilled   = z.IsLine;
                     item.Fill = GetZoneBrush(z);
                     item.Caption    = FormatZoneLabel(z);
-                    item.IsHighlighted = z.IsConfirmed;
-                    item.IsBold   = z.IsStale;
-                    item.IsDashed  = z.IsLevel && !z.IsEnabled || z.IsLine && z.IsStale;
+                    item.IsHighlighted = z.IsProvisional;
+                    item.IsBold   = z.IsViolated;
+                    item.IsDashed  = z.IsLevel && !z.IsNaked || z.IsLine && z.IsViolated;
                     item.Size  = GetZoneLineWidth(z);
                     extended.Add(item);
                 }
@@ -380,7 +380,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
         private int GetZoneLineWidth(ProfileZone zone)
         {
-            return zone.IsExtended ? LineWidth + 2 : LineWidth;
+            return zone.IsStrong ? LineWidth + 2 : LineWidth;
         }
 
         private void DrawZone(ProfileZone zone, DateTime time, bool isDeveloping)
@@ -391,21 +391,21 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             if (zone.IsLine)
             {
                 DashStyleHelper ds;
-                // Developing and confirmed lines are dash-dot. Open lines are dashed. Tested,
-                // stale and traded-level lines are solid.
-                if (!isDeveloping && !zone.IsConfirmed)
-                    ds = !zone.IsFilled && !zone.IsStale && (!zone.IsLevel || zone.IsEnabled) ? DashStyleHelper.Dash : DashStyleHelper.Solid;
+                // Developing and provisional lines are dash-dot. Open lines are dashed. Tested,
+                // violated and traded-level lines are solid.
+                if (!isDeveloping && !zone.IsProvisional)
+                    ds = !zone.IsFilled && !zone.IsViolated && (!zone.IsLevel || zone.IsNaked) ? DashStyleHelper.Dash : DashStyleHelper.Solid;
                 else
                     ds = DashStyleHelper.DashDot;
                 // A traded level drops to width 1.
-                int w = zone.IsLevel && !zone.IsEnabled && !isDeveloping ? 1 : GetZoneLineWidth(zone);
+                int w = zone.IsLevel && !zone.IsNaked && !isDeveloping ? 1 : GetZoneLineWidth(zone);
                 Draw.Line(this, zone.Id, false, zone.StartTime, zone.Bottom, t1, zone.Bottom, b, ds, w);
             }
             else
             {
                 // The faded opacity is half of AreaOpacity but at least 1, so 40 gives 20 and 1
                 // stays 1.
-                int op = isDeveloping || zone.IsFilled || zone.IsConfirmed || zone.IsStale ? Math.Max(1, AreaOpacity / 2) : AreaOpacity;
+                int op = isDeveloping || zone.IsFilled || zone.IsProvisional || zone.IsViolated ? Math.Max(1, AreaOpacity / 2) : AreaOpacity;
                 Draw.Rectangle(this, zone.Id, false, zone.StartTime, zone.Bottom, t1, zone.Top, b, b, op);
             }
             // The "_L" suffix must match EraseZone and RemoveStaleDrawings, or labels are left
@@ -436,7 +436,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 return session.Profile.WindowEnd2;
             if (!zone.IsFilled)
                 return time;
-            return zone.LastTouch;
+            return zone.TestedAt;
         }
 
         private bool IsZoneVisible(ProfileZone zone)
@@ -448,8 +448,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             if (!IsKindEnabled(zone.Kind))
                 return false;
             // A traded level shows only with ShowTradedLevels and only up to the bar index stored
-            // in Group.
-            if (zone.IsLevel && (zone.IsHidden || (!zone.IsEnabled && !ShowTradedLevels) || (!zone.IsEnabled && CachedBarIndex > zone.Group)))
+            // in TradedBarIndex.
+            if (zone.IsLevel && (zone.IsHidden || (!zone.IsNaked && !ShowTradedLevels) || (!zone.IsNaked && CachedBarIndex > zone.TradedBarIndex)))
                 return false;
             if (!ExtendZones)
                 return true;
@@ -488,10 +488,10 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 // before its side colour.
                 if (!zone.IsFilled && (!zone.IsLabelShown || zone.IsSelected))
                     return BergSmallBrush;
-                return zone.TouchCount > 0 ? BergSupportBrush : zone.TouchCount < 0 ? BergResistBrush : BergBrush;
+                return zone.Side > 0 ? BergSupportBrush : zone.Side < 0 ? BergResistBrush : BergBrush;
             }
             if (zone.Kind == ZoneKind.SinglePrint || zone.Kind == ZoneKind.HiddenSinglePrint)
-                return zone.IsShort ? SinglePrintLongBrush : SinglePrintShortBrush;
+                return zone.IsLong ? SinglePrintLongBrush : SinglePrintShortBrush;
             return GetKindBrush(zone.Kind);
         }
 
