@@ -294,9 +294,9 @@ namespace NORSAREL.Tests
             bar(108, 106, 107);
             Assert.Equal(1, f("Side"));
             bar(107, 104.5, 106);
-            Assert.False((bool)f("IsAlerted"));
+            Assert.False((bool)f("IsConfirmed"));
             bar(107, 104.5, 106);
-            Assert.True((bool)f("IsAlerted"));
+            Assert.True((bool)f("IsConfirmed"));
             bar(101, 98, 99);
             bar(103, 101, 102);
             bar(101, 98, 99);
@@ -304,7 +304,7 @@ namespace NORSAREL.Tests
             Assert.Equal(1, f("Side"));
             Assert.True((bool)f("IsViolated"));
             bar(101, 98, 99);
-            Assert.Equal(new object[] { -1, 1, false, false }, new[] { f("Side"), f("Priority"), f("IsAlerted"), f("IsViolated") });
+            Assert.Equal(new object[] { -1, 1, false, false }, new[] { f("Side"), f("AcceptanceCount"), f("IsConfirmed"), f("IsViolated") });
         }
 
         [Fact]
@@ -312,7 +312,7 @@ namespace NORSAREL.Tests
         {
             var h = ZoneKit.Session(1);
             object berg = ZoneKit.Zone("Berg", 100, 105, "Side", 1);
-            ZoneKit.Record(h, false, berg, ZoneKit.Zone("Berg", 90, 95, "IsLabelShown", true, "StartTime", ZoneKit.Day));
+            ZoneKit.Record(h, false, berg, ZoneKit.Zone("Berg", 90, 95, "IsRelevant", true, "StartTime", ZoneKit.Day));
             h.Call("UpdateBergAcceptance", ZoneKit.Day, 101.0, 98.0, 99.0);
             Assert.Equal(-1, Harness.Get(berg, "Side"));
         }

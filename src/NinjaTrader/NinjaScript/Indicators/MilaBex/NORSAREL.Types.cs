@@ -250,8 +250,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             public int Side;
             public bool IsProvisional;
             public int FirstBarIndex;
-            public int LastBarIndex;
-            public int Volume;
+            public int BottomRow;
+            public int TopRow;
             public bool IsLocked;
             public int Rank;
             public string PlainLabel;
@@ -266,20 +266,20 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             public bool IsDeleted;
             public bool IsViolated;
             public DateTime CreatedAt;
-            public int Width;
-            public int Depth;
-            public int Offset;
-            public bool IsVisible;
-            public bool IsLabelShown;
-            public bool IsSelected;
-            public bool IsAlerted;
-            public int Priority;
-            public int Span;
-            public int Reach;
-            public int Anchor;
+            public int Serial;
+            public int PeakCount;
+            public int PocCount;
+            public bool ContainsPoc;
+            public bool IsRelevant;
+            public bool IsCovered;
+            public bool IsConfirmed;
+            public int AcceptanceCount;
+            public int PendingSide;
+            public int PendingBars;
+            public int TestCount;
             public int Gap;
             public int Total;
-            public DateTime UpdatedAt;
+            public DateTime PendingSince;
 
             /// <summary>
             /// Covers both the full-session and the Rth levels. IsLine repeats the same six kinds,

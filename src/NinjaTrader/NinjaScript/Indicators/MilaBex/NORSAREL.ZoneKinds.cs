@@ -635,16 +635,16 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                     NORSAREL.ProfileZone zone = this.CreateZone(record, "TELLETRO_" + session.SessionKey + "_", NORSAREL.ZoneKind.Berg, record.BarCount++, candidate.Bottom, candidate.Top, this.GetBarTime(session, mountain[4]), "", dayLabel);
                     // Absolute rows, FirstBucket plus the relative index, are stored so mountains
                     // from different profiles can be compared row by row.
-                    zone.LastBarIndex = buckets.FirstBucket + mountain[0];
-                    zone.Volume = buckets.FirstBucket + mountain[1];
-                    zone.Depth = mountain[2];
-                    zone.Offset = peakCount;
-                    zone.IsVisible = mountain[3] == 1;
+                    zone.BottomRow = buckets.FirstBucket + mountain[0];
+                    zone.TopRow = buckets.FirstBucket + mountain[1];
+                    zone.PeakCount = mountain[2];
+                    zone.PocCount = peakCount;
+                    zone.ContainsPoc = mountain[3] == 1;
                     // The label shows when FindMountains flags the mountain, or when its depth
                     // reaches BergRelevance percent of the peak row count. The 1e-9 absorbs
                     // floating error at the boundary. Example: BergRelevance 40 and peak 25 give a
                     // threshold of 10, so depth 10 qualifies.
-                    zone.IsLabelShown = zone.IsVisible || mountain[2] >= BergRelevance / 100.0 * peakCount - 1e-09;
+                    zone.IsRelevant = zone.ContainsPoc || mountain[2] >= BergRelevance / 100.0 * peakCount - 1e-09;
                     newBergs.Add(zone);
                 }
             }
@@ -655,11 +655,11 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 foreach (NORSAREL.ProfileZone old in oldBergs) {
                     if (!matched.Contains(old) && !old.IsDeleted)
                     {
-                        // LastBarIndex and Volume hold the absolute bottom and top rows of a
+                        // BottomRow and TopRow hold the absolute bottom and top rows of a
                         // mountain, and overlap counts the shared rows, ends included. Example:
                         // old rows 100–110 and new rows 105–115 share 6 rows. A positive overlap
                         // is needed, and each old mountain can be matched only once.
-                        int overlap = System.Math.Min(old.Volume, zone.Volume) - System.Math.Max(old.LastBarIndex, zone.LastBarIndex) + 1;
+                        int overlap = System.Math.Min(old.TopRow, zone.TopRow) - System.Math.Max(old.BottomRow, zone.BottomRow) + 1;
                         if (overlap > bestOverlap)
                         {
                             bestOverlap = overlap;
@@ -667,28 +667,28 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                         }
                     }
                 }
-                // A mountain with no match gets a fresh Width from barCounter. A matched one
-                // inherits Width and all test and acceptance state, so recomputing the profile
+                // A mountain with no match gets a fresh Serial from bergSerial. A matched one
+                // inherits Serial and all test and acceptance state, so recomputing the profile
                 // does not reset progress.
                 if (best == null)
                 {
-                    zone.Width = ++barCounter;
+                    zone.Serial = ++bergSerial;
                 }
                 else
                 {
                     matched.Add(best);
-                    zone.Width = best.Width;
+                    zone.Serial = best.Serial;
                     zone.Side = best.Side;
-                    zone.Priority = best.Priority;
-                    zone.Span = best.Span;
-                    zone.Reach = best.Reach;
-                    zone.UpdatedAt = best.UpdatedAt;
-                    zone.Anchor = best.Anchor;
-                    zone.IsAlerted = best.IsAlerted;
+                    zone.AcceptanceCount = best.AcceptanceCount;
+                    zone.PendingSide = best.PendingSide;
+                    zone.PendingBars = best.PendingBars;
+                    zone.PendingSince = best.PendingSince;
+                    zone.TestCount = best.TestCount;
+                    zone.IsConfirmed = best.IsConfirmed;
                     zone.IsFilled = best.IsFilled;
                     zone.TestedAt = best.TestedAt;
                     zone.IsViolated = best.IsViolated;
-                    zone.IsSelected = best.IsSelected;
+                    zone.IsCovered = best.IsCovered;
                     zone.Gap = best.Gap;
                     zone.Total = best.Total;
                 }
@@ -728,56 +728,56 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                     {
                         bool outsideOpposite = zone.Side == 1 ? close < zone.Bottom : close > zone.Top;
                         // A test is a bar whose close stays on the current side while its extreme
-                        // reaches the zone edge. When Anchor reaches BergTestsConfirm, IsAlerted
+                        // reaches the zone edge. When TestCount reaches BergTestsConfirm, IsConfirmed
                         // is set. Example: with BergTestsConfirm 3, the third such bar sets it.
                         if (zone.Side == 1 ? close > zone.Top : close < zone.Bottom)
                         {
                             if (zone.Side == 1 ? barLow <= zone.Top : barHigh >= zone.Bottom)
                             {
-                                zone.Anchor++;
-                                if (zone.Anchor >= BergTestsConfirm)
+                                zone.TestCount++;
+                                if (zone.TestCount >= BergTestsConfirm)
                                 {
-                                    zone.IsAlerted = true;
+                                    zone.IsConfirmed = true;
                                 }
                             }
                         }
-                        // Span holds the side of a crossing that is still pending, and Reach
-                        // counts bars on that side. UpdatedAt records the bar where the crossing
-                        // began. A bar back on the original side clears both.
+                        // PendingSide holds the side of a crossing that is still pending, and
+                        // PendingBars counts bars on that side. PendingSince records the bar where
+                        // the crossing began. A bar back on the original side clears both.
                         if (outsideOpposite)
                         {
-                            if (zone.Span != -zone.Side)
+                            if (zone.PendingSide != -zone.Side)
                             {
-                                zone.Span = -zone.Side;
-                                zone.Reach = 0;
-                                zone.UpdatedAt = time;
+                                zone.PendingSide = -zone.Side;
+                                zone.PendingBars = 0;
+                                zone.PendingSince = time;
                             }
-                            zone.Reach++;
+                            zone.PendingBars++;
                         }
                         else
                         {
-                            zone.Span = 0;
-                            zone.Reach = 0;
+                            zone.PendingSide = 0;
+                            zone.PendingBars = 0;
                         }
-                        // Acceptance needs Reach to reach BergAcceptPeriods, or another relevant
+                        // Acceptance needs PendingBars to reach BergAcceptPeriods, or another relevant
                         // mountain on the far side. Acceptance flips Side to the new side,
-                        // raises Priority and resets the test state. After two acceptances the
+                        // raises AcceptanceCount and resets the test state. After two acceptances the
                         // zone goes to MarkZoneTested instead of being redrawn.
-                        if (zone.Span != 0 && (zone.Reach >= BergAcceptPeriods || this.IsBergContested(zone)))
+                        if (zone.PendingSide != 0 && (zone.PendingBars >= BergAcceptPeriods || this.IsBergContested(zone)))
                         {
-                            zone.Side = zone.Span;
-                            zone.Priority++;
-                            zone.Span = 0;
-                            zone.Reach = 0;
-                            zone.Anchor = 0;
-                            zone.IsAlerted = false;
+                            zone.Side = zone.PendingSide;
+                            zone.AcceptanceCount++;
+                            zone.PendingSide = 0;
+                            zone.PendingBars = 0;
+                            zone.TestCount = 0;
+                            zone.IsConfirmed = false;
                         }
                     }
                     // IsViolated is true only while a crossing is pending and at least one bar has
                     // been counted.
-                    zone.IsViolated = zone.Span != 0 && zone.Reach > 0;
+                    zone.IsViolated = zone.PendingSide != 0 && zone.PendingBars > 0;
                     RefreshZoneLabels(zone);
-                    if (zone.Priority >= 2)
+                    if (zone.AcceptanceCount >= 2)
                     {
                         this.MarkZoneTested(record, zone, time);
                     }
@@ -794,14 +794,14 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         {
             // Only other visible, open, undeleted mountains count. They must start no earlier than
             // one period before the crossing began and lie beyond this zone on the breakout side.
-            System.DateTime since = zone.UpdatedAt.AddMinutes((double)(-PeriodMinutes));
+            System.DateTime since = zone.PendingSince.AddMinutes((double)(-PeriodMinutes));
             foreach (NORSAREL.SessionRecord record in sessions)
             {
                 foreach (NORSAREL.ProfileZone other in record.Zones)
                 {
-                    if (!object.ReferenceEquals(other, zone) && other.Kind == NORSAREL.ZoneKind.Berg && !other.IsFilled && !other.IsDeleted && other.IsLabelShown && !(other.StartTime < since))
+                    if (!object.ReferenceEquals(other, zone) && other.Kind == NORSAREL.ZoneKind.Berg && !other.IsFilled && !other.IsDeleted && other.IsRelevant && !(other.StartTime < since))
                     {
-                        if (zone.Span == -1 ? other.Top < zone.Bottom : other.Bottom > zone.Top)
+                        if (zone.PendingSide == -1 ? other.Top < zone.Bottom : other.Bottom > zone.Top)
                         {
                             return true;
                         }
@@ -830,7 +830,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                             {
                                 foreach (NORSAREL.ProfileZone other in later.Zones)
                                 {
-                                    if (other.Kind == NORSAREL.ZoneKind.Berg && other.IsLabelShown && !other.IsDeleted && other.LastBarIndex <= zone.Volume && other.Volume >= zone.LastBarIndex)
+                                    if (other.Kind == NORSAREL.ZoneKind.Berg && other.IsRelevant && !other.IsDeleted && other.BottomRow <= zone.TopRow && other.TopRow >= zone.BottomRow)
                                     {
                                         overlapped = true;
                                         break;
@@ -842,9 +842,9 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                             }
                         }
                         // The zone is redrawn only when its overlapped flag actually changes.
-                        if (overlapped != zone.IsSelected)
+                        if (overlapped != zone.IsCovered)
                         {
-                            zone.IsSelected = overlapped;
+                            zone.IsCovered = overlapped;
                             RefreshZoneLabels(zone);
                             if (ZonesEnabled && record.IsFinal)
                             {

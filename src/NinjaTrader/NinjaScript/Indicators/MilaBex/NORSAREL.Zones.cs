@@ -78,16 +78,16 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             String kindLabel;
             if (zone.Kind == ZoneKind.Berg)
             {
-                // Depth as a share of Offset, so Depth 3 and Offset 4 give 75%. An Offset of zero
-                // shows 100% and avoids dividing by zero.
-                int percent = zone.Offset > 0 ? (int)Math.Round(100.0 * zone.Depth / zone.Offset) : 100;
+                // PeakCount as a share of PocCount, so PeakCount 3 and PocCount 4 give 75%. A
+                // PocCount of zero shows 100% and avoids dividing by zero.
+                int percent = zone.PocCount > 0 ? (int)Math.Round(100.0 * zone.PeakCount / zone.PocCount) : 100;
                 // Side gives the side letter: positive is support, negative is resistance,
                 // zero is neither yet.
                 return String.Format(global::Localization.UiText.Localize("BERG {0} {1}{2}{3}{4}", "MTN {0} {1}{2}{3}{4}"), zone.Side > 0 ? "S" : zone.Side < 0 ? global::Localization.UiText.Localize("W", "R") : "B",
-                    zone.IsVisible ? "POC" : percent.ToString(CultureInfo.InvariantCulture) + "%",
-                    !zone.IsLabelShown ? global::Localization.UiText.Localize(" klein", " small") : "",
-                    zone.IsSelected ? global::Localization.UiText.Localize(" überdeckt", " covered") : "",
-                    zone.IsAlerted ? global::Localization.UiText.Localize(" best.", " conf.") : "");
+                    zone.ContainsPoc ? "POC" : percent.ToString(CultureInfo.InvariantCulture) + "%",
+                    !zone.IsRelevant ? global::Localization.UiText.Localize(" klein", " small") : "",
+                    zone.IsCovered ? global::Localization.UiText.Localize(" überdeckt", " covered") : "",
+                    zone.IsConfirmed ? global::Localization.UiText.Localize(" best.", " conf.") : "");
             }
             kindLabel = GetKindCode(zone.Kind);
             // A single star marks any tail. Two stars mark a tail at least ClusterMinLevels long.
@@ -443,7 +443,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         {
             if (zone.IsDeleted)
                 return false;
-            if (zone.Kind == ZoneKind.Berg && ((!zone.IsLabelShown && !ShowSmallBerge) || (zone.IsSelected && !ShowCoveredBerge)))
+            if (zone.Kind == ZoneKind.Berg && ((!zone.IsRelevant && !ShowSmallBerge) || (zone.IsCovered && !ShowCoveredBerge)))
                 return false;
             if (!IsKindEnabled(zone.Kind))
                 return false;
@@ -486,7 +486,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             {
                 // A Berg that is small or covered, and not yet tested, uses the small-Berg colour
                 // before its side colour.
-                if (!zone.IsFilled && (!zone.IsLabelShown || zone.IsSelected))
+                if (!zone.IsFilled && (!zone.IsRelevant || zone.IsCovered))
                     return BergSmallBrush;
                 return zone.Side > 0 ? BergSupportBrush : zone.Side < 0 ? BergResistBrush : BergBrush;
             }

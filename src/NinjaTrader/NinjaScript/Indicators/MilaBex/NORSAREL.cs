@@ -42,7 +42,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         private bool ZonesEnabled;
         private SimpleFont labelFont;
         private int CachedBarIndex;
-        private int barCounter;
+        private int bergSerial;
         private double barOpen;
         private SessionData lastSession;
         private string LastLongZoneName;
@@ -333,7 +333,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 seenKeys.Clear();
                 KnownZoneNames.Clear();
                 CachedBarIndex = 0;
-                barCounter = 0;
+                bergSerial = 0;
                 BiasInfo = new BiasReport();
                 lastProcessedBar = -2;
                 lastSession = null;
