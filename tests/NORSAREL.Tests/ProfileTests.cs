@@ -23,7 +23,7 @@ namespace NORSAREL.Tests
             Assert.True((bool)Harness.Get(record, "IsFinal"));
             Assert.False((bool)Harness.Get(record, "IsValid"));
             Assert.Null(h.Get("currentSession"));
-            Assert.Equal(7, Harness.Get(Harness.Get(record, "Profile"), "HighBar"));
+            Assert.Equal(7, Harness.Get(Harness.Get(record, "Profile"), "LastPeriod"));
             string[] zones = h.Zones().Select(ZoneKit.Show).ToArray();
             Assert.Contains("POC 108-108@09:00", zones);
             Assert.Contains("VAH 110-110@09:00", zones);
@@ -65,9 +65,9 @@ namespace NORSAREL.Tests
             Assert.Equal(2, h.Sessions.Count);
             object first = Harness.Get(h.Sessions[0], "Profile"), second = Harness.Get(h.Sessions[1], "Profile");
             Assert.Equal(new object[] { d.AddHours(22), d.AddHours(26), 7, 105.0, 100.0, d.AddHours(26), true },
-                new[] { "SessionEnd", "WindowStart2", "HighBar", "MaxPrice", "MinPrice", "WindowEnd2" }.Select(f => Harness.Get(first, f))
+                new[] { "SessionBegin", "SessionEnd", "LastPeriod", "MaxPrice", "MinPrice", "LastBarTime" }.Select(f => Harness.Get(first, f))
                     .Append(Harness.Get(h.Sessions[0], "IsFinal")));
-            Assert.Equal(d.AddHours(46), Harness.Get(second, "SessionEnd"));
+            Assert.Equal(d.AddHours(46), Harness.Get(second, "SessionBegin"));
             Assert.True((bool)Harness.Get(h.Sessions[1], "IsValid"));
             // The running session's zones are drawn as they form.
             Assert.True((bool)Harness.Get(h.Sessions[1], "IsFinal"));
@@ -77,10 +77,10 @@ namespace NORSAREL.Tests
         private static object Profile(params int[][] rows)
         {
             object data = ZoneKit.New("SessionData");
-            var byLevel = (Dictionary<int, List<int>>)Harness.Get(data, "BarsByLevel");
+            var byLevel = (Dictionary<int, List<int>>)Harness.Get(data, "PeriodsByLevel");
             for (int r = 0; r < rows.Length; r++)
                 if (rows[r].Length > 0) byLevel[100 + r] = rows[r].ToList();
-            ZoneKit.Put(data, "HighBar", rows.SelectMany(p => p).Max());
+            ZoneKit.Put(data, "LastPeriod", rows.SelectMany(p => p).Max());
             return data;
         }
 

@@ -96,13 +96,13 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 if (CountPrintsInRange(f, s, eLo, eHi) < BergMinPeriods)
                     continue;
                 // mLo and mHi stay at int.MaxValue and int.MinValue when no row in the range has
-                // entries in BarsByLevel.
+                // entries in PeriodsByLevel.
                 int max = 0, mLo = int.MaxValue, mHi = int.MinValue;
                 for (int i = eLo; i <= eHi; i++)
                 {
                     if (s.BucketCounts[i] > max) max = s.BucketCounts[i];
                     List<int> pl;
-                    if (f.BarsByLevel.TryGetValue(s.FirstBucket + i, out pl))
+                    if (f.PeriodsByLevel.TryGetValue(s.FirstBucket + i, out pl))
                         foreach (int v in pl) { if (v < mLo) mLo = v; if (v > mHi) mHi = v; }
                 }
                 result.Add(new[] { eLo, eHi, max, s.MaxBucket < eLo || s.MaxBucket > eHi ? 0 : 1, mLo, mHi });
@@ -162,7 +162,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             for (int i = eLo; i <= eHi; i++)
             {
                 List<int> pl;
-                if (f.BarsByLevel.TryGetValue(s.FirstBucket + i, out pl))
+                if (f.PeriodsByLevel.TryGetValue(s.FirstBucket + i, out pl))
                     foreach (int v in pl) seen.Add(v);
             }
             return seen.Count;
@@ -197,12 +197,12 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 if (source != null && !singles.Any(x => x != zone && x.IsLong == zone.IsLong
                         && (zone.IsLong ? x.Top <= zone.Bottom && x.Bottom >= source.Top : x.Bottom >= zone.Top && x.Top <= source.Bottom)))
                 {
-                    // Minutes from SessionEnd are converted to a period index. For example, 90
+                    // Minutes from SessionBegin are converted to a period index. For example, 90
                     // minutes with 30-minute periods gives 3.
-                    int shift = (int)Math.Round((zone.StartTime - profile.SessionEnd).TotalMinutes / PeriodMinutes);
+                    int shift = (int)Math.Round((zone.StartTime - profile.SessionBegin).TotalMinutes / PeriodMinutes);
                     double shiftPrice;
                     double span = source.Top - source.Bottom;
-                    if ((zone.IsLong ? profile.PriceByLevel.TryGetValue(shift, out shiftPrice) : profile.PriceSums.TryGetValue(shift, out shiftPrice)) && span > 0)
+                    if ((zone.IsLong ? profile.HighByPeriod.TryGetValue(shift, out shiftPrice) : profile.LowByPeriod.TryGetValue(shift, out shiftPrice)) && span > 0)
                     {
                         double dist = zone.IsLong ? shiftPrice - source.Top : source.Bottom - shiftPrice;
                         // The result is the distance past the source edge as a percentage of span
@@ -221,7 +221,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 {
                     RefreshZoneLabels(zone);
                     if (notify && record.IsFinal)
-                        DrawZoneIfVisible(record, zone, profile.WindowEnd2);
+                        DrawZoneIfVisible(record, zone, profile.LastBarTime);
                 }
             }
 
@@ -239,7 +239,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 target.SourceTop = match.SourceTop;
                 RefreshZoneLabels(target);
                 if (notify && record.IsFinal)
-                    DrawZoneIfVisible(record, target, profile.WindowEnd2);
+                    DrawZoneIfVisible(record, target, profile.LastBarTime);
             }
         }
         #endregion
@@ -320,10 +320,10 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             bool hasOpen = !double.IsNaN(currentSession.PocPrice);
             // The session is compared by reference, so a new SessionData object with equal values
             // still triggers a rebuild.
-            if (object.ReferenceEquals(lastSession, currentSession) && lastProcessedBar == currentSession.HighBar && lastHadIbClose == hasOpen)
+            if (object.ReferenceEquals(lastSession, currentSession) && lastProcessedBar == currentSession.LastPeriod && lastHadIbClose == hasOpen)
                 return;
             lastSession = currentSession;
-            lastProcessedBar = currentSession.HighBar;
+            lastProcessedBar = currentSession.LastPeriod;
             lastHadIbClose = hasOpen;
             BiasInfo = BuildReport(currentSession, currentDay);
         }
@@ -335,8 +335,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             // GetSetupName.
             for (int i = 0; i < 6; i++)
                 report.ZoneNames[i] = "–";
-            // Evaluation runs up to HighBar - 1; the HighBar period itself is never read.
-            int lastPeriod = session.HighBar - 1;
+            // Evaluation runs up to LastPeriod - 1; the last period itself is never read.
+            int lastPeriod = session.LastPeriod - 1;
             SessionRecord prior = GetDayByIndex(0);
             // The half-tick tolerance keeps a close exactly on a level from counting as a cross.
             double tol = TickSize * 0.5;
@@ -350,12 +350,12 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             // Long zones break below SourceBottom; others break above SourceTop.
             foreach (ProfileZone zone in day.Zones.Where(z => z.IsBreakout).OrderByDescending(z => z.StartTime))
             {
-                int start = (int)Math.Round((zone.StartTime - session.SessionEnd).TotalMinutes / PeriodMinutes);
+                int start = (int)Math.Round((zone.StartTime - session.SessionBegin).TotalMinutes / PeriodMinutes);
                 bool broken = false;
                 for (int k = start + 1; k <= lastPeriod && !broken; k++)
                 {
                     double close;
-                    if (session.TimeWeights.TryGetValue(k, out close))
+                    if (session.CloseByPeriod.TryGetValue(k, out close))
                         broken = zone.IsLong ? close < zone.SourceBottom - tol : close > zone.SourceTop + tol;
                 }
                 if (!broken)
@@ -385,7 +385,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 for (int k = session.EndIndex + IbPeriods; k <= lastPeriod; k++)
                 {
                     double close, high, low;
-                    if (!session.TimeWeights.TryGetValue(k, out close) || !session.PriceByLevel.TryGetValue(k, out high) || !session.PriceSums.TryGetValue(k, out low))
+                    if (!session.CloseByPeriod.TryGetValue(k, out close) || !session.HighByPeriod.TryGetValue(k, out high) || !session.LowByPeriod.TryGetValue(k, out low))
                         continue;
                     if (close > session.HighestHigh + tol)
                     {
@@ -429,8 +429,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             // Exactly one of a higher second high or a lower second low is needed. Both or neither
             // leaves no open-drive bias.
             if (session.IsFirstSession && !double.IsNaN(session.PocPrice) && lastPeriod >= openIndex + 1
-                && session.PriceByLevel.TryGetValue(openIndex, out firstHigh) && session.PriceByLevel.TryGetValue(openIndex + 1, out secondHigh)
-                && session.PriceSums.TryGetValue(openIndex, out firstLow) && session.PriceSums.TryGetValue(openIndex + 1, out secondLow))
+                && session.HighByPeriod.TryGetValue(openIndex, out firstHigh) && session.HighByPeriod.TryGetValue(openIndex + 1, out secondHigh)
+                && session.LowByPeriod.TryGetValue(openIndex, out firstLow) && session.LowByPeriod.TryGetValue(openIndex + 1, out secondLow))
             {
                 bool up = secondHigh > firstHigh + tol;
                 bool down = secondLow < firstLow - tol;
@@ -541,7 +541,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                         for (int k = session.EndIndex; k <= lastPeriod && spikeBias == 0; k++)
                         {
                             double close;
-                            if (!session.TimeWeights.TryGetValue(k, out close))
+                            if (!session.CloseByPeriod.TryGetValue(k, out close))
                                 continue;
                             if (close > spikeHigh + tol)
                             {

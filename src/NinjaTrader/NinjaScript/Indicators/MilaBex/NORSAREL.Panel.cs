@@ -140,7 +140,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			int rangeBias;
 			if (ShowOvernight && currentSession.IsOpenRange)
 			{
-				string text = FormatRangeText("Overnight", true, currentSession.SessionEnd, currentSession.FirstTimestamp, currentSession.MaxVolume, currentSession.MinVolume, price, out rangeBias);
+				string text = FormatRangeText("Overnight", true, currentSession.SessionBegin, currentSession.FirstTimestamp, currentSession.MaxVolume, currentSession.MinVolume, price, out rangeBias);
 				lines.Add(new LedgeRecord { Text = text, TextBrush = rangeBias == 0 ? OvernightBrush : BrushForBias(rangeBias) });
 			}
 			if (currentSession.IsRthOnly && currentSession.MaxDelta != double.MinValue)
@@ -458,8 +458,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
 			float rightEdge = ChartPanel.X + ChartPanel.W;
 			DateTime endTime = currentSession != null
-				? currentSession.WindowEnd2
-				: sessions.Count > 0 ? sessions[sessions.Count - 1].Profile.WindowEnd2 : DateTime.MaxValue;
+				? currentSession.LastBarTime
+				: sessions.Count > 0 ? sessions[sessions.Count - 1].Profile.LastBarTime : DateTime.MaxValue;
 
 			// smallest zone under the cursor wins, on a tie the younger one
 			ProfileZone hit = null;
@@ -546,7 +546,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			}
 			// It is redrawn only if the session still holds the zone after recalculation.
 			if (ZonesEnabled && record.Session.IsFinal && record.Session.Zones.Contains(record.Zone))
-				DrawZoneIfVisible(record.Session, record.Zone, currentSession != null ? currentSession.WindowEnd2 : record.Session.Profile.WindowEnd2);
+				DrawZoneIfVisible(record.Session, record.Zone, currentSession != null ? currentSession.LastBarTime : record.Session.Profile.LastBarTime);
 
 			Print(string.Format("NORSAREL {0}: {1} wiederhergestellt", Instrument.MasterInstrument.Name, record.Zone.Label));
 			RefreshAll();
@@ -568,7 +568,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		{
 			CollectExtendedZones();
 			if (currentSession != null)
-				RebuildPanel(currentSession.TotalVolume);
+				RebuildPanel(currentSession.LastClose);
 			ForceRefresh();
 		}
 		#endregion
@@ -577,10 +577,10 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		private BucketBuffer BuildProfile(SessionData data, bool developing)
 		{
 			BucketBuffer buffer = new BucketBuffer();
-			// BarsByLevel must not be empty, because Min and Max throw on an empty key set.
+			// PeriodsByLevel must not be empty, because Min and Max throw on an empty key set.
 			// Example: keys 100..104 give 5 rows.
-			buffer.FirstBucket = data.BarsByLevel.Keys.Min();
-			buffer.LastBucket = data.BarsByLevel.Keys.Max();
+			buffer.FirstBucket = data.PeriodsByLevel.Keys.Min();
+			buffer.LastBucket = data.PeriodsByLevel.Keys.Max();
 			int rows = buffer.LastBucket - buffer.FirstBucket + 1;
 			buffer.BucketCounts = new int[rows];
 			buffer.BucketIndexes = new int[rows];
@@ -588,7 +588,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			for (int row = 0; row < rows; row++)
 			{
 				List<int> periods;
-				if (data.BarsByLevel.TryGetValue(buffer.FirstBucket + row, out periods) && periods.Count > 0)
+				if (data.PeriodsByLevel.TryGetValue(buffer.FirstBucket + row, out periods) && periods.Count > 0)
 				{
 					buffer.BucketCounts[row] = periods.Count;
 					// Only the first listed period of a row is kept. -1 marks an empty row, which
@@ -665,8 +665,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			// that is the last period, or the last two with CheckAfterNextPeriod. A finished
 			// profile without that option has no limit.
 			int periodLimit = developing
-				? (CheckAfterNextPeriod ? data.HighBar - 1 : data.HighBar)
-				: (CheckAfterNextPeriod ? data.HighBar : int.MaxValue);
+				? (CheckAfterNextPeriod ? data.LastPeriod - 1 : data.LastPeriod)
+				: (CheckAfterNextPeriod ? data.LastPeriod : int.MaxValue);
 
 			// Counts bottom rows with at most one print. If every row qualifies, bottomTail equals
 			// rows and no tails or single prints are built.
@@ -682,7 +682,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 				int firstPeriod;
 				bool lastPeriodOnly;
 
-				GetLevelSummary(buffer, 0, bottomTail - 1, data.HighBar, out firstPeriod, out lastPeriodOnly);
+				GetLevelSummary(buffer, 0, bottomTail - 1, data.LastPeriod, out firstPeriod, out lastPeriodOnly);
 				// Example: with MinTailRows 2, bottom counts 1,1,3 give a tail over rows 0..1.
 				// Cursor is its top row and Steps its earliest period.
 				if (bottomTail >= MinTailRows && !(IgnoreLastPeriodTails && lastPeriodOnly) && !HasSignificantCount(buffer, 0, bottomTail - 1, periodLimit))
@@ -692,7 +692,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 					buffer.Steps = firstPeriod;
 				}
 
-				GetLevelSummary(buffer, rows - topTail, rows - 1, data.HighBar, out firstPeriod, out lastPeriodOnly);
+				GetLevelSummary(buffer, rows - topTail, rows - 1, data.LastPeriod, out firstPeriod, out lastPeriodOnly);
 				if (topTail >= MinTailRows && !(IgnoreLastPeriodTails && lastPeriodOnly) && !HasSignificantCount(buffer, rows - topTail, rows - 1, periodLimit))
 				{
 					buffer.IsReady = true;
@@ -701,7 +701,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 				}
 
 				// tails shorter than the minimum
-				GetLevelSummary(buffer, 0, bottomTail - 1, data.HighBar, out firstPeriod, out lastPeriodOnly);
+				GetLevelSummary(buffer, 0, bottomTail - 1, data.LastPeriod, out firstPeriod, out lastPeriodOnly);
 				// Tails of at least one row but shorter than MinTailRows only record their
 				// earliest period.
 				if (bottomTail >= 1 && bottomTail < MinTailRows && !(IgnoreLastPeriodTails && lastPeriodOnly) && !HasSignificantCount(buffer, 0, bottomTail - 1, periodLimit))
@@ -710,7 +710,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 					buffer.Revision = firstPeriod;
 				}
 
-				GetLevelSummary(buffer, rows - topTail, rows - 1, data.HighBar, out firstPeriod, out lastPeriodOnly);
+				GetLevelSummary(buffer, rows - topTail, rows - 1, data.LastPeriod, out firstPeriod, out lastPeriodOnly);
 				if (topTail >= 1 && topTail < MinTailRows && !(IgnoreLastPeriodTails && lastPeriodOnly) && !HasSignificantCount(buffer, rows - topTail, rows - 1, periodLimit))
 				{
 					buffer.IsInverted = true;
@@ -721,7 +721,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			AddLedges(data, buffer, periodLimit);
 
 			// Unlike periodLimit, this ignores CheckAfterNextPeriod.
-			int singlePrintLimit = developing ? data.HighBar - 1 : data.HighBar;
+			int singlePrintLimit = developing ? data.LastPeriod - 1 : data.LastPeriod;
 			if (bottomTail < rows)
 			{
 				int last = rows - 1 - topTail;
@@ -746,7 +746,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 					{
 						int firstPeriod;
 						bool lastPeriodOnly;
-						GetLevelSummary(buffer, row, end, data.HighBar, out firstPeriod, out lastPeriodOnly);
+						GetLevelSummary(buffer, row, end, data.LastPeriod, out firstPeriod, out lastPeriodOnly);
 						buffer.Ranges.Add(new int[] { row, end, firstPeriod });
 					}
 					row = end + 1;
@@ -759,7 +759,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
 		private void AddHiddenTails(SessionData data, BucketBuffer buffer, int rows, bool developing)
 		{
-			int periods = data.HighBar + 1;
+			int periods = data.LastPeriod + 1;
 			if (periods < 2)
 				return;
 
@@ -774,7 +774,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			for (int row = 0; row < rows; row++)
 			{
 				List<int> list;
-				if (!data.BarsByLevel.TryGetValue(buffer.FirstBucket + row, out list))
+				if (!data.PeriodsByLevel.TryGetValue(buffer.FirstBucket + row, out list))
 					continue;
 				foreach (int period in list)
 				{
@@ -789,7 +789,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
 			// Every checked period has a following period to compare with, and while developing
 			// the last period, which is still open, is never checked itself.
-			int lastPeriod = developing ? data.HighBar - 2 : data.HighBar - 1;
+			int lastPeriod = developing ? data.LastPeriod - 2 : data.LastPeriod - 1;
 			for (int period = 0; period <= lastPeriod; period++)
 			{
 				if (lowest[period] == int.MaxValue)
@@ -822,7 +822,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		{
 			// Unlike AddHiddenTails, the extremes here are bucket keys, not row offsets. Only
 			// periods below periodLimit take part.
-			int periods = Math.Min(data.HighBar + 1, periodLimit);
+			int periods = Math.Min(data.LastPeriod + 1, periodLimit);
 			if (periods < 2)
 				return;
 
@@ -834,7 +834,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 				highest[period] = int.MinValue;
 			}
 
-			foreach (KeyValuePair<int, List<int>> level in data.BarsByLevel)
+			foreach (KeyValuePair<int, List<int>> level in data.PeriodsByLevel)
 			{
 				foreach (int period in level.Value)
 				{
@@ -881,7 +881,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			if (period < 0)
 				return false;
 			List<int> list;
-			return data.BarsByLevel.TryGetValue(buffer.FirstBucket + row, out list) && list.Contains(period);
+			return data.PeriodsByLevel.TryGetValue(buffer.FirstBucket + row, out list) && list.Contains(period);
 		}
 
 		private static bool HasSignificantCount(BucketBuffer buffer, int from, int to, int limit)
@@ -918,16 +918,16 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			SessionData data = session.Profile;
 			BucketBuffer buffer = session.Buckets;
 			string tagPrefix = prefix + data.SessionKey + "_";
-			string day = data.SessionStart.ToString("dd.MM.");
+			string day = data.SessionDate.ToString("dd.MM.");
 
 			// Levels use the low price of their bucket and are made as zones of zero height.
 			double poc = GetBucketLowPrice(buffer.FirstBucket + buffer.MaxBucket);
 			double vah = GetBucketLowPrice(buffer.FirstBucket + buffer.LowLevel);
 			double val = GetBucketLowPrice(buffer.FirstBucket + buffer.HighLevel);
 
-			CreateZone(session, tagPrefix, ZoneKind.POC, 0, poc, poc, data.SessionEnd, suffix, day);
-			CreateZone(session, tagPrefix, ZoneKind.VAH, 0, vah, vah, data.SessionEnd, suffix, day);
-			CreateZone(session, tagPrefix, ZoneKind.VAL, 0, val, val, data.SessionEnd, suffix, day);
+			CreateZone(session, tagPrefix, ZoneKind.POC, 0, poc, poc, data.SessionBegin, suffix, day);
+			CreateZone(session, tagPrefix, ZoneKind.VAH, 0, vah, vah, data.SessionBegin, suffix, day);
+			CreateZone(session, tagPrefix, ZoneKind.VAL, 0, val, val, data.SessionBegin, suffix, day);
 		}
 		#endregion
 	}

@@ -33,18 +33,18 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             return DateTime.SpecifyKind(TimeZoneInfo.ConvertTime(wall, from, to), DateTimeKind.Unspecified);
         }
 
-        // First window whose start lies in the session [SessionEnd, WindowStart2). The start is
+        // First window whose start lies in the session [SessionBegin, SessionEnd). The start is
         // startTime's time of day in startZone, the end the next endTime time of day in endZone
         // after it. Both are returned in NinjaTrader time (TimeZoneInfo.Local).
         private static bool FindWindow(SessionData session, TimeZoneInfo startZone, DateTime startTime,
             TimeZoneInfo endZone, DateTime endTime, out DateTime start, out DateTime end)
         {
             // Zone dates differ from local dates by up to two days.
-            for (DateTime d = session.SessionEnd.Date.AddDays(-2); d <= session.WindowStart2.Date.AddDays(2); d = d.AddDays(1))
+            for (DateTime d = session.SessionBegin.Date.AddDays(-2); d <= session.SessionEnd.Date.AddDays(2); d = d.AddDays(1))
             {
                 DateTime wall = d + startTime.TimeOfDay;
                 start = ConvertZoneTime(wall, startZone, TimeZoneInfo.Local);
-                if (start < session.SessionEnd || start >= session.WindowStart2)
+                if (start < session.SessionBegin || start >= session.SessionEnd)
                     continue;
                 DateTime there = ConvertZoneTime(wall, startZone, endZone);
                 DateTime endWall = there.Date + endTime.TimeOfDay;
@@ -67,13 +67,13 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             {
                 session.FirstTimestamp = start;
                 session.LastTimestamp = end;
-                session.EndIndex = (int)((start - session.SessionEnd).TotalMinutes / PeriodMinutes);
-                session.IsRollover = session.WindowStart2 > end;
+                session.EndIndex = (int)((start - session.SessionBegin).TotalMinutes / PeriodMinutes);
+                session.IsRollover = session.SessionEnd > end;
                 // RTH-Teilprofil, Perioden ab RTH-Open.
                 session.Parent = new SessionData();
-                session.Parent.SessionEnd = start;
-                session.Parent.WindowStart2 = end;
-                session.Parent.SessionStart = session.SessionStart;
+                session.Parent.SessionBegin = start;
+                session.Parent.SessionEnd = end;
+                session.Parent.SessionDate = session.SessionDate;
                 session.Parent.SessionKey = session.SessionKey;
                 // Open Range: OpenRangeMinutes from the RTH open.
                 session.IsDeveloping = ShowOpenRange;
@@ -132,7 +132,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             if (session.IsFirstSession && barTime < session.FirstTimestamp)
                 session.IsOpenRange = true;
             if (session.IsOpenRange)
-                TrackRange(session.SessionEnd, session.FirstTimestamp, barTime, localTime, high, low, ref session.MaxVolume, ref session.MinVolume, ref done);
+                TrackRange(session.SessionBegin, session.FirstTimestamp, barTime, localTime, high, low, ref session.MaxVolume, ref session.MinVolume, ref done);
             if (session.IsRthOnly)
                 TrackRange(session.RthStart, session.RthEnd, barTime, localTime, high, low, ref session.MaxDelta, ref session.MinDelta, ref session.IsActive);
             if (session.HasSpikes)

@@ -22,29 +22,29 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
         private void UpdateSessionProfile(SessionData session, DateTime barTime, DateTime localTime, double high, double low, double close)
         {
-            double minutes = (barTime - session.SessionEnd).TotalMinutes;
+            double minutes = (barTime - session.SessionBegin).TotalMinutes;
             int period = Math.Max(0, (int)Math.Floor(minutes / PeriodMinutes));
-            if (period > session.HighBar) session.HighBar = period;
+            if (period > session.LastPeriod) session.LastPeriod = period;
             for (int level = GetPriceBucketIndex(low); level <= GetPriceBucketIndex(high); level++)
             {
                 List<int> periods;
-                if (!session.BarsByLevel.TryGetValue(level, out periods))
+                if (!session.PeriodsByLevel.TryGetValue(level, out periods))
                 {
-                    session.BarsByLevel[level] = periods = new List<int>();
+                    session.PeriodsByLevel[level] = periods = new List<int>();
                     // The minute of the session in which the row was first traded.
-                    session.VolumeByLevel[level] = (int)minutes;
+                    session.FirstMinuteByLevel[level] = (int)minutes;
                 }
                 if (!periods.Contains(period)) periods.Add(period);
             }
             // Per period: high, low and last close.
             double value;
-            session.PriceByLevel[period] = session.PriceByLevel.TryGetValue(period, out value) ? Math.Max(value, high) : high;
-            session.PriceSums[period] = session.PriceSums.TryGetValue(period, out value) ? Math.Min(value, low) : low;
-            session.TimeWeights[period] = close;
+            session.HighByPeriod[period] = session.HighByPeriod.TryGetValue(period, out value) ? Math.Max(value, high) : high;
+            session.LowByPeriod[period] = session.LowByPeriod.TryGetValue(period, out value) ? Math.Min(value, low) : low;
+            session.CloseByPeriod[period] = close;
             session.MaxPrice = Math.Max(session.MaxPrice, high);
             session.MinPrice = Math.Min(session.MinPrice, low);
-            session.TotalVolume = close;
-            session.WindowEnd2 = localTime;
+            session.LastClose = close;
+            session.LastBarTime = localTime;
         }
 
         private void CloseSession()
@@ -52,13 +52,13 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             SessionRecord record = currentDay;
             if (record == null || currentSession == null) return;
             // The last period closes once, as AdvanceProfileCursor closes the others.
-            if (currentSession.PocBar < currentSession.HighBar)
+            if (currentSession.ClosedPeriod < currentSession.LastPeriod)
             {
-                currentSession.PocBar = currentSession.HighBar;
-                ProcessProfileBar(currentSession, currentSession.HighBar);
+                currentSession.ClosedPeriod = currentSession.LastPeriod;
+                ProcessProfileBar(currentSession, currentSession.LastPeriod);
             }
             record.IsValid = false;
-            if (currentSession.BarsByLevel.Count > 0)
+            if (currentSession.PeriodsByLevel.Count > 0)
             {
                 record.Buckets = BuildProfile(currentSession, false);
                 ConfirmZones(record);
@@ -68,7 +68,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 ComputeSessionLevels(record);
                 if (ZonesEnabled)
                     foreach (ProfileZone zone in record.Zones)
-                        DrawZoneIfVisible(record, zone, currentSession.WindowEnd2);
+                        DrawZoneIfVisible(record, zone, currentSession.LastBarTime);
             }
             currentSession = null;
             currentDay = null;
@@ -83,12 +83,12 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             DateTime end = start.Date + WindowEnd.TimeOfDay;
             if (end <= start) end = end.AddDays(1);
             bool inside = barTime < end;
-            if (currentSession != null && (!inside || currentSession.SessionEnd != start)) CloseSession();
+            if (currentSession != null && (!inside || currentSession.SessionBegin != start)) CloseSession();
             if (!inside) return;
             if (currentSession == null)
             {
-                currentSession = new SessionData { SessionEnd = start, WindowStart2 = end, SessionStart = end.Date };
-                currentSession.SessionKey = currentSession.SessionStart.ToString("yyyyMMdd");
+                currentSession = new SessionData { SessionBegin = start, SessionEnd = end, SessionDate = end.Date };
+                currentSession.SessionKey = currentSession.SessionDate.ToString("yyyyMMdd");
                 StartNewProfile();
             }
             ProcessRunningBar(barTime, localTime, high, low, close);
@@ -97,20 +97,20 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         private static bool IsPeriodAtLevel(SessionData session, int level, int period)
         {
             List<int> periods;
-            return session.BarsByLevel.TryGetValue(level, out periods) && periods.Contains(period);
+            return session.PeriodsByLevel.TryGetValue(level, out periods) && periods.Contains(period);
         }
         #endregion
 
         #region Zonenbildung
         /// <summary>
         /// Runs once a period P has closed: provisional zones of the period before are confirmed
-        /// and the zones P forms are added. LowBar holds the last period handled.
+        /// and the zones P forms are added. ResolvedPeriod holds the last period handled.
         /// </summary>
         private void ResolveZones()
         {
             SessionData session = currentSession;
-            if (session == null || session.HighBar < 1 || session.LowBar >= session.HighBar - 1) return;
-            session.LowBar = session.HighBar - 1;
+            if (session == null || session.LastPeriod < 1 || session.ResolvedPeriod >= session.LastPeriod - 1) return;
+            session.ResolvedPeriod = session.LastPeriod - 1;
             ConfirmZones(currentDay);
             AddProfileZones(currentDay, BuildProfile(session, true), true, ShowProvisionalTails, new HashSet<ProfileZone>());
         }
@@ -132,7 +132,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         private void UpdateZones()
         {
             CheckLevelCrossings();
-            if (!ShowProvisionalTails || currentSession == null || currentSession.BarsByLevel.Count == 0) return;
+            if (!ShowProvisionalTails || currentSession == null || currentSession.PeriodsByLevel.Count == 0) return;
             HashSet<ProfileZone> seen = new HashSet<ProfileZone>();
             AddProfileZones(currentDay, BuildProfile(currentSession, true), false, true, seen);
             for (int i = currentDay.Zones.Count - 1; i >= 0; i--)
@@ -188,7 +188,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 if (zone != null) zone.IsStrong = gap[1] >= StrongLedgePeriods;
             }
             // A running session takes only closed periods; a double tail of P also needs P + 1 closed.
-            int lastPeriod = record.IsValid ? session.HighBar - 1 : session.HighBar;
+            int lastPeriod = record.IsValid ? session.LastPeriod - 1 : session.LastPeriod;
             AddDoubleTailZones(record, record.IsValid ? lastPeriod - 1 : lastPeriod, false);
             AddSinglePrintZones(record, lastPeriod - 1, false);
             AddBergZones(record, buckets, false);
@@ -209,7 +209,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             if (zone == null)
             {
                 if (!create) return null;
-                zone = CreateZone(record, "TELLETRO_" + session.SessionKey + "_", kind, record.BarCount++, low, high, start, "", session.SessionStart.ToString("dd.MM."));
+                zone = CreateZone(record, "TELLETRO_" + session.SessionKey + "_", kind, record.BarCount++, low, high, start, "", session.SessionDate.ToString("dd.MM."));
                 zone.IsProvisional = provisional;
                 RefreshZoneLabels(zone);
             }

@@ -348,11 +348,11 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         private class SessionData
         {
             public string SessionKey;
-            public DateTime SessionStart;
+            public DateTime SessionDate;
+            public DateTime SessionBegin;
             public DateTime SessionEnd;
-            public DateTime WindowStart2;
-            public DateTime WindowEnd2;
-            public double TotalVolume;
+            public DateTime LastBarTime;
+            public double LastClose;
             public bool IsComplete;
             public int StartIndex;
             public int EndIndex;
@@ -389,17 +389,18 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             public double ValPrice = double.NaN;
             public double OpenPrice = double.NaN;
             public double ClosePrice = double.NaN;
-            public int PocBar = -1;
-            public int HighBar = -1;
-            public int LowBar = -1;
+            public int ClosedPeriod = -1;
+            public int LastPeriod = -1;
+            public int ResolvedPeriod = -1;
             /// <summary>
-            /// Keyed by price level, so each level appears at most once per session.
+            /// The ...ByLevel maps are keyed by price level, so each level appears at most once per
+            /// session; the ...ByPeriod maps are keyed by period.
             /// </summary>
-            public Dictionary<int, int> VolumeByLevel = new Dictionary<int, int>();
-            public Dictionary<int, List<int>> BarsByLevel = new Dictionary<int, List<int>>();
-            public Dictionary<int, double> PriceByLevel = new Dictionary<int, double>();
-            public Dictionary<int, double> PriceSums = new Dictionary<int, double>();
-            public Dictionary<int, double> TimeWeights = new Dictionary<int, double>();
+            public Dictionary<int, int> FirstMinuteByLevel = new Dictionary<int, int>();
+            public Dictionary<int, List<int>> PeriodsByLevel = new Dictionary<int, List<int>>();
+            public Dictionary<int, double> HighByPeriod = new Dictionary<int, double>();
+            public Dictionary<int, double> LowByPeriod = new Dictionary<int, double>();
+            public Dictionary<int, double> CloseByPeriod = new Dictionary<int, double>();
             public bool IsFirstSession = true;
             public DateTime FirstTimestamp = DateTime.MinValue;
             public DateTime LastTimestamp = DateTime.MaxValue;

@@ -6,17 +6,17 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         private void ComputeSessionLevels(NORSAREL.SessionRecord record)
         {
             NORSAREL.SessionData session = record == null ? null : record.Profile;
-            if (session == null || session.Parent == null || session.IsClosedOut || session.Parent.BarsByLevel.Count == 0) {
+            if (session == null || session.Parent == null || session.IsClosedOut || session.Parent.PeriodsByLevel.Count == 0) {
                 return;
             }
             // The flag is set before any work, so the levels are computed at most once per
             // session, even when ShowRthLevels is off.
             session.IsClosedOut = true;
             NORSAREL.SessionData parent = session.Parent;
-            // HighBar is walked down to the highest period present in PriceByLevel. It stops at 0
+            // LastPeriod is walked down to the highest period present in HighByPeriod. It stops at 0
             // even when period 0 is missing.
-            while (parent.HighBar > 0 && !parent.PriceByLevel.ContainsKey(parent.HighBar)) {
-                parent.HighBar--;
+            while (parent.LastPeriod > 0 && !parent.HighByPeriod.ContainsKey(parent.LastPeriod)) {
+                parent.LastPeriod--;
             }
             NORSAREL.BucketBuffer buckets = this.BuildProfile(parent, false);
             record.ScratchBuckets = buckets;
@@ -32,16 +32,16 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             }
             // 3 Linien-Marken anlegen
             string prefix = "TELLETRO_" + session.SessionKey + "_";
-            string dayLabel = session.SessionStart.ToString("dd.MM.");
+            string dayLabel = session.SessionDate.ToString("dd.MM.");
             System.Collections.Generic.List<NORSAREL.ProfileZone> zones = new System.Collections.Generic.List<NORSAREL.ProfileZone>();
-            zones.Add(this.CreateZone(record, prefix, NORSAREL.ZoneKind.RthPOC, 0, session.ProfileHigh, session.ProfileHigh, parent.SessionEnd, "", dayLabel));
-            zones.Add(this.CreateZone(record, prefix, NORSAREL.ZoneKind.RthVAH, 0, session.ProfileLow, session.ProfileLow, parent.SessionEnd, "", dayLabel));
-            zones.Add(this.CreateZone(record, prefix, NORSAREL.ZoneKind.RthVAL, 0, session.MidPrice, session.MidPrice, parent.SessionEnd, "", dayLabel));
+            zones.Add(this.CreateZone(record, prefix, NORSAREL.ZoneKind.RthPOC, 0, session.ProfileHigh, session.ProfileHigh, parent.SessionBegin, "", dayLabel));
+            zones.Add(this.CreateZone(record, prefix, NORSAREL.ZoneKind.RthVAH, 0, session.ProfileLow, session.ProfileLow, parent.SessionBegin, "", dayLabel));
+            zones.Add(this.CreateZone(record, prefix, NORSAREL.ZoneKind.RthVAL, 0, session.MidPrice, session.MidPrice, parent.SessionBegin, "", dayLabel));
             // The zones are created regardless; they are drawn only when zones are enabled and the
             // record is final.
             if (ZonesEnabled && record.IsFinal) {
                 foreach (NORSAREL.ProfileZone zone in zones) {
-                    this.DrawZoneIfVisible(record, zone, session.WindowEnd2);
+                    this.DrawZoneIfVisible(record, zone, session.LastBarTime);
                 }
             }
         }
@@ -75,7 +75,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             if (!session.IsComplete) {
                 return global::Localization.UiText.Localize("Phase: RTH, IB läuft bis ", "Phase: RTH, IB running until ") + this.FormatTime(this.GetBarTime(session, session.EndIndex + IbPeriods));
             }
-            if (session.IsRollover && session.WindowEnd2 >= session.LastTimestamp) {
+            if (session.IsRollover && session.LastBarTime >= session.LastTimestamp) {
                 return global::Localization.UiText.Localize("Phase: nach RTH-Schluss (", "Phase: after RTH close (") + this.FormatTime(session.LastTimestamp) + ")";
             }
             return "Phase: RTH";
@@ -104,14 +104,14 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         // Spikes an den Profilrändern (nur in der letzten Periode gehandelte Einzelzeilen)
         private void AddSpikeZones(NORSAREL.SessionRecord record, NORSAREL.SessionData session, NORSAREL.BucketBuffer buckets)
         {
-            // At least two periods are needed, so HighBar must be 1 or more.
-            if (session == null || buckets == null || session.HighBar < 1) {
+            // At least two periods are needed, so LastPeriod must be 1 or more.
+            if (session == null || buckets == null || session.LastPeriod < 1) {
                 return;
             }
             int rowCount = buckets.LastBucket - buckets.FirstBucket + 1;
-            int lastPeriod = session.HighBar;
+            int lastPeriod = session.LastPeriod;
             string prefix = "TELLETRO_" + session.SessionKey + "_";
-            string dayLabel = session.SessionStart.ToString("dd.MM.");
+            string dayLabel = session.SessionDate.ToString("dd.MM.");
             int lowRows = 0;
             // This counts rows from the bottom that were traded by exactly one period, that period
             // being the last one.
@@ -203,8 +203,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             // tag not drawn again, together with its label.
             NORSAREL.DayReferenceContext context = new NORSAREL.DayReferenceContext();
             context.Names = new System.Collections.Generic.HashSet<string>();
-            if (ShowDayRefs && currentSession != null && currentSession.BarsByLevel.Count > 0) {
-                System.DateTime dayStart = currentSession.SessionEnd;
+            if (ShowDayRefs && currentSession != null && currentSession.PeriodsByLevel.Count > 0) {
+                System.DateTime dayStart = currentSession.SessionBegin;
                 if (!double.IsNaN(currentSession.PocPrice)) {
                     this.DrawReferenceLine("TELLETRO_REF_OPEN", "Open", this.GetBarTime(currentSession, currentSession.EndIndex), endTime, currentSession.PocPrice, DayRefBrush, NinjaTrader.Gui.DashStyleHelper.DashDot, context.Names);
                 }
@@ -226,7 +226,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                     this.DrawReferenceLine("TELLETRO_REF_RPDL", global::Localization.UiText.Localize("VT RTH Tief", "PD RTH Low"), dayStart, endTime, currentSession.AverageVolume, RthLevelBrush, NinjaTrader.Gui.DashStyleHelper.DashDotDot, context.Names);
                 }
             }
-            if (currentSession != null && currentSession.BarsByLevel.Count > 0) {
+            if (currentSession != null && currentSession.PeriodsByLevel.Count > 0) {
                 if (ShowOvernight && currentSession.IsOpenRange) {
                     this.DrawReferenceLine("TELLETRO_REF_ONH", global::Localization.UiText.Localize("ON Hoch", "ON High"), currentSession.FirstTimestamp, endTime, currentSession.MaxVolume, OvernightBrush, NinjaTrader.Gui.DashStyleHelper.DashDot, context.Names);
                     this.DrawReferenceLine("TELLETRO_REF_ONL", global::Localization.UiText.Localize("ON Tief", "ON Low"), currentSession.FirstTimestamp, endTime, currentSession.MinVolume, OvernightBrush, NinjaTrader.Gui.DashStyleHelper.DashDot, context.Names);
@@ -379,7 +379,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                         zone.MarkCount = touches;
                         RefreshZoneLabels(zone);
                         if (draw && record.IsFinal) {
-                            this.DrawZoneIfVisible(record, zone, record.Profile.WindowEnd2);
+                            this.DrawZoneIfVisible(record, zone, record.Profile.LastBarTime);
                         }
                     }
                 }
@@ -397,7 +397,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 lowest[i] = int.MaxValue;
                 highest[i] = int.MinValue;
             }
-            foreach (System.Collections.Generic.KeyValuePair<int, System.Collections.Generic.List<int>> entry in session.BarsByLevel) {
+            foreach (System.Collections.Generic.KeyValuePair<int, System.Collections.Generic.List<int>> entry in session.PeriodsByLevel) {
                 foreach (int period in entry.Value) {
                     if (period >= 0 && period < count) {
                         if (entry.Key < lowest[period]) {
@@ -423,11 +423,11 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 return;
             }
             int[] lowest, highest;
-            this.ComputeRowExtremes(session, session.HighBar + 1, out lowest, out highest);
+            this.ComputeRowExtremes(session, session.LastPeriod + 1, out lowest, out highest);
             foreach (NORSAREL.ProfileZone tail in tails) {
                 bool buying;
-                System.TimeSpan offset = tail.StartTime - session.SessionEnd;
-                // The tail's period is its minutes after SessionEnd divided by PeriodMinutes,
+                System.TimeSpan offset = tail.StartTime - session.SessionBegin;
+                // The tail's period is its minutes after SessionBegin divided by PeriodMinutes,
                 // rounded. Example: 90 minutes with PeriodMinutes 30 gives period 3. Only later
                 // periods, up to lastPeriod, can form the second tail.
                 int tailPeriod = (int)System.Math.Round(offset.TotalMinutes / PeriodMinutes);
@@ -476,10 +476,10 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                                     // and 118–120 selling.
                                     bottomRow = buying ? edge : edge - rows + 1;
                                     topRow = buying ? edge + rows - 1 : edge;
-                                    zone = this.CreateZone(record, "TELLETRO_" + session.SessionKey + "_", candidate.Kind, record.BarCount++, GetBucketLowPrice(bottomRow), GetBucketHighPrice(topRow), this.GetBarTime(session, period), "", session.SessionStart.ToString("dd.MM."));
+                                    zone = this.CreateZone(record, "TELLETRO_" + session.SessionKey + "_", candidate.Kind, record.BarCount++, GetBucketLowPrice(bottomRow), GetBucketHighPrice(topRow), this.GetBarTime(session, period), "", session.SessionDate.ToString("dd.MM."));
                                     zone.PeriodKey = candidate.Session;
                                     if (draw && record.IsFinal) {
-                                        this.DrawZoneIfVisible(record, zone, session.WindowEnd2);
+                                        this.DrawZoneIfVisible(record, zone, session.LastBarTime);
                                     }
                                 }
                             }
@@ -497,7 +497,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 return;
             }
             int[] lowest, highest;
-            this.ComputeRowExtremes(session, session.HighBar + 1, out lowest, out highest);
+            this.ComputeRowExtremes(session, session.LastPeriod + 1, out lowest, out highest);
             for (int period = 1; period <= lastPeriod; period++) {
                 // The period must span at least MinSinglePrintRows + 2 rows, because a run
                 // touching the period's lowest or highest row is rejected below.
@@ -540,13 +540,13 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                             double mid = (filter.Low + filter.High) / 2;
                             double previousMid = double.NaN, nextMid = double.NaN;
                             double first, second;
-                            // Each neighbour's midpoint averages its PriceByLevel and PriceSums
+                            // Each neighbour's midpoint averages its HighByPeriod and LowByPeriod
                             // entries. A neighbour that is missing from either dictionary stays
                             // NaN.
-                            if (session.PriceByLevel.TryGetValue(period - 1, out first) && session.PriceSums.TryGetValue(period - 1, out second)) {
+                            if (session.HighByPeriod.TryGetValue(period - 1, out first) && session.LowByPeriod.TryGetValue(period - 1, out second)) {
                                 previousMid = (first + second) / 2;
                             }
-                            if (session.PriceByLevel.TryGetValue(period + 1, out first) && session.PriceSums.TryGetValue(period + 1, out second)) {
+                            if (session.HighByPeriod.TryGetValue(period + 1, out first) && session.LowByPeriod.TryGetValue(period + 1, out second)) {
                                 nextMid = (first + second) / 2;
                             }
                             bool upward;
@@ -564,12 +564,12 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                                 upward = !double.IsNaN(previousMid) && previousMid < mid;
                             }
 
-                            NORSAREL.ProfileZone zone = this.CreateZone(record, "TELLETRO_" + session.SessionKey + "_", NORSAREL.ZoneKind.HiddenSinglePrint, record.BarCount++, filter.Low, filter.High, this.GetBarTime(session, period), "", session.SessionStart.ToString("dd.MM."));
+                            NORSAREL.ProfileZone zone = this.CreateZone(record, "TELLETRO_" + session.SessionKey + "_", NORSAREL.ZoneKind.HiddenSinglePrint, record.BarCount++, filter.Low, filter.High, this.GetBarTime(session, period), "", session.SessionDate.ToString("dd.MM."));
                             zone.PeriodKey = filter.Session;
                             zone.IsLong = upward;
                             RefreshZoneLabels(zone);
                             if (draw && record.IsFinal) {
-                                this.DrawZoneIfVisible(record, zone, session.WindowEnd2);
+                                this.DrawZoneIfVisible(record, zone, session.LastBarTime);
                             }
                         }
                     }
@@ -581,7 +581,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         private static bool IsIsolatedTpo(NORSAREL.SessionData session, int level, int period)
         {
             System.Collections.Generic.List<int> periods;
-            if (!session.BarsByLevel.TryGetValue(level, out periods) || !periods.Contains(period)) {
+            if (!session.PeriodsByLevel.TryGetValue(level, out periods) || !periods.Contains(period)) {
                 return false;
             }
             // A row is isolated when it was traded in this period but in neither neighbour period.
@@ -595,7 +595,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         private static bool HasTpoBelow(NORSAREL.SessionData session, int level, int period)
         {
             System.Collections.Generic.List<int> periods;
-            if (!session.BarsByLevel.TryGetValue(level, out periods)) {
+            if (!session.PeriodsByLevel.TryGetValue(level, out periods)) {
                 return false;
             }
             foreach (int p in periods) {
@@ -623,7 +623,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 record.Zones.Remove(old);
             }
             int peakCount = buckets.BucketCounts[buckets.MaxBucket];
-            string dayLabel = session.SessionStart.ToString("dd.MM.");
+            string dayLabel = session.SessionDate.ToString("dd.MM.");
             System.Collections.Generic.List<NORSAREL.ProfileZone> newBergs = new System.Collections.Generic.List<NORSAREL.ProfileZone>();
             foreach (int[] mountain in this.FindMountains(session, buckets))
             {
@@ -695,7 +695,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 RefreshZoneLabels(zone);
                 if (draw && record.IsFinal)
                 {
-                    this.DrawZoneIfVisible(record, zone, session.WindowEnd2);
+                    this.DrawZoneIfVisible(record, zone, session.LastBarTime);
                 }
             }
             // Breakout tracking gets only the new mountains that are not filled.
@@ -848,7 +848,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                             RefreshZoneLabels(zone);
                             if (ZonesEnabled && record.IsFinal)
                             {
-                                this.DrawZoneIfVisible(record, zone, currentSession != null ? currentSession.WindowEnd2 : record.Profile.WindowEnd2);
+                                this.DrawZoneIfVisible(record, zone, currentSession != null ? currentSession.LastBarTime : record.Profile.LastBarTime);
                             }
                         }
                     }

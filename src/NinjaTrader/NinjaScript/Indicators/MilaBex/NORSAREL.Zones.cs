@@ -45,7 +45,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             zone.DayLabel       = dayLabel;
             // A zone is never tested against bars at or before CreatedAt. Without a current
             // session it gets MinValue, so no bar is excluded.
-            zone.CreatedAt      = currentSession != null ? currentSession.WindowEnd2 : DateTime.MinValue;
+            zone.CreatedAt      = currentSession != null ? currentSession.LastBarTime : DateTime.MinValue;
             zone.Label          = String.Format("{0}{1} {2}", label, BuildZoneLabel(zone), dayLabel);
             zone.PlainLabel     = zone.Label;
             session.Zones.Add(zone);
@@ -53,20 +53,20 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         }
 
         /// <summary>
-        /// Compares the volume at the first populated bucket scanned up from lowBucket with the
-        /// first one scanned down from highBucket.
+        /// Compares the minute first traded at the first populated bucket scanned up from lowBucket
+        /// with the first one scanned down from highBucket.
         /// </summary>
         private bool ResolveSessionBias(SessionData profile, int lowBucket, int highBucket, double midPrice)
         {
             int first = -1, last = -1;
             // The loop step resets first to -1 because a failed TryGetValue writes 0 into it.
             // Without that, the first < 0 test would end the scan at the first empty bucket.
-            for (int i = lowBucket; i <= highBucket && first < 0; first = -1, i++) if (profile.VolumeByLevel.TryGetValue(i, out first)) break;
-            for (int i = highBucket; i >= lowBucket && last < 0; last = -1, i--) if (profile.VolumeByLevel.TryGetValue(i, out last)) break;
-            // If no bucket was found, or both scans hit the same volume, the fallback below
+            for (int i = lowBucket; i <= highBucket && first < 0; first = -1, i++) if (profile.FirstMinuteByLevel.TryGetValue(i, out first)) break;
+            for (int i = highBucket; i >= lowBucket && last < 0; last = -1, i--) if (profile.FirstMinuteByLevel.TryGetValue(i, out last)) break;
+            // If no bucket was found, or both scans hit the same minute, the fallback below
             // decides.
             if (first >= 0 && last >= 0 && first != last) return last > first;
-            return profile.TotalVolume >= midPrice;
+            return profile.LastClose >= midPrice;
         }
 
         private string BuildZoneLabel(ProfileZone zone)
@@ -206,11 +206,11 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         private void AdvanceProfileCursor()
         {
             if (currentSession == null) return;
-            // Handles the bar before HighBar, only once per index, since PocBar remembers the last
-            // one handled.
-            int ci = currentSession.HighBar - 1;
-            if (ci < 0 || currentSession.PocBar >= ci) return;
-            currentSession.PocBar = ci;
+            // Handles the period before LastPeriod, only once per index, since ClosedPeriod remembers
+            // the last one handled.
+            int ci = currentSession.LastPeriod - 1;
+            if (ci < 0 || currentSession.ClosedPeriod >= ci) return;
+            currentSession.ClosedPeriod = ci;
             ProcessProfileBar(currentSession, ci);
         }
 
@@ -218,11 +218,11 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         {
             double barClose, barHigh, barLow;
             // Nothing happens unless all three maps hold this index.
-            if (!session.TimeWeights.TryGetValue(ci, out barClose) || !session.PriceByLevel.TryGetValue(ci, out barHigh) || !session.PriceSums.TryGetValue(ci, out barLow))
+            if (!session.CloseByPeriod.TryGetValue(ci, out barClose) || !session.HighByPeriod.TryGetValue(ci, out barHigh) || !session.LowByPeriod.TryGetValue(ci, out barLow))
                 return;
             // The bar's end time, clamped so no test is stamped after the session window.
             DateTime time = GetBarTime(session, ci + 1);
-            if (time > session.WindowEnd2) time = session.WindowEnd2;
+            if (time > session.LastBarTime) time = session.LastBarTime;
             // Order matters: the traverse test, then the close test, then Berg acceptance, then
             // overlap marking. This way Bergs see the bar after the zones have been settled.
             if (BreakOnTraverse)
@@ -346,7 +346,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             // Rebuilds the developing profile from scratch on each call. Its zones are drawn with
             // the developing style, and their ids go into seenKeys.
             HashSet<string> alive = new HashSet<string>();
-            if (ShowDeveloping && currentSession != null && currentSession.BarsByLevel.Count > 0)
+            if (ShowDeveloping && currentSession != null && currentSession.PeriodsByLevel.Count > 0)
             {
                 SessionRecord developing = new SessionRecord();
                 developing.Profile = currentSession;
@@ -433,7 +433,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             // Without extension, a zone ends at the session window end whether or not it was
             // tested.
             if (!ExtendZones)
-                return session.Profile.WindowEnd2;
+                return session.Profile.LastBarTime;
             if (!zone.IsFilled)
                 return time;
             return zone.TestedAt;
@@ -575,9 +575,9 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         /// </summary>
         private double GetBucketHighPrice(int bucket) { return Instrument.MasterInstrument.RoundToTickSize((bucket + 1) * highPrice - TickSize); }
         /// <summary>
-        /// Bar 0 sits at SessionEnd, and with PeriodMinutes 30, bar 3 is 90 minutes later.
+        /// Bar 0 sits at SessionBegin, and with PeriodMinutes 30, bar 3 is 90 minutes later.
         /// </summary>
-        private DateTime GetBarTime(SessionData session, int bar) { return session.SessionEnd.AddMinutes(bar * PeriodMinutes); }
+        private DateTime GetBarTime(SessionData session, int bar) { return session.SessionBegin.AddMinutes(bar * PeriodMinutes); }
 
         /// <summary>
         /// Invariant culture keeps a decimal point whatever the machine's locale.

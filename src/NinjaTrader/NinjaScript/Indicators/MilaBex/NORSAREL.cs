@@ -646,13 +646,13 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 // which matches bar stamps that mark the close.
                 sessionIterator.GetNextSession(localTime, true);
                 currentSession = new SessionData();
-                currentSession.SessionEnd = sessionIterator.ActualSessionBegin;
-                currentSession.WindowStart2 = sessionIterator.ActualSessionEnd;
-                // The key is the calendar date of WindowStart2 formatted as yyyyMMdd. A session
+                currentSession.SessionBegin = sessionIterator.ActualSessionBegin;
+                currentSession.SessionEnd = sessionIterator.ActualSessionEnd;
+                // The key is the calendar date of SessionEnd formatted as yyyyMMdd. A session
                 // that opens in the evening is therefore filed under the date on which that
                 // boundary falls.
-                currentSession.SessionStart = currentSession.WindowStart2.Date;
-                currentSession.SessionKey = currentSession.SessionStart.ToString("yyyyMMdd");
+                currentSession.SessionDate = currentSession.SessionEnd.Date;
+                currentSession.SessionKey = currentSession.SessionDate.ToString("yyyyMMdd");
                 StartNewProfile();
             }
             // Minute bars that arrive before the first session start are not assigned to any
@@ -674,9 +674,9 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             RefreshReport();
             AdvanceProfileCursor();
 
-            // A bar stamped at or after WindowStart2 closes the session on that bar, instead of
+            // A bar stamped at or after SessionEnd closes the session on that bar, instead of
             // waiting for the next session's first bar.
-            if (localTime >= currentSession.WindowStart2)
+            if (localTime >= currentSession.SessionEnd)
                 CloseSession();
         }
         #endregion
