@@ -46,19 +46,19 @@ namespace NORSAREL.Tests
             h.Bar(Jan(15, 9, 31), 105, 105.5, 104.75, 105.25);
             h.Period(Jan(15, 9, 44), 104.5, 106);   // last Open Range minute, closing at its end
             Assert.True(S<bool>(h, "IsProvisional"));
-            Assert.False(S<bool>(h, "IsComplete"));
+            Assert.False(S<bool>(h, "IsIbComplete"));
             h.Period(Jan(15, 9, 45), 103, 107);
             h.Period(Jan(15, 10, 29), 102.5, 107.25); // last IB minute
             h.Period(Jan(15, 10, 30), 100, 109.5);
 
-            Assert.Equal(105, S<double>(h, "PocPrice"));
-            Assert.Equal(Jan(15, 9, 30), S<DateTime>(h, "FirstTimestamp"));
+            Assert.Equal(105, S<double>(h, "RthOpenPrice"));
+            Assert.Equal(Jan(15, 9, 30), S<DateTime>(h, "RthOpenTime"));
             Range(h, "MaxVolume", "MinVolume", 108.5, 100.5);
             Range(h, "MaxDelta", "MinDelta", 106, 103);
             Range(h, "MaxRange", "MinRange", 105.75, 104.25);
             Range(h, "MaxGap", "MinGap", 106, 104.5);
-            Range(h, "HighestHigh", "LowestLow", 107.25, 102.5);
-            foreach (string done in new[] { "IsActive", "HasTails", "IsProvisional", "IsComplete" })
+            Range(h, "IbHigh", "IbLow", 107.25, 102.5);
+            foreach (string done in new[] { "IsActive", "HasTails", "IsProvisional", "IsIbComplete" })
                 Assert.True(S<bool>(h, done), done);
         }
 
@@ -77,7 +77,7 @@ namespace NORSAREL.Tests
             Assert.Equal(Harness.Et(2025, 3, day, europeHour), S<DateTime>(h, "EarliestBar"));
             Assert.Equal(Harness.Et(2025, 3, day, europeHour + 1), S<DateTime>(h, "LatestBar"));
             Assert.Equal(Harness.Et(2025, 3, day - 1, asiaEndHour, 30), S<DateTime>(h, "RthEnd"));
-            Assert.Equal(Harness.Et(2025, 3, day, 9, 30), S<DateTime>(h, "FirstTimestamp"));
+            Assert.Equal(Harness.Et(2025, 3, day, 9, 30), S<DateTime>(h, "RthOpenTime"));
             // The 03:30 ET bar is in the window only before the gap; a window without prices
             // stays open at its start values.
             bool inside = europeHour == 3;
@@ -103,9 +103,9 @@ namespace NORSAREL.Tests
             h.Period(Jan(14, 10, 30), 100, 101.75);
             h.Period(Jan(14, 18), 100.5, 101);
 
-            Range(h, "VahPrice", "ValPrice", 102.75, 99);
-            Range(h, "MedianPrice", "AverageVolume", 101.75, 100);
-            Range(h, "SpreadPrice", "MeanPrice", 101, 100);
+            Range(h, "PriorHigh", "PriorLow", 102.75, 99);
+            Range(h, "PriorRthHigh", "PriorRthLow", 101.75, 100);
+            Range(h, "PriorRthVah", "PriorRthVal", 101, 100);
         }
 
         [Fact]

@@ -169,7 +169,7 @@ namespace NORSAREL.Tests
             Assert.Equal(0, r.NoteBias[r.Notes.IndexOf("spike zone 111–112 is target (V3-S04)")]);
 
             // An open below the spike zone agrees with the VA trend and is a bias.
-            Put(h.Get("currentSession"), "PocPrice", 110.5);
+            Put(h.Get("currentSession"), "RthOpenPrice", 110.5);
             r = Build(h);
             Assert.Equal((-1, "SHORT – Open below spike zone 111–112"), (r.Bias[5], r.Names[5]));
         }

@@ -317,7 +317,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         {
             if (currentSession == null)
                 return;
-            bool hasOpen = !double.IsNaN(currentSession.PocPrice);
+            bool hasOpen = !double.IsNaN(currentSession.RthOpenPrice);
             // The session is compared by reference, so a new SessionData object with equal values
             // still triggers a rebuild.
             if (object.ReferenceEquals(lastSession, currentSession) && lastProcessedBar == currentSession.LastPeriod && lastHadIbClose == hasOpen)
@@ -377,36 +377,36 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
             // IB-Ausbruch
             string ibFake = null;
-            if (session.IsComplete)
+            if (session.IsIbComplete)
             {
                 // There is no break, so the last qualifying period decides. A close beyond the IB
                 // clears an earlier fake note, but a later wick-only break sets it again. Periods
                 // missing close, high or low are skipped.
-                for (int k = session.EndIndex + IbPeriods; k <= lastPeriod; k++)
+                for (int k = session.RthOpenPeriod + IbPeriods; k <= lastPeriod; k++)
                 {
                     double close, high, low;
                     if (!session.CloseByPeriod.TryGetValue(k, out close) || !session.HighByPeriod.TryGetValue(k, out high) || !session.LowByPeriod.TryGetValue(k, out low))
                         continue;
-                    if (close > session.HighestHigh + tol)
+                    if (close > session.IbHigh + tol)
                     {
                         report.ZoneIndexes[2] = 1;
                         ibFake = null;
-                        report.ZoneNames[2] = UiText.Localize("LONG – Schluss über IB High ", "LONG – close above IB High ") + FormatPrice(session.HighestHigh)
+                        report.ZoneNames[2] = UiText.Localize("LONG – Schluss über IB High ", "LONG – close above IB High ") + FormatPrice(session.IbHigh)
                             + " (" + FormatTime(GetBarTime(session, k)) + ")";
                     }
-                    else if (close < session.LowestLow - tol)
+                    else if (close < session.IbLow - tol)
                     {
                         report.ZoneIndexes[2] = -1;
                         ibFake = null;
-                        report.ZoneNames[2] = UiText.Localize("SHORT – Schluss unter IB Low ", "SHORT – close below IB Low ") + FormatPrice(session.LowestLow)
+                        report.ZoneNames[2] = UiText.Localize("SHORT – Schluss unter IB Low ", "SHORT – close below IB Low ") + FormatPrice(session.IbLow)
                             + " (" + FormatTime(GetBarTime(session, k)) + ")";
                     }
-                    else if (high > session.HighestHigh + tol)
+                    else if (high > session.IbHigh + tol)
                     {
                         ibFake = UiText.Localize("IB Fake oben (", "IB Fake up (") + FormatTime(GetBarTime(session, k))
                             + UiText.Localize(") – Gegenrichtung wahrscheinlich", ") – counter-move likely");
                     }
-                    else if (low < session.LowestLow - tol)
+                    else if (low < session.IbLow - tol)
                     {
                         ibFake = UiText.Localize("IB Fake unten (", "IB Fake down (") + FormatTime(GetBarTime(session, k))
                             + UiText.Localize(") – Gegenrichtung wahrscheinlich", ") – counter-move likely");
@@ -414,8 +414,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 }
                 if (report.ZoneIndexes[2] != 0)
                     flipIb = UiText.Localize("kippt bei Schluss ", "flips on close ") + (report.ZoneIndexes[2] == 1
-                        ? UiText.Localize("unter IB Low ", "below IB Low ") + FormatPrice(session.LowestLow)
-                        : UiText.Localize("über IB High ", "above IB High ") + FormatPrice(session.HighestHigh));
+                        ? UiText.Localize("unter IB Low ", "below IB Low ") + FormatPrice(session.IbLow)
+                        : UiText.Localize("über IB High ", "above IB High ") + FormatPrice(session.IbHigh));
             }
             else
                 report.ZoneNames[2] = DescribeIbStatus(session);
@@ -424,11 +424,11 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             int structureBias = 0;
             DateTime structureTime = DateTime.MinValue;
             string structureText = "";
-            int openIndex = session.EndIndex;
+            int openIndex = session.RthOpenPeriod;
             double firstHigh, secondHigh, firstLow, secondLow;
             // Exactly one of a higher second high or a lower second low is needed. Both or neither
             // leaves no open-drive bias.
-            if (session.IsFirstSession && !double.IsNaN(session.PocPrice) && lastPeriod >= openIndex + 1
+            if (session.HasRth && !double.IsNaN(session.RthOpenPrice) && lastPeriod >= openIndex + 1
                 && session.HighByPeriod.TryGetValue(openIndex, out firstHigh) && session.HighByPeriod.TryGetValue(openIndex + 1, out secondHigh)
                 && session.LowByPeriod.TryGetValue(openIndex, out firstLow) && session.LowByPeriod.TryGetValue(openIndex + 1, out secondLow))
             {
@@ -473,10 +473,10 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                     report.ZoneNames[3] = GetBiasName(structureBias) + " – " + structureText;
                 }
             }
-            else if (!session.IsFirstSession || double.IsNaN(session.PocPrice) || lastPeriod < openIndex + 1)
+            else if (!session.HasRth || double.IsNaN(session.RthOpenPrice) || lastPeriod < openIndex + 1)
             {
-                report.ZoneNames[3] = UiText.Localize("– kein Tail an Marke; Open Drive ", "– no Tail at mark; Open Drive ") + (session.IsFirstSession
-                    ? UiText.Localize("ab ", "from ") + UiText.Localize("RTH-Open ", "RTH open ") + FormatTime(session.FirstTimestamp) + UiText.Localize(" + 2 Perioden", " + 2 periods")
+                report.ZoneNames[3] = UiText.Localize("– kein Tail an Marke; Open Drive ", "– no Tail at mark; Open Drive ") + (session.HasRth
+                    ? UiText.Localize("ab ", "from ") + UiText.Localize("RTH-Open ", "RTH open ") + FormatTime(session.RthOpenTime) + UiText.Localize(" + 2 Perioden", " + 2 periods")
                     : UiText.Localize("inaktiv (keine RTH-Session)", "inactive (no RTH session)"));
             }
 
@@ -485,7 +485,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             double priorVal = GetZonePrice(prior, ZoneKind.VAL);
             if (prior == null)
                 report.ZoneNames[4] = UiText.Localize("– Vortag nicht geladen (mehr Tage laden)", "– prior day not loaded (load more days)");
-            else if (!session.IsComplete && (!VaTrendEarly || lastPeriod < IbPeriods - 1))
+            else if (!session.IsIbComplete && (!VaTrendEarly || lastPeriod < IbPeriods - 1))
                 report.ZoneNames[4] = UiText.Localize("– wird ab Schluss der IB bewertet", "– evaluated from IB close");
             else if (!double.IsNaN(priorVah) && !double.IsNaN(priorVal))
             {
@@ -505,15 +505,15 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                             + UiText.Localize(" als gestern", " than yesterday"))
                     + UiText.Localize(" (heute ", " (today ") + FormatPrice(val) + "–" + FormatPrice(vah)
                     + UiText.Localize(", gestern ", ", yesterday ") + FormatPrice(priorVal) + "–" + FormatPrice(priorVah) + ")"
-                    + (session.IsComplete ? "" : UiText.Localize(" – vorläufig, vor der RTH-IB", " – provisional, before the RTH IB"));
+                    + (session.IsIbComplete ? "" : UiText.Localize(" – vorläufig, vor der RTH-IB", " – provisional, before the RTH IB"));
             }
 
             // Spike-Open
             if (prior == null)
                 report.ZoneNames[5] = UiText.Localize("– Vortag nicht geladen (mehr Tage laden)", "– prior day not loaded (load more days)");
-            else if (double.IsNaN(session.PocPrice))
+            else if (double.IsNaN(session.RthOpenPrice))
                 report.ZoneNames[5] = DescribeSessionStatus(session);
-            if (prior != null && !double.IsNaN(session.PocPrice))
+            if (prior != null && !double.IsNaN(session.RthOpenPrice))
             {
                 List<ProfileZone> spikes = prior.Zones.Where(z => z.IsSpike && !z.IsFilled).ToList();
                 if (spikes.Count == 0)
@@ -525,12 +525,12 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                     double spikeHigh = spikes.Max(z => z.Top);
                     int spikeBias = 0;
                     string spikeText = "";
-                    if (session.PocPrice > spikeHigh + tol)
+                    if (session.RthOpenPrice > spikeHigh + tol)
                     {
                         spikeBias = 1;
                         spikeText = UiText.Localize("Open über Spike-Zone", "Open above spike zone");
                     }
-                    else if (session.PocPrice < spikeLow - tol)
+                    else if (session.RthOpenPrice < spikeLow - tol)
                     {
                         spikeBias = -1;
                         spikeText = UiText.Localize("Open unter Spike-Zone", "Open below spike zone");
@@ -538,7 +538,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                     else
                     {
                         // The first close outside the zone decides, and the loop ends there.
-                        for (int k = session.EndIndex; k <= lastPeriod && spikeBias == 0; k++)
+                        for (int k = session.RthOpenPeriod; k <= lastPeriod && spikeBias == 0; k++)
                         {
                             double close;
                             if (!session.CloseByPeriod.TryGetValue(k, out close))
@@ -588,22 +588,22 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
             if (prior != null)
             {
-                if (!double.IsNaN(session.PocPrice))
+                if (!double.IsNaN(session.RthOpenPrice))
                 {
-                    // Prior-day range and VA come from the session's RTH fields when MedianPrice
+                    // Prior-day range and VA come from the session's RTH fields when PriorRthHigh
                     // is set; otherwise they come from the prior profile.
-                    bool hasRth = !double.IsNaN(session.MedianPrice);
-                    double rangeHigh = hasRth ? session.MedianPrice : prior.Profile.MaxPrice;
-                    double rangeLow = hasRth ? session.AverageVolume : prior.Profile.MinPrice;
-                    double vaHigh = hasRth ? session.SpreadPrice : priorVah;
-                    double vaLow = hasRth ? session.MeanPrice : priorVal;
+                    bool hasRth = !double.IsNaN(session.PriorRthHigh);
+                    double rangeHigh = hasRth ? session.PriorRthHigh : prior.Profile.MaxPrice;
+                    double rangeLow = hasRth ? session.PriorRthLow : prior.Profile.MinPrice;
+                    double vaHigh = hasRth ? session.PriorRthVah : priorVah;
+                    double vaLow = hasRth ? session.PriorRthVal : priorVal;
                     string label = hasRth ? UiText.Localize("Vortages-RTH-", "prior-day RTH ") : UiText.Localize("Vortages-", "prior-day ");
-                    if (session.PocPrice > rangeHigh || session.PocPrice < rangeLow)
+                    if (session.RthOpenPrice > rangeHigh || session.RthOpenPrice < rangeLow)
                         report.Record(UiText.Localize("Open außerhalb der ", "Open outside the ") + label
                             + UiText.Localize("Range – große Bewegung erwartet (V2-S02)", "range – large move expected (V2-S02)"), 0);
-                    if (!double.IsNaN(vaHigh) && session.PocPrice > vaHigh)
+                    if (!double.IsNaN(vaHigh) && session.RthOpenPrice > vaHigh)
                         report.Record(UiText.Localize("Open über der ", "Open above the ") + label + "VA (V7-S06)", 1);
-                    else if (!double.IsNaN(vaLow) && session.PocPrice < vaLow)
+                    else if (!double.IsNaN(vaLow) && session.RthOpenPrice < vaLow)
                         report.Record(UiText.Localize("Open unter der ", "Open below the ") + label + "VA (V7-S06)", -1);
                 }
                 // A new extreme must be about one tick beyond the prior one. For example, a prior

@@ -140,7 +140,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			int rangeBias;
 			if (ShowOvernight && currentSession.IsOpenRange)
 			{
-				string text = FormatRangeText("Overnight", true, currentSession.SessionBegin, currentSession.FirstTimestamp, currentSession.MaxVolume, currentSession.MinVolume, price, out rangeBias);
+				string text = FormatRangeText("Overnight", true, currentSession.SessionBegin, currentSession.RthOpenTime, currentSession.MaxVolume, currentSession.MinVolume, price, out rangeBias);
 				lines.Add(new LedgeRecord { Text = text, TextBrush = rangeBias == 0 ? OvernightBrush : BrushForBias(rangeBias) });
 			}
 			if (currentSession.IsRthOnly && currentSession.MaxDelta != double.MinValue)

@@ -60,21 +60,21 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         private void InitRanges(SessionData session)
         {
             DateTime start, end;
-            // IsFirstSession: the session holds an RTH open. FirstTimestamp/LastTimestamp = RTH
-            // open/end, EndIndex = the open's period.
-            session.IsFirstSession = FindWindow(session, etZone, RthStartEt, etZone, RthEndEt, out start, out end);
-            if (session.IsFirstSession)
+            // HasRth: the session holds an RTH open. RthOpenTime/RthEndTime = RTH
+            // open/end, RthOpenPeriod = the open's period.
+            session.HasRth = FindWindow(session, etZone, RthStartEt, etZone, RthEndEt, out start, out end);
+            if (session.HasRth)
             {
-                session.FirstTimestamp = start;
-                session.LastTimestamp = end;
-                session.EndIndex = (int)((start - session.SessionBegin).TotalMinutes / PeriodMinutes);
-                session.IsRollover = session.SessionEnd > end;
+                session.RthOpenTime = start;
+                session.RthEndTime = end;
+                session.RthOpenPeriod = (int)((start - session.SessionBegin).TotalMinutes / PeriodMinutes);
+                session.EndsAfterRth = session.SessionEnd > end;
                 // RTH-Teilprofil, Perioden ab RTH-Open.
-                session.Parent = new SessionData();
-                session.Parent.SessionBegin = start;
-                session.Parent.SessionEnd = end;
-                session.Parent.SessionDate = session.SessionDate;
-                session.Parent.SessionKey = session.SessionKey;
+                session.RthProfile = new SessionData();
+                session.RthProfile.SessionBegin = start;
+                session.RthProfile.SessionEnd = end;
+                session.RthProfile.SessionDate = session.SessionDate;
+                session.RthProfile.SessionKey = session.SessionKey;
                 // Open Range: OpenRangeMinutes from the RTH open.
                 session.IsDeveloping = ShowOpenRange;
                 session.OpenTime = start;
@@ -99,15 +99,15 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             SessionRecord prior = FindPreviousSession();
             if (prior == null || prior.Profile == null)
                 return;
-            session.VahPrice = prior.Profile.MaxPrice;
-            session.ValPrice = prior.Profile.MinPrice;
-            SessionData rth = prior.Profile.Parent;
+            session.PriorHigh = prior.Profile.MaxPrice;
+            session.PriorLow = prior.Profile.MinPrice;
+            SessionData rth = prior.Profile.RthProfile;
             if (rth != null && rth.MaxPrice != double.MinValue)
             {
-                session.MedianPrice = rth.MaxPrice;
-                session.AverageVolume = rth.MinPrice;
-                session.SpreadPrice = prior.Profile.ProfileLow;
-                session.MeanPrice = prior.Profile.MidPrice;
+                session.PriorRthHigh = rth.MaxPrice;
+                session.PriorRthLow = rth.MinPrice;
+                session.PriorRthVah = prior.Profile.RthVah;
+                session.PriorRthVal = prior.Profile.RthVal;
             }
         }
 
@@ -117,22 +117,22 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         private void UpdateRangeStats(SessionData session, SessionRecord day, DateTime barTime, DateTime localTime, double high, double low, double close)
         {
             bool done = false;
-            if (session.IsFirstSession)
+            if (session.HasRth)
             {
-                bool inRth = barTime >= session.FirstTimestamp && barTime < session.LastTimestamp;
+                bool inRth = barTime >= session.RthOpenTime && barTime < session.RthEndTime;
                 // Open = Eröffnung des ersten Bars ab RTH-Open.
-                if (inRth && double.IsNaN(session.PocPrice))
-                    session.PocPrice = barOpen;
-                if (inRth && session.Parent != null)
-                    UpdateSessionProfile(session.Parent, barTime, localTime, high, low, close);
-                DateTime ibEnd = GetBarTime(session, session.EndIndex + IbPeriods);
-                TrackRange(session.FirstTimestamp, ibEnd, barTime, localTime, high, low, ref session.HighestHigh, ref session.LowestLow, ref session.IsComplete);
+                if (inRth && double.IsNaN(session.RthOpenPrice))
+                    session.RthOpenPrice = barOpen;
+                if (inRth && session.RthProfile != null)
+                    UpdateSessionProfile(session.RthProfile, barTime, localTime, high, low, close);
+                DateTime ibEnd = GetBarTime(session, session.RthOpenPeriod + IbPeriods);
+                TrackRange(session.RthOpenTime, ibEnd, barTime, localTime, high, low, ref session.IbHigh, ref session.IbLow, ref session.IsIbComplete);
             }
             // IsOpenRange: an overnight bar, open before the RTH open, has been taken.
-            if (session.IsFirstSession && barTime < session.FirstTimestamp)
+            if (session.HasRth && barTime < session.RthOpenTime)
                 session.IsOpenRange = true;
             if (session.IsOpenRange)
-                TrackRange(session.SessionBegin, session.FirstTimestamp, barTime, localTime, high, low, ref session.MaxVolume, ref session.MinVolume, ref done);
+                TrackRange(session.SessionBegin, session.RthOpenTime, barTime, localTime, high, low, ref session.MaxVolume, ref session.MinVolume, ref done);
             if (session.IsRthOnly)
                 TrackRange(session.RthStart, session.RthEnd, barTime, localTime, high, low, ref session.MaxDelta, ref session.MinDelta, ref session.IsActive);
             if (session.HasSpikes)

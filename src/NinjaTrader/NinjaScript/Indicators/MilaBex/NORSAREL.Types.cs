@@ -353,12 +353,12 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             public DateTime SessionEnd;
             public DateTime LastBarTime;
             public double LastClose;
-            public bool IsComplete;
+            public bool IsIbComplete;
             public int StartIndex;
-            public int EndIndex;
-            public bool IsRollover;
-            public SessionData Parent;
-            public bool IsClosedOut;
+            public int RthOpenPeriod;
+            public bool EndsAfterRth;
+            public SessionData RthProfile;
+            public bool RthLevelsComputed;
             public bool IsOpenRange;
             public bool IsRthOnly;
             public bool IsActive;
@@ -382,11 +382,11 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             /// Price fields start as NaN until they are computed. Check them with double.IsNaN,
             /// because NaN compared with anything is false.
             /// </summary>
-            public double PocPrice = double.NaN;
-            public double HighestHigh = double.MinValue;
-            public double LowestLow = double.MaxValue;
-            public double VahPrice = double.NaN;
-            public double ValPrice = double.NaN;
+            public double RthOpenPrice = double.NaN;
+            public double IbHigh = double.MinValue;
+            public double IbLow = double.MaxValue;
+            public double PriorHigh = double.NaN;
+            public double PriorLow = double.NaN;
             public double OpenPrice = double.NaN;
             public double ClosePrice = double.NaN;
             public int ClosedPeriod = -1;
@@ -401,16 +401,16 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             public Dictionary<int, double> HighByPeriod = new Dictionary<int, double>();
             public Dictionary<int, double> LowByPeriod = new Dictionary<int, double>();
             public Dictionary<int, double> CloseByPeriod = new Dictionary<int, double>();
-            public bool IsFirstSession = true;
-            public DateTime FirstTimestamp = DateTime.MinValue;
-            public DateTime LastTimestamp = DateTime.MaxValue;
-            public double ProfileHigh = double.NaN;
-            public double ProfileLow = double.NaN;
-            public double MidPrice = double.NaN;
-            public double MedianPrice = double.NaN;
-            public double AverageVolume = double.NaN;
-            public double SpreadPrice = double.NaN;
-            public double MeanPrice = double.NaN;
+            public bool HasRth = true;
+            public DateTime RthOpenTime = DateTime.MinValue;
+            public DateTime RthEndTime = DateTime.MaxValue;
+            public double RthPoc = double.NaN;
+            public double RthVah = double.NaN;
+            public double RthVal = double.NaN;
+            public double PriorRthHigh = double.NaN;
+            public double PriorRthLow = double.NaN;
+            public double PriorRthVah = double.NaN;
+            public double PriorRthVal = double.NaN;
             public double MaxVolume = double.MinValue;
             public double MinVolume = double.MaxValue;
             public double MaxDelta = double.MinValue;

@@ -6,13 +6,13 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         private void ComputeSessionLevels(NORSAREL.SessionRecord record)
         {
             NORSAREL.SessionData session = record == null ? null : record.Profile;
-            if (session == null || session.Parent == null || session.IsClosedOut || session.Parent.PeriodsByLevel.Count == 0) {
+            if (session == null || session.RthProfile == null || session.RthLevelsComputed || session.RthProfile.PeriodsByLevel.Count == 0) {
                 return;
             }
             // The flag is set before any work, so the levels are computed at most once per
             // session, even when ShowRthLevels is off.
-            session.IsClosedOut = true;
-            NORSAREL.SessionData parent = session.Parent;
+            session.RthLevelsComputed = true;
+            NORSAREL.SessionData parent = session.RthProfile;
             // LastPeriod is walked down to the highest period present in HighByPeriod. It stops at 0
             // even when period 0 is missing.
             while (parent.LastPeriod > 0 && !parent.HighByPeriod.ContainsKey(parent.LastPeriod)) {
@@ -22,9 +22,9 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             record.ScratchBuckets = buckets;
             // Bucket fields are relative to FirstBucket. Example: FirstBucket 100 and MaxBucket 7
             // give row 107. Each price is the low edge of its row.
-            session.ProfileHigh = GetBucketLowPrice(buckets.FirstBucket + buckets.MaxBucket);
-            session.ProfileLow = GetBucketLowPrice(buckets.FirstBucket + buckets.LowLevel);
-            session.MidPrice = GetBucketLowPrice(buckets.FirstBucket + buckets.HighLevel);
+            session.RthPoc = GetBucketLowPrice(buckets.FirstBucket + buckets.MaxBucket);
+            session.RthVah = GetBucketLowPrice(buckets.FirstBucket + buckets.LowLevel);
+            session.RthVal = GetBucketLowPrice(buckets.FirstBucket + buckets.HighLevel);
             // The three prices are stored before this check, so they exist even when the lines are
             // not shown.
             if (!ShowRthLevels) {
@@ -34,9 +34,9 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             string prefix = "TELLETRO_" + session.SessionKey + "_";
             string dayLabel = session.SessionDate.ToString("dd.MM.");
             System.Collections.Generic.List<NORSAREL.ProfileZone> zones = new System.Collections.Generic.List<NORSAREL.ProfileZone>();
-            zones.Add(this.CreateZone(record, prefix, NORSAREL.ZoneKind.RthPOC, 0, session.ProfileHigh, session.ProfileHigh, parent.SessionBegin, "", dayLabel));
-            zones.Add(this.CreateZone(record, prefix, NORSAREL.ZoneKind.RthVAH, 0, session.ProfileLow, session.ProfileLow, parent.SessionBegin, "", dayLabel));
-            zones.Add(this.CreateZone(record, prefix, NORSAREL.ZoneKind.RthVAL, 0, session.MidPrice, session.MidPrice, parent.SessionBegin, "", dayLabel));
+            zones.Add(this.CreateZone(record, prefix, NORSAREL.ZoneKind.RthPOC, 0, session.RthPoc, session.RthPoc, parent.SessionBegin, "", dayLabel));
+            zones.Add(this.CreateZone(record, prefix, NORSAREL.ZoneKind.RthVAH, 0, session.RthVah, session.RthVah, parent.SessionBegin, "", dayLabel));
+            zones.Add(this.CreateZone(record, prefix, NORSAREL.ZoneKind.RthVAL, 0, session.RthVal, session.RthVal, parent.SessionBegin, "", dayLabel));
             // The zones are created regardless; they are drawn only when zones are enabled and the
             // record is final.
             if (ZonesEnabled && record.IsFinal) {
@@ -48,35 +48,35 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
         private string DescribeSessionStatus(NORSAREL.SessionData session)
         {
-            if (!session.IsFirstSession) {
+            if (!session.HasRth) {
                 return global::Localization.UiText.Localize("– keine RTH-Session, inaktiv", "– no RTH session, inactive");
             }
-            return global::Localization.UiText.Localize("– vor RTH-Open (", "– before RTH open (") + this.FormatTime(session.FirstTimestamp) + global::Localization.UiText.Localize("), inaktiv", "), inactive");
+            return global::Localization.UiText.Localize("– vor RTH-Open (", "– before RTH open (") + this.FormatTime(session.RthOpenTime) + global::Localization.UiText.Localize("), inaktiv", "), inactive");
         }
 
         private string DescribeIbStatus(NORSAREL.SessionData session)
         {
-            // A NaN PocPrice is treated as the session not having opened yet.
-            if (!session.IsFirstSession || double.IsNaN(session.PocPrice)) {
+            // A NaN RthOpenPrice is treated as the session not having opened yet.
+            if (!session.HasRth || double.IsNaN(session.RthOpenPrice)) {
                 return this.DescribeSessionStatus(session);
             }
-            return global::Localization.UiText.Localize("– IB läuft bis ", "– IB running until ") + this.FormatTime(this.GetBarTime(session, session.EndIndex + IbPeriods));
+            return global::Localization.UiText.Localize("– IB läuft bis ", "– IB running until ") + this.FormatTime(this.GetBarTime(session, session.RthOpenPeriod + IbPeriods));
         }
 
         private string DescribePhase(NORSAREL.SessionData session)
         {
-            if (!session.IsFirstSession) {
+            if (!session.HasRth) {
                 return global::Localization.UiText.Localize("Phase: keine RTH-Session im Fenster – IB/Open-Bausteine inaktiv", "Phase: no RTH session in window – IB/Open components inactive");
             }
-            if (double.IsNaN(session.PocPrice)) {
-                return global::Localization.UiText.Localize("Phase: vor RTH-Open (", "Phase: before RTH open (") + this.FormatTime(session.FirstTimestamp) + global::Localization.UiText.Localize(") – IB/Open-Bausteine inaktiv", ") – IB/Open components inactive");
+            if (double.IsNaN(session.RthOpenPrice)) {
+                return global::Localization.UiText.Localize("Phase: vor RTH-Open (", "Phase: before RTH open (") + this.FormatTime(session.RthOpenTime) + global::Localization.UiText.Localize(") – IB/Open-Bausteine inaktiv", ") – IB/Open components inactive");
             }
             // The checks run in order, and each later one assumes the earlier ones passed.
-            if (!session.IsComplete) {
-                return global::Localization.UiText.Localize("Phase: RTH, IB läuft bis ", "Phase: RTH, IB running until ") + this.FormatTime(this.GetBarTime(session, session.EndIndex + IbPeriods));
+            if (!session.IsIbComplete) {
+                return global::Localization.UiText.Localize("Phase: RTH, IB läuft bis ", "Phase: RTH, IB running until ") + this.FormatTime(this.GetBarTime(session, session.RthOpenPeriod + IbPeriods));
             }
-            if (session.IsRollover && session.LastBarTime >= session.LastTimestamp) {
-                return global::Localization.UiText.Localize("Phase: nach RTH-Schluss (", "Phase: after RTH close (") + this.FormatTime(session.LastTimestamp) + ")";
+            if (session.EndsAfterRth && session.LastBarTime >= session.RthEndTime) {
+                return global::Localization.UiText.Localize("Phase: nach RTH-Schluss (", "Phase: after RTH close (") + this.FormatTime(session.RthEndTime) + ")";
             }
             return "Phase: RTH";
         }
@@ -205,31 +205,31 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             context.Names = new System.Collections.Generic.HashSet<string>();
             if (ShowDayRefs && currentSession != null && currentSession.PeriodsByLevel.Count > 0) {
                 System.DateTime dayStart = currentSession.SessionBegin;
-                if (!double.IsNaN(currentSession.PocPrice)) {
-                    this.DrawReferenceLine("TELLETRO_REF_OPEN", "Open", this.GetBarTime(currentSession, currentSession.EndIndex), endTime, currentSession.PocPrice, DayRefBrush, NinjaTrader.Gui.DashStyleHelper.DashDot, context.Names);
+                if (!double.IsNaN(currentSession.RthOpenPrice)) {
+                    this.DrawReferenceLine("TELLETRO_REF_OPEN", "Open", this.GetBarTime(currentSession, currentSession.RthOpenPeriod), endTime, currentSession.RthOpenPrice, DayRefBrush, NinjaTrader.Gui.DashStyleHelper.DashDot, context.Names);
                 }
                 NORSAREL.SessionRecord previous;
-                // Initial-balance lines are drawn only once IsComplete is set. They start at the
-                // bar EndIndex + IbPeriods.
-                if (currentSession.IsComplete) {
-                    System.DateTime ibEnd = this.GetBarTime(currentSession, currentSession.EndIndex + IbPeriods);
-                    this.DrawReferenceLine("TELLETRO_REF_IBH", "IB H", ibEnd, endTime, currentSession.HighestHigh, IbBrush, NinjaTrader.Gui.DashStyleHelper.Dash, context.Names);
-                    this.DrawReferenceLine("TELLETRO_REF_IBL", "IB L", ibEnd, endTime, currentSession.LowestLow, IbBrush, NinjaTrader.Gui.DashStyleHelper.Dash, context.Names);
+                // Initial-balance lines are drawn only once IsIbComplete is set. They start at the
+                // bar RthOpenPeriod + IbPeriods.
+                if (currentSession.IsIbComplete) {
+                    System.DateTime ibEnd = this.GetBarTime(currentSession, currentSession.RthOpenPeriod + IbPeriods);
+                    this.DrawReferenceLine("TELLETRO_REF_IBH", "IB H", ibEnd, endTime, currentSession.IbHigh, IbBrush, NinjaTrader.Gui.DashStyleHelper.Dash, context.Names);
+                    this.DrawReferenceLine("TELLETRO_REF_IBL", "IB L", ibEnd, endTime, currentSession.IbLow, IbBrush, NinjaTrader.Gui.DashStyleHelper.Dash, context.Names);
                 }
                 previous = FindPreviousSession();
                 if (previous != null) {
                     this.DrawReferenceLine("TELLETRO_REF_PDH", global::Localization.UiText.Localize("VT Hoch", "PD High"), dayStart, endTime, previous.Profile.MaxPrice, DayRefBrush, NinjaTrader.Gui.DashStyleHelper.DashDotDot, context.Names);
                     this.DrawReferenceLine("TELLETRO_REF_PDL", global::Localization.UiText.Localize("VT Tief", "PD Low"), dayStart, endTime, previous.Profile.MinPrice, DayRefBrush, NinjaTrader.Gui.DashStyleHelper.DashDotDot, context.Names);
                 }
-                if (!double.IsNaN(currentSession.MedianPrice)) {
-                    this.DrawReferenceLine("TELLETRO_REF_RPDH", global::Localization.UiText.Localize("VT RTH Hoch", "PD RTH High"), dayStart, endTime, currentSession.MedianPrice, RthLevelBrush, NinjaTrader.Gui.DashStyleHelper.DashDotDot, context.Names);
-                    this.DrawReferenceLine("TELLETRO_REF_RPDL", global::Localization.UiText.Localize("VT RTH Tief", "PD RTH Low"), dayStart, endTime, currentSession.AverageVolume, RthLevelBrush, NinjaTrader.Gui.DashStyleHelper.DashDotDot, context.Names);
+                if (!double.IsNaN(currentSession.PriorRthHigh)) {
+                    this.DrawReferenceLine("TELLETRO_REF_RPDH", global::Localization.UiText.Localize("VT RTH Hoch", "PD RTH High"), dayStart, endTime, currentSession.PriorRthHigh, RthLevelBrush, NinjaTrader.Gui.DashStyleHelper.DashDotDot, context.Names);
+                    this.DrawReferenceLine("TELLETRO_REF_RPDL", global::Localization.UiText.Localize("VT RTH Tief", "PD RTH Low"), dayStart, endTime, currentSession.PriorRthLow, RthLevelBrush, NinjaTrader.Gui.DashStyleHelper.DashDotDot, context.Names);
                 }
             }
             if (currentSession != null && currentSession.PeriodsByLevel.Count > 0) {
                 if (ShowOvernight && currentSession.IsOpenRange) {
-                    this.DrawReferenceLine("TELLETRO_REF_ONH", global::Localization.UiText.Localize("ON Hoch", "ON High"), currentSession.FirstTimestamp, endTime, currentSession.MaxVolume, OvernightBrush, NinjaTrader.Gui.DashStyleHelper.DashDot, context.Names);
-                    this.DrawReferenceLine("TELLETRO_REF_ONL", global::Localization.UiText.Localize("ON Tief", "ON Low"), currentSession.FirstTimestamp, endTime, currentSession.MinVolume, OvernightBrush, NinjaTrader.Gui.DashStyleHelper.DashDot, context.Names);
+                    this.DrawReferenceLine("TELLETRO_REF_ONH", global::Localization.UiText.Localize("ON Hoch", "ON High"), currentSession.RthOpenTime, endTime, currentSession.MaxVolume, OvernightBrush, NinjaTrader.Gui.DashStyleHelper.DashDot, context.Names);
+                    this.DrawReferenceLine("TELLETRO_REF_ONL", global::Localization.UiText.Localize("ON Tief", "ON Low"), currentSession.RthOpenTime, endTime, currentSession.MinVolume, OvernightBrush, NinjaTrader.Gui.DashStyleHelper.DashDot, context.Names);
                 }
                 // double.MinValue marks a range that has no prices yet.
                 if (currentSession.IsRthOnly && currentSession.MaxDelta != double.MinValue) {
@@ -318,17 +318,17 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             if (session != null) {
                 if (PrevExtremesAsMark) {
                     // One NaN check guards each pair.
-                    if (!double.IsNaN(session.VahPrice)) {
-                        marks.Add(session.VahPrice);
-                        marks.Add(session.ValPrice);
+                    if (!double.IsNaN(session.PriorHigh)) {
+                        marks.Add(session.PriorHigh);
+                        marks.Add(session.PriorLow);
                     }
-                    if (!double.IsNaN(session.MedianPrice)) {
-                        marks.Add(session.MedianPrice);
-                        marks.Add(session.AverageVolume);
+                    if (!double.IsNaN(session.PriorRthHigh)) {
+                        marks.Add(session.PriorRthHigh);
+                        marks.Add(session.PriorRthLow);
                     }
                 }
                 // Range marks count only from the time each range becomes available.
-                if (ShowOvernight && session.IsOpenRange && time >= session.FirstTimestamp) {
+                if (ShowOvernight && session.IsOpenRange && time >= session.RthOpenTime) {
                     marks.Add(session.MaxVolume);
                     marks.Add(session.MinVolume);
                 }
