@@ -45,7 +45,7 @@ namespace NORSAREL.Tests
             h.Period(Jan(15, 9, 29), 100.5, 108.5); // last overnight minute
             h.Bar(Jan(15, 9, 31), 105, 105.5, 104.75, 105.25);
             h.Period(Jan(15, 9, 44), 104.5, 106);   // last Open Range minute, closing at its end
-            Assert.True(S<bool>(h, "IsProvisional"));
+            Assert.True(S<bool>(h, "IsOpenRangeComplete"));
             Assert.False(S<bool>(h, "IsIbComplete"));
             h.Period(Jan(15, 9, 45), 103, 107);
             h.Period(Jan(15, 10, 29), 102.5, 107.25); // last IB minute
@@ -53,12 +53,12 @@ namespace NORSAREL.Tests
 
             Assert.Equal(105, S<double>(h, "RthOpenPrice"));
             Assert.Equal(Jan(15, 9, 30), S<DateTime>(h, "RthOpenTime"));
-            Range(h, "MaxVolume", "MinVolume", 108.5, 100.5);
-            Range(h, "MaxDelta", "MinDelta", 106, 103);
-            Range(h, "MaxRange", "MinRange", 105.75, 104.25);
-            Range(h, "MaxGap", "MinGap", 106, 104.5);
+            Range(h, "OvernightHigh", "OvernightLow", 108.5, 100.5);
+            Range(h, "AsiaHigh", "AsiaLow", 106, 103);
+            Range(h, "EuropeHigh", "EuropeLow", 105.75, 104.25);
+            Range(h, "OpenRangeHigh", "OpenRangeLow", 106, 104.5);
             Range(h, "IbHigh", "IbLow", 107.25, 102.5);
-            foreach (string done in new[] { "IsActive", "HasTails", "IsProvisional", "IsIbComplete" })
+            foreach (string done in new[] { "IsAsiaComplete", "IsEuropeComplete", "IsOpenRangeComplete", "IsIbComplete" })
                 Assert.True(S<bool>(h, done), done);
         }
 
@@ -74,15 +74,15 @@ namespace NORSAREL.Tests
             h.Period(Harness.Et(2025, 3, day, 3, 30), 101, 108);
             h.Period(Harness.Et(2025, 3, day, 5), 102, 106);
 
-            Assert.Equal(Harness.Et(2025, 3, day, europeHour), S<DateTime>(h, "EarliestBar"));
-            Assert.Equal(Harness.Et(2025, 3, day, europeHour + 1), S<DateTime>(h, "LatestBar"));
-            Assert.Equal(Harness.Et(2025, 3, day - 1, asiaEndHour, 30), S<DateTime>(h, "RthEnd"));
+            Assert.Equal(Harness.Et(2025, 3, day, europeHour), S<DateTime>(h, "EuropeRangeStart"));
+            Assert.Equal(Harness.Et(2025, 3, day, europeHour + 1), S<DateTime>(h, "EuropeRangeEnd"));
+            Assert.Equal(Harness.Et(2025, 3, day - 1, asiaEndHour, 30), S<DateTime>(h, "AsiaRangeEnd"));
             Assert.Equal(Harness.Et(2025, 3, day, 9, 30), S<DateTime>(h, "RthOpenTime"));
             // The 03:30 ET bar is in the window only before the gap; a window without prices
             // stays open at its start values.
             bool inside = europeHour == 3;
-            Assert.Equal(inside, S<bool>(h, "HasTails"));
-            Assert.Equal(inside ? 108 : double.MinValue, S<double>(h, "MaxRange"));
+            Assert.Equal(inside, S<bool>(h, "IsEuropeComplete"));
+            Assert.Equal(inside ? 108 : double.MinValue, S<double>(h, "EuropeHigh"));
         }
 
         [Fact]
@@ -90,7 +90,7 @@ namespace NORSAREL.Tests
         {
             var h = Day(2025, 1, 15);
             h.Bar(Jan(15, 9, 31), 105, 105.5, 104.75, 105.25);
-            Assert.False(S<bool>(h, "IsOpenRange"));
+            Assert.False(S<bool>(h, "HasOvernightRange"));
         }
 
         [Fact]

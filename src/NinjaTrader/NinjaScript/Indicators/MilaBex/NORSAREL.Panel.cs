@@ -138,24 +138,24 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			// double.MinValue as a maximum means that range has no data yet. A rangeBias of 0
 			// keeps the range's own colour.
 			int rangeBias;
-			if (ShowOvernight && currentSession.IsOpenRange)
+			if (ShowOvernight && currentSession.HasOvernightRange)
 			{
-				string text = FormatRangeText("Overnight", true, currentSession.SessionBegin, currentSession.RthOpenTime, currentSession.MaxVolume, currentSession.MinVolume, price, out rangeBias);
+				string text = FormatRangeText("Overnight", true, currentSession.SessionBegin, currentSession.RthOpenTime, currentSession.OvernightHigh, currentSession.OvernightLow, price, out rangeBias);
 				lines.Add(new LedgeRecord { Text = text, TextBrush = rangeBias == 0 ? OvernightBrush : BrushForBias(rangeBias) });
 			}
-			if (currentSession.IsRthOnly && currentSession.MaxDelta != double.MinValue)
+			if (currentSession.HasAsiaRange && currentSession.AsiaHigh != double.MinValue)
 			{
-				string text = FormatRangeText(UiText.Localize("Asia-Range", "Asia range"), currentSession.IsActive, currentSession.RthStart, currentSession.RthEnd, currentSession.MaxDelta, currentSession.MinDelta, price, out rangeBias);
+				string text = FormatRangeText(UiText.Localize("Asia-Range", "Asia range"), currentSession.IsAsiaComplete, currentSession.AsiaRangeStart, currentSession.AsiaRangeEnd, currentSession.AsiaHigh, currentSession.AsiaLow, price, out rangeBias);
 				lines.Add(new LedgeRecord { Text = text, TextBrush = rangeBias == 0 ? AsiaBrush : BrushForBias(rangeBias) });
 			}
-			if (currentSession.HasSpikes && currentSession.MaxRange != double.MinValue)
+			if (currentSession.HasEuropeRange && currentSession.EuropeHigh != double.MinValue)
 			{
-				string text = FormatRangeText(UiText.Localize("Europa-Range", "Europe range"), currentSession.HasTails, currentSession.EarliestBar, currentSession.LatestBar, currentSession.MaxRange, currentSession.MinRange, price, out rangeBias);
+				string text = FormatRangeText(UiText.Localize("Europa-Range", "Europe range"), currentSession.IsEuropeComplete, currentSession.EuropeRangeStart, currentSession.EuropeRangeEnd, currentSession.EuropeHigh, currentSession.EuropeLow, price, out rangeBias);
 				lines.Add(new LedgeRecord { Text = text, TextBrush = rangeBias == 0 ? EuropeBrush : BrushForBias(rangeBias) });
 			}
-			if (currentSession.IsDeveloping && currentSession.MaxGap != double.MinValue)
+			if (currentSession.HasOpenRange && currentSession.OpenRangeHigh != double.MinValue)
 			{
-				string text = FormatRangeText("Open Range", currentSession.IsProvisional, currentSession.OpenTime, currentSession.CloseTime, currentSession.MaxGap, currentSession.MinGap, price, out rangeBias);
+				string text = FormatRangeText("Open Range", currentSession.IsOpenRangeComplete, currentSession.OpenRangeStart, currentSession.OpenRangeEnd, currentSession.OpenRangeHigh, currentSession.OpenRangeLow, price, out rangeBias);
 				lines.Add(new LedgeRecord { Text = text, TextBrush = rangeBias == 0 ? OpenRangeBrush : BrushForBias(rangeBias) });
 			}
 

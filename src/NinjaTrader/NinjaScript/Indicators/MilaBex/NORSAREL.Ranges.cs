@@ -76,23 +76,23 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 session.RthProfile.SessionDate = session.SessionDate;
                 session.RthProfile.SessionKey = session.SessionKey;
                 // Open Range: OpenRangeMinutes from the RTH open.
-                session.IsDeveloping = ShowOpenRange;
-                session.OpenTime = start;
-                session.CloseTime = start.AddMinutes(OpenRangeMinutes);
+                session.HasOpenRange = ShowOpenRange;
+                session.OpenRangeStart = start;
+                session.OpenRangeEnd = start.AddMinutes(OpenRangeMinutes);
             }
             // Asia: AsiaStartEt (New York) to AsiaEndJst (Tokyo).
-            session.IsRthOnly = ShowAsiaRange && FindWindow(session, etZone, AsiaStartEt, jstZone, AsiaEndJst, out start, out end);
-            if (session.IsRthOnly)
+            session.HasAsiaRange = ShowAsiaRange && FindWindow(session, etZone, AsiaStartEt, jstZone, AsiaEndJst, out start, out end);
+            if (session.HasAsiaRange)
             {
-                session.RthStart = start;
-                session.RthEnd = end;
+                session.AsiaRangeStart = start;
+                session.AsiaRangeEnd = end;
             }
             // Europa: EuropeStart–EuropeEnd, deutsche Zeit.
-            session.HasSpikes = ShowEuropeRange && FindWindow(session, europeTimeZone, EuropeStart, europeTimeZone, EuropeEnd, out start, out end);
-            if (session.HasSpikes)
+            session.HasEuropeRange = ShowEuropeRange && FindWindow(session, europeTimeZone, EuropeStart, europeTimeZone, EuropeEnd, out start, out end);
+            if (session.HasEuropeRange)
             {
-                session.EarliestBar = start;
-                session.LatestBar = end;
+                session.EuropeRangeStart = start;
+                session.EuropeRangeEnd = end;
             }
 
             // Vortag: High/Low der Session, RTH-High/-Low und RTH-VAH/-VAL (ComputeSessionLevels).
@@ -128,17 +128,17 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 DateTime ibEnd = GetBarTime(session, session.RthOpenPeriod + IbPeriods);
                 TrackRange(session.RthOpenTime, ibEnd, barTime, localTime, high, low, ref session.IbHigh, ref session.IbLow, ref session.IsIbComplete);
             }
-            // IsOpenRange: an overnight bar, open before the RTH open, has been taken.
+            // HasOvernightRange: an overnight bar, open before the RTH open, has been taken.
             if (session.HasRth && barTime < session.RthOpenTime)
-                session.IsOpenRange = true;
-            if (session.IsOpenRange)
-                TrackRange(session.SessionBegin, session.RthOpenTime, barTime, localTime, high, low, ref session.MaxVolume, ref session.MinVolume, ref done);
-            if (session.IsRthOnly)
-                TrackRange(session.RthStart, session.RthEnd, barTime, localTime, high, low, ref session.MaxDelta, ref session.MinDelta, ref session.IsActive);
-            if (session.HasSpikes)
-                TrackRange(session.EarliestBar, session.LatestBar, barTime, localTime, high, low, ref session.MaxRange, ref session.MinRange, ref session.HasTails);
-            if (session.IsDeveloping)
-                TrackRange(session.OpenTime, session.CloseTime, barTime, localTime, high, low, ref session.MaxGap, ref session.MinGap, ref session.IsProvisional);
+                session.HasOvernightRange = true;
+            if (session.HasOvernightRange)
+                TrackRange(session.SessionBegin, session.RthOpenTime, barTime, localTime, high, low, ref session.OvernightHigh, ref session.OvernightLow, ref done);
+            if (session.HasAsiaRange)
+                TrackRange(session.AsiaRangeStart, session.AsiaRangeEnd, barTime, localTime, high, low, ref session.AsiaHigh, ref session.AsiaLow, ref session.IsAsiaComplete);
+            if (session.HasEuropeRange)
+                TrackRange(session.EuropeRangeStart, session.EuropeRangeEnd, barTime, localTime, high, low, ref session.EuropeHigh, ref session.EuropeLow, ref session.IsEuropeComplete);
+            if (session.HasOpenRange)
+                TrackRange(session.OpenRangeStart, session.OpenRangeEnd, barTime, localTime, high, low, ref session.OpenRangeHigh, ref session.OpenRangeLow, ref session.IsOpenRangeComplete);
         }
 
         private static void TrackRange(DateTime start, DateTime end, DateTime barTime, DateTime localTime, double high, double low, ref double max, ref double min, ref bool complete)

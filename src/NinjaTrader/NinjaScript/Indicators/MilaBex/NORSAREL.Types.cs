@@ -359,19 +359,19 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             public bool EndsAfterRth;
             public SessionData RthProfile;
             public bool RthLevelsComputed;
-            public bool IsOpenRange;
-            public bool IsRthOnly;
-            public bool IsActive;
-            public DateTime RthStart;
-            public DateTime RthEnd;
-            public bool HasSpikes;
-            public bool HasTails;
-            public DateTime EarliestBar;
-            public DateTime LatestBar;
-            public bool IsDeveloping;
-            public bool IsProvisional;
-            public DateTime OpenTime;
-            public DateTime CloseTime;
+            public bool HasOvernightRange;
+            public bool HasAsiaRange;
+            public bool IsAsiaComplete;
+            public DateTime AsiaRangeStart;
+            public DateTime AsiaRangeEnd;
+            public bool HasEuropeRange;
+            public bool IsEuropeComplete;
+            public DateTime EuropeRangeStart;
+            public DateTime EuropeRangeEnd;
+            public bool HasOpenRange;
+            public bool IsOpenRangeComplete;
+            public DateTime OpenRangeStart;
+            public DateTime OpenRangeEnd;
             /// <summary>
             /// Max starts at double.MinValue and Min at double.MaxValue, so the first real value
             /// replaces each one. A session that never sees a value keeps these extremes.
@@ -411,14 +411,14 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             public double PriorRthLow = double.NaN;
             public double PriorRthVah = double.NaN;
             public double PriorRthVal = double.NaN;
-            public double MaxVolume = double.MinValue;
-            public double MinVolume = double.MaxValue;
-            public double MaxDelta = double.MinValue;
-            public double MinDelta = double.MaxValue;
-            public double MaxRange = double.MinValue;
-            public double MinRange = double.MaxValue;
-            public double MaxGap = double.MinValue;
-            public double MinGap = double.MaxValue;
+            public double OvernightHigh = double.MinValue;
+            public double OvernightLow = double.MaxValue;
+            public double AsiaHigh = double.MinValue;
+            public double AsiaLow = double.MaxValue;
+            public double EuropeHigh = double.MinValue;
+            public double EuropeLow = double.MaxValue;
+            public double OpenRangeHigh = double.MinValue;
+            public double OpenRangeLow = double.MaxValue;
         }
 
         private class BucketBuffer

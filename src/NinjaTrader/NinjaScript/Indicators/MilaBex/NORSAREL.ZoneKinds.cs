@@ -227,30 +227,30 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 }
             }
             if (currentSession != null && currentSession.PeriodsByLevel.Count > 0) {
-                if (ShowOvernight && currentSession.IsOpenRange) {
-                    this.DrawReferenceLine("TELLETRO_REF_ONH", global::Localization.UiText.Localize("ON Hoch", "ON High"), currentSession.RthOpenTime, endTime, currentSession.MaxVolume, OvernightBrush, NinjaTrader.Gui.DashStyleHelper.DashDot, context.Names);
-                    this.DrawReferenceLine("TELLETRO_REF_ONL", global::Localization.UiText.Localize("ON Tief", "ON Low"), currentSession.RthOpenTime, endTime, currentSession.MinVolume, OvernightBrush, NinjaTrader.Gui.DashStyleHelper.DashDot, context.Names);
+                if (ShowOvernight && currentSession.HasOvernightRange) {
+                    this.DrawReferenceLine("TELLETRO_REF_ONH", global::Localization.UiText.Localize("ON Hoch", "ON High"), currentSession.RthOpenTime, endTime, currentSession.OvernightHigh, OvernightBrush, NinjaTrader.Gui.DashStyleHelper.DashDot, context.Names);
+                    this.DrawReferenceLine("TELLETRO_REF_ONL", global::Localization.UiText.Localize("ON Tief", "ON Low"), currentSession.RthOpenTime, endTime, currentSession.OvernightLow, OvernightBrush, NinjaTrader.Gui.DashStyleHelper.DashDot, context.Names);
                 }
                 // double.MinValue marks a range that has no prices yet.
-                if (currentSession.IsRthOnly && currentSession.MaxDelta != double.MinValue) {
+                if (currentSession.HasAsiaRange && currentSession.AsiaHigh != double.MinValue) {
                     // While a range is still forming, the label gets a running suffix and a solid
                     // line; once finished it is dashed.
-                    string asiaSuffix = currentSession.IsActive ? "" : global::Localization.UiText.Localize(" (läuft)", " (running)");
-                    NinjaTrader.Gui.DashStyleHelper asiaStyle = currentSession.IsActive ? NinjaTrader.Gui.DashStyleHelper.Dash : NinjaTrader.Gui.DashStyleHelper.Solid;
-                    this.DrawReferenceLine("TELLETRO_REF_ASH", "Asia H" + asiaSuffix, currentSession.RthStart, endTime, currentSession.MaxDelta, AsiaBrush, asiaStyle, context.Names);
-                    this.DrawReferenceLine("TELLETRO_REF_ASL", "Asia L" + asiaSuffix, currentSession.RthStart, endTime, currentSession.MinDelta, AsiaBrush, asiaStyle, context.Names);
+                    string asiaSuffix = currentSession.IsAsiaComplete ? "" : global::Localization.UiText.Localize(" (läuft)", " (running)");
+                    NinjaTrader.Gui.DashStyleHelper asiaStyle = currentSession.IsAsiaComplete ? NinjaTrader.Gui.DashStyleHelper.Dash : NinjaTrader.Gui.DashStyleHelper.Solid;
+                    this.DrawReferenceLine("TELLETRO_REF_ASH", "Asia H" + asiaSuffix, currentSession.AsiaRangeStart, endTime, currentSession.AsiaHigh, AsiaBrush, asiaStyle, context.Names);
+                    this.DrawReferenceLine("TELLETRO_REF_ASL", "Asia L" + asiaSuffix, currentSession.AsiaRangeStart, endTime, currentSession.AsiaLow, AsiaBrush, asiaStyle, context.Names);
                 }
-                if (currentSession.HasSpikes && currentSession.MaxRange != double.MinValue) {
-                    string europeSuffix = currentSession.HasTails ? "" : global::Localization.UiText.Localize(" (läuft)", " (running)");
-                    NinjaTrader.Gui.DashStyleHelper europeStyle = currentSession.HasTails ? NinjaTrader.Gui.DashStyleHelper.Dash : NinjaTrader.Gui.DashStyleHelper.Solid;
-                    this.DrawReferenceLine("TELLETRO_REF_EUH", "EU H" + europeSuffix, currentSession.EarliestBar, endTime, currentSession.MaxRange, EuropeBrush, europeStyle, context.Names);
-                    this.DrawReferenceLine("TELLETRO_REF_EUL", "EU L" + europeSuffix, currentSession.EarliestBar, endTime, currentSession.MinRange, EuropeBrush, europeStyle, context.Names);
+                if (currentSession.HasEuropeRange && currentSession.EuropeHigh != double.MinValue) {
+                    string europeSuffix = currentSession.IsEuropeComplete ? "" : global::Localization.UiText.Localize(" (läuft)", " (running)");
+                    NinjaTrader.Gui.DashStyleHelper europeStyle = currentSession.IsEuropeComplete ? NinjaTrader.Gui.DashStyleHelper.Dash : NinjaTrader.Gui.DashStyleHelper.Solid;
+                    this.DrawReferenceLine("TELLETRO_REF_EUH", "EU H" + europeSuffix, currentSession.EuropeRangeStart, endTime, currentSession.EuropeHigh, EuropeBrush, europeStyle, context.Names);
+                    this.DrawReferenceLine("TELLETRO_REF_EUL", "EU L" + europeSuffix, currentSession.EuropeRangeStart, endTime, currentSession.EuropeLow, EuropeBrush, europeStyle, context.Names);
                 }
-                if (currentSession.IsDeveloping && currentSession.MaxGap != double.MinValue) {
-                    string openRangeSuffix = currentSession.IsProvisional ? "" : global::Localization.UiText.Localize(" (läuft)", " (running)");
-                    NinjaTrader.Gui.DashStyleHelper openRangeStyle = currentSession.IsProvisional ? NinjaTrader.Gui.DashStyleHelper.Dash : NinjaTrader.Gui.DashStyleHelper.Solid;
-                    this.DrawReferenceLine("TELLETRO_REF_ORH", "OR H" + openRangeSuffix, currentSession.OpenTime, endTime, currentSession.MaxGap, OpenRangeBrush, openRangeStyle, context.Names);
-                    this.DrawReferenceLine("TELLETRO_REF_ORL", "OR L" + openRangeSuffix, currentSession.OpenTime, endTime, currentSession.MinGap, OpenRangeBrush, openRangeStyle, context.Names);
+                if (currentSession.HasOpenRange && currentSession.OpenRangeHigh != double.MinValue) {
+                    string openRangeSuffix = currentSession.IsOpenRangeComplete ? "" : global::Localization.UiText.Localize(" (läuft)", " (running)");
+                    NinjaTrader.Gui.DashStyleHelper openRangeStyle = currentSession.IsOpenRangeComplete ? NinjaTrader.Gui.DashStyleHelper.Dash : NinjaTrader.Gui.DashStyleHelper.Solid;
+                    this.DrawReferenceLine("TELLETRO_REF_ORH", "OR H" + openRangeSuffix, currentSession.OpenRangeStart, endTime, currentSession.OpenRangeHigh, OpenRangeBrush, openRangeStyle, context.Names);
+                    this.DrawReferenceLine("TELLETRO_REF_ORL", "OR L" + openRangeSuffix, currentSession.OpenRangeStart, endTime, currentSession.OpenRangeLow, OpenRangeBrush, openRangeStyle, context.Names);
                 }
             }
             // ToList copies the tags first, because KnownZoneNames is changed inside the loop.
@@ -328,21 +328,21 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                     }
                 }
                 // Range marks count only from the time each range becomes available.
-                if (ShowOvernight && session.IsOpenRange && time >= session.RthOpenTime) {
-                    marks.Add(session.MaxVolume);
-                    marks.Add(session.MinVolume);
+                if (ShowOvernight && session.HasOvernightRange && time >= session.RthOpenTime) {
+                    marks.Add(session.OvernightHigh);
+                    marks.Add(session.OvernightLow);
                 }
-                if (AsiaAsMark && session.IsActive && time >= session.RthEnd) {
-                    marks.Add(session.MaxDelta);
-                    marks.Add(session.MinDelta);
+                if (AsiaAsMark && session.IsAsiaComplete && time >= session.AsiaRangeEnd) {
+                    marks.Add(session.AsiaHigh);
+                    marks.Add(session.AsiaLow);
                 }
-                if (EuropeAsMark && session.HasSpikes && session.HasTails && time >= session.LatestBar) {
-                    marks.Add(session.MaxRange);
-                    marks.Add(session.MinRange);
+                if (EuropeAsMark && session.HasEuropeRange && session.IsEuropeComplete && time >= session.EuropeRangeEnd) {
+                    marks.Add(session.EuropeHigh);
+                    marks.Add(session.EuropeLow);
                 }
-                if (OpenRangeAsMark && session.IsDeveloping && session.IsProvisional && time >= session.CloseTime) {
-                    marks.Add(session.MaxGap);
-                    marks.Add(session.MinGap);
+                if (OpenRangeAsMark && session.HasOpenRange && session.IsOpenRangeComplete && time >= session.OpenRangeEnd) {
+                    marks.Add(session.OpenRangeHigh);
+                    marks.Add(session.OpenRangeLow);
                 }
             }
             return marks;
