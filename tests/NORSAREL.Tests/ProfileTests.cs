@@ -96,7 +96,7 @@ namespace NORSAREL.Tests
         public void PocTieGoesToTheRowNearestTheMiddle()
         {
             var h = ZoneKit.Session(1);
-            Assert.Equal(2, Field(Build(h, Counts("3 1 3 1 1 1 3")), "MaxBucket"));
+            Assert.Equal(2, Field(Build(h, Counts("3 1 3 1 1 1 3")), "PocRow"));
         }
 
         // POC row 3: above 3+0 against below 2+2 takes rows 1-2, then above 3+0 against 1 takes rows 4-5.
@@ -108,7 +108,7 @@ namespace NORSAREL.Tests
         {
             var h = ZoneKit.Session(1);
             object b = Build(h, Counts(counts));
-            Assert.Equal(new[] { val, vah }, new[] { Field(b, "HighLevel"), Field(b, "LowLevel") });
+            Assert.Equal(new[] { val, vah }, new[] { Field(b, "ValRow"), Field(b, "VahRow") });
         }
 
         // Rows 100-103 traded only in the last period 2.
@@ -119,7 +119,7 @@ namespace NORSAREL.Tests
         {
             var h = ZoneKit.Session(1, i => i.IgnoreLastPeriodTails = ignore);
             int[] last = { 2 }, all = { 0, 1, 2 };
-            Assert.Equal(tail, (bool)Harness.Get(Build(h, Profile(last, last, last, last, all, all, all)), "IsDirty"));
+            Assert.Equal(tail, (bool)Harness.Get(Build(h, Profile(last, last, last, last, all, all, all)), "HasBuyingTail"));
         }
 
         // Raw counts (BergSmoothRows 1); mountains as first-last row.

@@ -18,7 +18,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         /// <summary>Berge (Verteilungskerne) im geglätteten Profil suchen.</summary>
         private List<int[]> FindMountains(SessionData f, BucketBuffer s)
         {
-            // Each entry is {eLo, eHi, highest raw count, 1 if MaxBucket lies inside else 0,
+            // Each entry is {eLo, eHi, highest raw count, 1 if PocRow lies inside else 0,
             // lowest period, highest period}. Profiles with fewer than three rows return an empty
             // list.
             int n = s.BucketCounts.Length;
@@ -105,7 +105,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                     if (f.PeriodsByLevel.TryGetValue(s.FirstBucket + i, out pl))
                         foreach (int v in pl) { if (v < mLo) mLo = v; if (v > mHi) mHi = v; }
                 }
-                result.Add(new[] { eLo, eHi, max, s.MaxBucket < eLo || s.MaxBucket > eHi ? 0 : 1, mLo, mHi });
+                result.Add(new[] { eLo, eHi, max, s.PocRow < eLo || s.PocRow > eHi ? 0 : 1, mLo, mHi });
             }
             return result;
         }
@@ -492,8 +492,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 // Today's value area comes from a rebuilt profile. Both edges must clear the prior
                 // day's edges by tol in the same direction; otherwise the result stays 0.
                 BucketBuffer buffer = BuildProfile(session, true);
-                double vah = GetBucketLowPrice(buffer.FirstBucket + buffer.LowLevel);
-                double val = GetBucketLowPrice(buffer.FirstBucket + buffer.HighLevel);
+                double vah = GetBucketLowPrice(buffer.FirstBucket + buffer.VahRow);
+                double val = GetBucketLowPrice(buffer.FirstBucket + buffer.ValRow);
                 if (vah > priorVah + tol && val > priorVal + tol)
                     report.ZoneIndexes[4] = 1;
                 else if (vah < priorVah - tol && val < priorVal - tol)

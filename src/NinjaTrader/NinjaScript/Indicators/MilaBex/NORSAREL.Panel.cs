@@ -583,7 +583,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			buffer.LastBucket = data.PeriodsByLevel.Keys.Max();
 			int rows = buffer.LastBucket - buffer.FirstBucket + 1;
 			buffer.BucketCounts = new int[rows];
-			buffer.BucketIndexes = new int[rows];
+			buffer.FirstPeriods = new int[rows];
 
 			for (int row = 0; row < rows; row++)
 			{
@@ -594,15 +594,15 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 					// Only the first listed period of a row is kept. -1 marks an empty row, which
 					// GetLevelSummary skips and HasSignificantCount never counts for a limit of 0
 					// or more.
-					buffer.BucketIndexes[row] = periods[0];
-					// MinBucket ends as the total print count over all rows, which is the base for
+					buffer.FirstPeriods[row] = periods[0];
+					// TotalCount ends as the total print count over all rows, which is the base for
 					// the value-area target.
-					buffer.MinBucket += periods.Count;
+					buffer.TotalCount += periods.Count;
 				}
 				else
 				{
 					buffer.BucketCounts[row] = 0;
-					buffer.BucketIndexes[row] = -1;
+					buffer.FirstPeriods[row] = -1;
 				}
 			}
 
@@ -615,10 +615,10 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 					|| buffer.BucketCounts[row] == buffer.BucketCounts[poc] && Math.Abs(row - middle) < Math.Abs(poc - middle))
 					poc = row;
 			}
-			buffer.MaxBucket = poc;
+			buffer.PocRow = poc;
 
 			// value area: grow two rows at a time towards the heavier side
-			double target = buffer.MinBucket * ValueAreaPercent / 100d;
+			double target = buffer.TotalCount * ValueAreaPercent / 100d;
 			int lower = poc;
 			int upper = poc;
 			int covered = buffer.BucketCounts[poc];
@@ -656,10 +656,10 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 					}
 				}
 			}
-			// LowLevel holds the upper row of the value area and HighLevel the lower one.
+			// VahRow holds the upper row of the value area and ValRow the lower one.
 			// DrawValueAreaLevels reads them as VAH and VAL in that order.
-			buffer.LowLevel = upper;
-			buffer.HighLevel = lower;
+			buffer.VahRow = upper;
+			buffer.ValRow = lower;
 
 			// Rows whose stored period is at or past the limit block a tail. While developing,
 			// that is the last period, or the last two with CheckAfterNextPeriod. A finished
@@ -684,20 +684,20 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
 				GetLevelSummary(buffer, 0, bottomTail - 1, data.LastPeriod, out firstPeriod, out lastPeriodOnly);
 				// Example: with MinTailRows 2, bottom counts 1,1,3 give a tail over rows 0..1.
-				// Cursor is its top row and Steps its earliest period.
+				// BuyingTailTopRow is its top row and BuyingTailPeriod its earliest period.
 				if (bottomTail >= MinTailRows && !(IgnoreLastPeriodTails && lastPeriodOnly) && !HasSignificantCount(buffer, 0, bottomTail - 1, periodLimit))
 				{
-					buffer.IsDirty = true;
-					buffer.Cursor = bottomTail - 1;
-					buffer.Steps = firstPeriod;
+					buffer.HasBuyingTail = true;
+					buffer.BuyingTailTopRow = bottomTail - 1;
+					buffer.BuyingTailPeriod = firstPeriod;
 				}
 
 				GetLevelSummary(buffer, rows - topTail, rows - 1, data.LastPeriod, out firstPeriod, out lastPeriodOnly);
 				if (topTail >= MinTailRows && !(IgnoreLastPeriodTails && lastPeriodOnly) && !HasSignificantCount(buffer, rows - topTail, rows - 1, periodLimit))
 				{
-					buffer.IsReady = true;
-					buffer.Left = rows - topTail;
-					buffer.Right = firstPeriod;
+					buffer.HasSellingTail = true;
+					buffer.SellingTailBottomRow = rows - topTail;
+					buffer.SellingTailPeriod = firstPeriod;
 				}
 
 				// tails shorter than the minimum
@@ -706,15 +706,15 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 				// earliest period.
 				if (bottomTail >= 1 && bottomTail < MinTailRows && !(IgnoreLastPeriodTails && lastPeriodOnly) && !HasSignificantCount(buffer, 0, bottomTail - 1, periodLimit))
 				{
-					buffer.IsRecalculated = true;
-					buffer.Revision = firstPeriod;
+					buffer.HasPoorLow = true;
+					buffer.PoorLowPeriod = firstPeriod;
 				}
 
 				GetLevelSummary(buffer, rows - topTail, rows - 1, data.LastPeriod, out firstPeriod, out lastPeriodOnly);
 				if (topTail >= 1 && topTail < MinTailRows && !(IgnoreLastPeriodTails && lastPeriodOnly) && !HasSignificantCount(buffer, rows - topTail, rows - 1, periodLimit))
 				{
-					buffer.IsInverted = true;
-					buffer.Shift = firstPeriod;
+					buffer.HasPoorHigh = true;
+					buffer.PoorHighPeriod = firstPeriod;
 				}
 			}
 
@@ -747,7 +747,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 						int firstPeriod;
 						bool lastPeriodOnly;
 						GetLevelSummary(buffer, row, end, data.LastPeriod, out firstPeriod, out lastPeriodOnly);
-						buffer.Ranges.Add(new int[] { row, end, firstPeriod });
+						buffer.SinglePrints.Add(new int[] { row, end, firstPeriod });
 					}
 					row = end + 1;
 				}
@@ -806,7 +806,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 					row++)
 					count++;
 				if (count >= MinHiddenTailRows && count < span)
-					buffer.Spans.Add(new int[] { lowest[period], lowest[period] + count - 1, period, 1 });
+					buffer.HiddenTails.Add(new int[] { lowest[period], lowest[period] + count - 1, period, 1 });
 
 				count = 0;
 				for (int row = highest[period];
@@ -814,7 +814,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 					row--)
 					count++;
 				if (count >= MinHiddenTailRows && count < span)
-					buffer.Spans.Add(new int[] { highest[period] - count + 1, highest[period], period, 0 });
+					buffer.HiddenTails.Add(new int[] { highest[period] - count + 1, highest[period], period, 0 });
 			}
 		}
 
@@ -870,7 +870,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
 				int length = end - start + 1;
 				if (length >= MinLedgePeriods)
-					buffer.Gaps.Add(new int[] { start, length, side, extremes[start] });
+					buffer.Ledges.Add(new int[] { start, length, side, extremes[start] });
 				start = end + 1;
 			}
 		}
@@ -888,7 +888,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		{
 			for (int row = from; row <= to; row++)
 			{
-				if (buffer.BucketIndexes[row] >= limit)
+				if (buffer.FirstPeriods[row] >= limit)
 					return true;
 			}
 			return false;
@@ -900,7 +900,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			onlyLastPeriod = true;
 			for (int row = from; row <= to; row++)
 			{
-				int period = buffer.BucketIndexes[row];
+				int period = buffer.FirstPeriods[row];
 				if (period < 0)
 					continue;
 				if (period < firstPeriod)
@@ -921,9 +921,9 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			string day = data.SessionDate.ToString("dd.MM.");
 
 			// Levels use the low price of their bucket and are made as zones of zero height.
-			double poc = GetBucketLowPrice(buffer.FirstBucket + buffer.MaxBucket);
-			double vah = GetBucketLowPrice(buffer.FirstBucket + buffer.LowLevel);
-			double val = GetBucketLowPrice(buffer.FirstBucket + buffer.HighLevel);
+			double poc = GetBucketLowPrice(buffer.FirstBucket + buffer.PocRow);
+			double vah = GetBucketLowPrice(buffer.FirstBucket + buffer.VahRow);
+			double val = GetBucketLowPrice(buffer.FirstBucket + buffer.ValRow);
 
 			CreateZone(session, tagPrefix, ZoneKind.POC, 0, poc, poc, data.SessionBegin, suffix, day);
 			CreateZone(session, tagPrefix, ZoneKind.VAH, 0, vah, vah, data.SessionBegin, suffix, day);

@@ -154,23 +154,23 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         {
             SessionData session = record.Profile;
             int first = buckets.FirstBucket;
-            if (buckets.IsDirty)
-                AddZone(record, ZoneKind.BuyingTail, GetBucketLowPrice(first), GetBucketHighPrice(first + buckets.Cursor), buckets.Steps, create, provisional, seen);
-            if (buckets.IsReady)
-                AddZone(record, ZoneKind.SellingTail, GetBucketLowPrice(first + buckets.Left), GetBucketHighPrice(buckets.LastBucket), buckets.Right, create, provisional, seen);
-            if (buckets.IsRecalculated)
-                AddZone(record, ZoneKind.PoorLow, GetBucketLowPrice(first), GetBucketLowPrice(first), buckets.Revision, create, provisional, seen);
-            if (buckets.IsInverted)
-                AddZone(record, ZoneKind.PoorHigh, GetBucketHighPrice(buckets.LastBucket), GetBucketHighPrice(buckets.LastBucket), buckets.Shift, create, provisional, seen);
+            if (buckets.HasBuyingTail)
+                AddZone(record, ZoneKind.BuyingTail, GetBucketLowPrice(first), GetBucketHighPrice(first + buckets.BuyingTailTopRow), buckets.BuyingTailPeriod, create, provisional, seen);
+            if (buckets.HasSellingTail)
+                AddZone(record, ZoneKind.SellingTail, GetBucketLowPrice(first + buckets.SellingTailBottomRow), GetBucketHighPrice(buckets.LastBucket), buckets.SellingTailPeriod, create, provisional, seen);
+            if (buckets.HasPoorLow)
+                AddZone(record, ZoneKind.PoorLow, GetBucketLowPrice(first), GetBucketLowPrice(first), buckets.PoorLowPeriod, create, provisional, seen);
+            if (buckets.HasPoorHigh)
+                AddZone(record, ZoneKind.PoorHigh, GetBucketHighPrice(buckets.LastBucket), GetBucketHighPrice(buckets.LastBucket), buckets.PoorHighPeriod, create, provisional, seen);
             if (!create)
             {
                 RecountTailTouches(record, buckets, false);
                 return;
             }
 
-            foreach (int[] range in buckets.Ranges)
+            foreach (int[] range in buckets.SinglePrints)
                 AddZone(record, ZoneKind.SinglePrint, GetBucketLowPrice(first + range[0]), GetBucketHighPrice(first + range[1]), range[2], true, false, seen);
-            foreach (int[] span in buckets.Spans)
+            foreach (int[] span in buckets.HiddenTails)
             {
                 // {low row, high row, period, side}: side 1 is the low side, a hidden buying tail.
                 ZoneKind kind = span[3] == 1 ? ZoneKind.HiddenBuyingTail : ZoneKind.HiddenSellingTail;
@@ -180,7 +180,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 if (zone != null) zone.PeriodKey = span[2] * 2 + span[3];
             }
             RemoveHiddenTails(record);
-            foreach (int[] gap in buckets.Gaps)
+            foreach (int[] gap in buckets.Ledges)
             {
                 // {first period, length, side, row}: side 1 is a run of equal highs.
                 double price = gap[2] == 1 ? GetBucketHighPrice(gap[3]) : GetBucketLowPrice(gap[3]);

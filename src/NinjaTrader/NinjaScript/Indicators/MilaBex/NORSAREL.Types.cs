@@ -426,24 +426,24 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             public int FirstBucket;
             public int LastBucket;
             public int[] BucketCounts;
-            public int[] BucketIndexes;
-            public int MinBucket;
-            public int MaxBucket;
-            public int LowLevel;
-            public int HighLevel;
-            public bool IsDirty;
-            public int Cursor;
-            public int Steps;
-            public bool IsReady;
-            public int Left;
-            public int Right;
-            public bool IsInverted;
-            public int Shift;
-            public bool IsRecalculated;
-            public int Revision;
-            public List<int[]> Ranges = new List<int[]>();
-            public List<int[]> Spans = new List<int[]>();
-            public List<int[]> Gaps = new List<int[]>();
+            public int[] FirstPeriods;
+            public int TotalCount;
+            public int PocRow;
+            public int VahRow;
+            public int ValRow;
+            public bool HasBuyingTail;
+            public int BuyingTailTopRow;
+            public int BuyingTailPeriod;
+            public bool HasSellingTail;
+            public int SellingTailBottomRow;
+            public int SellingTailPeriod;
+            public bool HasPoorHigh;
+            public int PoorHighPeriod;
+            public bool HasPoorLow;
+            public int PoorLowPeriod;
+            public List<int[]> SinglePrints = new List<int[]>();
+            public List<int[]> HiddenTails = new List<int[]>();
+            public List<int[]> Ledges = new List<int[]>();
         }
 
         private class ExtendedZoneData

@@ -20,11 +20,11 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             }
             NORSAREL.BucketBuffer buckets = this.BuildProfile(parent, false);
             record.ScratchBuckets = buckets;
-            // Bucket fields are relative to FirstBucket. Example: FirstBucket 100 and MaxBucket 7
+            // Bucket fields are relative to FirstBucket. Example: FirstBucket 100 and PocRow 7
             // give row 107. Each price is the low edge of its row.
-            session.RthPoc = GetBucketLowPrice(buckets.FirstBucket + buckets.MaxBucket);
-            session.RthVah = GetBucketLowPrice(buckets.FirstBucket + buckets.LowLevel);
-            session.RthVal = GetBucketLowPrice(buckets.FirstBucket + buckets.HighLevel);
+            session.RthPoc = GetBucketLowPrice(buckets.FirstBucket + buckets.PocRow);
+            session.RthVah = GetBucketLowPrice(buckets.FirstBucket + buckets.VahRow);
+            session.RthVal = GetBucketLowPrice(buckets.FirstBucket + buckets.ValRow);
             // The three prices are stored before this check, so they exist even when the lines are
             // not shown.
             if (!ShowRthLevels) {
@@ -115,7 +115,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             int lowRows = 0;
             // This counts rows from the bottom that were traded by exactly one period, that period
             // being the last one.
-            while (lowRows < rowCount && buckets.BucketCounts[lowRows] == 1 && buckets.BucketIndexes[lowRows] == lastPeriod) {
+            while (lowRows < rowCount && buckets.BucketCounts[lowRows] == 1 && buckets.FirstPeriods[lowRows] == lastPeriod) {
                 lowRows++;
             }
             // A spike must cover at least MinSpikeRows rows, but not the whole profile. Example:
@@ -126,7 +126,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             }
             int highRows = 0;
             // Same scan from the top row downward.
-            while (highRows < rowCount && buckets.BucketCounts[rowCount - 1 - highRows] == 1 && buckets.BucketIndexes[rowCount - 1 - highRows] == lastPeriod) {
+            while (highRows < rowCount && buckets.BucketCounts[rowCount - 1 - highRows] == 1 && buckets.FirstPeriods[rowCount - 1 - highRows] == lastPeriod) {
                 highRows++;
             }
             if (highRows >= MinSpikeRows && highRows < rowCount) {
@@ -301,8 +301,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 if (!earlier.IsValid) {
                     foreach (NORSAREL.ProfileZone level in earlier.Zones) {
                         if (level.IsLevel && !level.IsHidden) {
-                            // A level counts while it is enabled or its expiry lies after the
-                            // given time. Only its Bottom is used.
+                            // A level counts while it is naked or was traded after the given
+                            // time. Only its Bottom is used.
                             if (level.IsNaked || level.TradedAt > time) {
                                 marks.Add(level.Bottom);
                             }
@@ -311,8 +311,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 }
             }
             if (buckets != null) {
-                marks.Add(GetBucketLowPrice(buckets.FirstBucket + buckets.LowLevel));
-                marks.Add(GetBucketLowPrice(buckets.FirstBucket + buckets.HighLevel));
+                marks.Add(GetBucketLowPrice(buckets.FirstBucket + buckets.VahRow));
+                marks.Add(GetBucketLowPrice(buckets.FirstBucket + buckets.ValRow));
             }
             session = record.Profile;
             if (session != null) {
@@ -622,7 +622,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 EraseZone(old);
                 record.Zones.Remove(old);
             }
-            int peakCount = buckets.BucketCounts[buckets.MaxBucket];
+            int peakCount = buckets.BucketCounts[buckets.PocRow];
             string dayLabel = session.SessionDate.ToString("dd.MM.");
             System.Collections.Generic.List<NORSAREL.ProfileZone> newBergs = new System.Collections.Generic.List<NORSAREL.ProfileZone>();
             foreach (int[] mountain in this.FindMountains(session, buckets))
