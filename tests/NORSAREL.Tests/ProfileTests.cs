@@ -21,7 +21,7 @@ namespace NORSAREL.Tests
             h.Call("CloseSession");
             object record = Assert.Single(h.Sessions);
             Assert.True((bool)Harness.Get(record, "IsFinal"));
-            Assert.False((bool)Harness.Get(record, "IsValid"));
+            Assert.False((bool)Harness.Get(record, "IsRunning"));
             Assert.Null(h.Get("currentSession"));
             Assert.Equal(7, Harness.Get(Harness.Get(record, "Profile"), "LastPeriod"));
             string[] zones = h.Zones().Select(ZoneKit.Show).ToArray();
@@ -68,7 +68,7 @@ namespace NORSAREL.Tests
                 new[] { "SessionBegin", "SessionEnd", "LastPeriod", "MaxPrice", "MinPrice", "LastBarTime" }.Select(f => Harness.Get(first, f))
                     .Append(Harness.Get(h.Sessions[0], "IsFinal")));
             Assert.Equal(d.AddHours(46), Harness.Get(second, "SessionBegin"));
-            Assert.True((bool)Harness.Get(h.Sessions[1], "IsValid"));
+            Assert.True((bool)Harness.Get(h.Sessions[1], "IsRunning"));
             // The running session's zones are drawn as they form.
             Assert.True((bool)Harness.Get(h.Sessions[1], "IsFinal"));
         }

@@ -58,9 +58,9 @@ namespace NORSAREL.Tests
             New("ProfileZone", new object[] { "Kind", kind, "Bottom", lower, "Top", upper, "Id", kind + lower }.Concat(fields).ToArray());
 
         /// <summary>A session record holding the zones, added to the indicator's sessions.</summary>
-        public static object Record(Harness h, bool valid, params object[] zones)
+        public static object Record(Harness h, bool running, params object[] zones)
         {
-            object record = New("SessionRecord", "IsValid", valid);
+            object record = New("SessionRecord", "IsRunning", running);
             foreach (object z in zones)
                 ((IList)Harness.Get(record, "Zones")).Add(z);
             ((IList)h.Get("sessions")).Add(record);

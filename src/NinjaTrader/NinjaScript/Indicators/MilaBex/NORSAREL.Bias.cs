@@ -288,12 +288,12 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
         private SessionRecord GetDayByIndex(int page)
         {
-            // Page 0 is the newest session that is not IsValid and has Buckets. The method returns
+            // Page 0 is the newest session that is not IsRunning and has Buckets. The method returns
             // null when too few sessions qualify.
             int remaining = 0;
             for (int i = sessions.Count - 1; i >= 0; i--)
             {
-                if (sessions[i].IsValid || sessions[i].Buckets == null)
+                if (sessions[i].IsRunning || sessions[i].Buckets == null)
                     continue;
                 if (remaining == page)
                     return sessions[i];

@@ -43,11 +43,11 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 						continue;
 
 					bool isSinglePrint = zone.Kind == ZoneKind.SinglePrint || zone.Kind == ZoneKind.HiddenSinglePrint;
-					// A single print counts by its side, and only in a valid session.
+					// A single print counts by its side, and only in a running session.
 					bool longCandidate = zone.Kind == ZoneKind.BuyingTail || zone.Kind == ZoneKind.HiddenBuyingTail || zone.Kind == ZoneKind.DoubleTailLow
-						|| (isSinglePrint && zone.IsLong && session.IsValid);
+						|| (isSinglePrint && zone.IsLong && session.IsRunning);
 					bool shortCandidate = zone.Kind == ZoneKind.SellingTail || zone.Kind == ZoneKind.HiddenSellingTail || zone.Kind == ZoneKind.DoubleTailHigh
-						|| (isSinglePrint && !zone.IsLong && session.IsValid);
+						|| (isSinglePrint && !zone.IsLong && session.IsRunning);
 
 					if (isLong && longCandidate && zone.Top < price && (best == null || zone.Top > best.Top))
 					{
@@ -512,10 +512,10 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			EraseZone(hit);
 			if (hit.Kind == ZoneKind.Berg)
 			{
-				// The same array is added to PriceRanges and kept in the record, because undo
+				// The same array is added to DeletedBergRanges and kept in the record, because undo
 				// removes it by reference and double[] has no value equality.
 				record.Levels = new double[] { hit.Bottom, hit.Top };
-				hitSession.PriceRanges.Add(record.Levels);
+				hitSession.DeletedBergRanges.Add(record.Levels);
 				RecalculateSession(hitSession);
 			}
 			DeletedZones.Add(record);
@@ -539,7 +539,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			{
 				// Recalculation may have dropped the zone from the session, so it is put back
 				// before the session is recalculated again.
-				record.Session.PriceRanges.Remove(record.Levels);
+				record.Session.DeletedBergRanges.Remove(record.Levels);
 				if (!record.Session.Zones.Contains(record.Zone))
 					record.Session.Zones.Add(record.Zone);
 				RecalculateSession(record.Session);
@@ -556,7 +556,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		{
 			// The running session rebuilds its developing profile. Others only recheck breakouts
 			// of their active Berg zones.
-			if (session.IsValid && currentSession != null && session.Profile == currentSession)
+			if (session.IsRunning && currentSession != null && session.Profile == currentSession)
 			{
 				AddBergZones(session, BuildProfile(currentSession, true), ZonesEnabled);
 				return;

@@ -15,7 +15,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             // session are hidden before the new one is added.
             MarkNakedLevels(sessions.Count - 1);
             // IsFinal: its zones are drawn while it runs, as after its close.
-            currentDay = new SessionRecord { Profile = currentSession, IsValid = true, IsFinal = true, ZoneCount = sessions.Count };
+            currentDay = new SessionRecord { Profile = currentSession, IsRunning = true, IsFinal = true, SessionIndex = sessions.Count };
             sessions.Add(currentDay);
             InitRanges(currentSession);
         }
@@ -57,7 +57,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 currentSession.ClosedPeriod = currentSession.LastPeriod;
                 ProcessProfileBar(currentSession, currentSession.LastPeriod);
             }
-            record.IsValid = false;
+            record.IsRunning = false;
             if (currentSession.PeriodsByLevel.Count > 0)
             {
                 record.Buckets = BuildProfile(currentSession, false);
@@ -188,8 +188,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 if (zone != null) zone.IsStrong = gap[1] >= StrongLedgePeriods;
             }
             // A running session takes only closed periods; a double tail of P also needs P + 1 closed.
-            int lastPeriod = record.IsValid ? session.LastPeriod - 1 : session.LastPeriod;
-            AddDoubleTailZones(record, record.IsValid ? lastPeriod - 1 : lastPeriod, false);
+            int lastPeriod = record.IsRunning ? session.LastPeriod - 1 : session.LastPeriod;
+            AddDoubleTailZones(record, record.IsRunning ? lastPeriod - 1 : lastPeriod, false);
             AddSinglePrintZones(record, lastPeriod - 1, false);
             AddBergZones(record, buckets, false);
             RecountTailTouches(record, buckets, false);
@@ -209,7 +209,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             if (zone == null)
             {
                 if (!create) return null;
-                zone = CreateZone(record, "TELLETRO_" + session.SessionKey + "_", kind, record.BarCount++, low, high, start, "", session.SessionDate.ToString("dd.MM."));
+                zone = CreateZone(record, "TELLETRO_" + session.SessionKey + "_", kind, record.NextZoneIndex++, low, high, start, "", session.SessionDate.ToString("dd.MM."));
                 zone.IsProvisional = provisional;
                 RefreshZoneLabels(zone);
             }

@@ -498,12 +498,12 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             public SessionData Profile;
             public BucketBuffer Buckets;
             public bool IsFinal;
-            public bool IsValid;
-            public int BarCount;
-            public int ZoneCount;
-            public BucketBuffer ScratchBuckets;
+            public bool IsRunning;
+            public int NextZoneIndex;
+            public int SessionIndex;
+            public BucketBuffer RthBuckets;
             public List<ProfileZone> Zones = new List<ProfileZone>();
-            public List<double[]> PriceRanges = new List<double[]>();
+            public List<double[]> DeletedBergRanges = new List<double[]>();
         }
 
         private class AlertRecord

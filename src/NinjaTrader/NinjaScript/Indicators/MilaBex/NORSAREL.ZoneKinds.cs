@@ -19,7 +19,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 parent.LastPeriod--;
             }
             NORSAREL.BucketBuffer buckets = this.BuildProfile(parent, false);
-            record.ScratchBuckets = buckets;
+            record.RthBuckets = buckets;
             // Bucket fields are relative to FirstBucket. Example: FirstBucket 100 and PocRow 7
             // give row 107. Each price is the low edge of its row.
             session.RthPoc = GetBucketLowPrice(buckets.FirstBucket + buckets.PocRow);
@@ -120,9 +120,9 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             }
             // A spike must cover at least MinSpikeRows rows, but not the whole profile. Example:
             // rowCount 20 and bottom rows 0–2 give a spike over buckets FirstBucket to FirstBucket
-            // + 2. Each zone takes the current record.BarCount and advances it.
+            // + 2. Each zone takes the current record.NextZoneIndex and advances it.
             if (lowRows >= MinSpikeRows && lowRows < rowCount) {
-                this.CreateZone(record, prefix, NORSAREL.ZoneKind.SpikeLow, record.BarCount++, GetBucketLowPrice(buckets.FirstBucket), GetBucketHighPrice(buckets.FirstBucket + lowRows - 1), this.GetBarTime(session, lastPeriod), "", dayLabel);
+                this.CreateZone(record, prefix, NORSAREL.ZoneKind.SpikeLow, record.NextZoneIndex++, GetBucketLowPrice(buckets.FirstBucket), GetBucketHighPrice(buckets.FirstBucket + lowRows - 1), this.GetBarTime(session, lastPeriod), "", dayLabel);
             }
             int highRows = 0;
             // Same scan from the top row downward.
@@ -130,7 +130,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 highRows++;
             }
             if (highRows >= MinSpikeRows && highRows < rowCount) {
-                this.CreateZone(record, prefix, NORSAREL.ZoneKind.SpikeHigh, record.BarCount++, GetBucketLowPrice(buckets.LastBucket - highRows + 1), GetBucketHighPrice(buckets.LastBucket), this.GetBarTime(session, lastPeriod), "", dayLabel);
+                this.CreateZone(record, prefix, NORSAREL.ZoneKind.SpikeHigh, record.NextZoneIndex++, GetBucketLowPrice(buckets.LastBucket - highRows + 1), GetBucketHighPrice(buckets.LastBucket), this.GetBarTime(session, lastPeriod), "", dayLabel);
             }
         }
 
@@ -140,10 +140,10 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 return;
             }
             foreach (NORSAREL.SessionRecord record in sessions) {
-                // Levels are hidden once the record's ZoneCount is NakedLookbackSessions or more
-                // behind sessionIndex. Example: index 10, ZoneCount 7 and lookback 3 hide them. A
+                // Levels are hidden once the record's SessionIndex is NakedLookbackSessions or more
+                // behind sessionIndex. Example: index 10, SessionIndex 7 and lookback 3 hide them. A
                 // lookback of zero or less disables this.
-                if (!record.IsValid && sessionIndex - record.ZoneCount >= NakedLookbackSessions) {
+                if (!record.IsRunning && sessionIndex - record.SessionIndex >= NakedLookbackSessions) {
                     foreach (NORSAREL.ProfileZone zone in record.Zones) {
                         if (zone.IsLevel && !zone.IsHidden) {
                             // IsHidden is set so a repeat call does not erase the same zone again.
@@ -189,7 +189,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         {
             // This searches newest first and returns null when no earlier record has buckets.
             for (int i = sessions.Count - 1; i >= 0; i--) {
-                if (!sessions[i].IsValid && sessions[i].Buckets != null) {
+                if (!sessions[i].IsRunning && sessions[i].Buckets != null) {
                     return sessions[i];
                 }
             }
@@ -298,7 +298,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 if (object.ReferenceEquals(earlier, record)) {
                     break;
                 }
-                if (!earlier.IsValid) {
+                if (!earlier.IsRunning) {
                     foreach (NORSAREL.ProfileZone level in earlier.Zones) {
                         if (level.IsLevel && !level.IsHidden) {
                             // A level counts while it is naked or was traded after the given
@@ -476,7 +476,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                                     // and 118–120 selling.
                                     bottomRow = buying ? edge : edge - rows + 1;
                                     topRow = buying ? edge + rows - 1 : edge;
-                                    zone = this.CreateZone(record, "TELLETRO_" + session.SessionKey + "_", candidate.Kind, record.BarCount++, GetBucketLowPrice(bottomRow), GetBucketHighPrice(topRow), this.GetBarTime(session, period), "", session.SessionDate.ToString("dd.MM."));
+                                    zone = this.CreateZone(record, "TELLETRO_" + session.SessionKey + "_", candidate.Kind, record.NextZoneIndex++, GetBucketLowPrice(bottomRow), GetBucketHighPrice(topRow), this.GetBarTime(session, period), "", session.SessionDate.ToString("dd.MM."));
                                     zone.PeriodKey = candidate.Session;
                                     if (draw && record.IsFinal) {
                                         this.DrawZoneIfVisible(record, zone, session.LastBarTime);
@@ -564,7 +564,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                                 upward = !double.IsNaN(previousMid) && previousMid < mid;
                             }
 
-                            NORSAREL.ProfileZone zone = this.CreateZone(record, "TELLETRO_" + session.SessionKey + "_", NORSAREL.ZoneKind.HiddenSinglePrint, record.BarCount++, filter.Low, filter.High, this.GetBarTime(session, period), "", session.SessionDate.ToString("dd.MM."));
+                            NORSAREL.ProfileZone zone = this.CreateZone(record, "TELLETRO_" + session.SessionKey + "_", NORSAREL.ZoneKind.HiddenSinglePrint, record.NextZoneIndex++, filter.Low, filter.High, this.GetBarTime(session, period), "", session.SessionDate.ToString("dd.MM."));
                             zone.PeriodKey = filter.Session;
                             zone.IsLong = upward;
                             RefreshZoneLabels(zone);
@@ -630,9 +630,9 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 NORSAREL.BergCandidate candidate = new NORSAREL.BergCandidate();
                 candidate.Bottom = GetBucketLowPrice(buckets.FirstBucket + mountain[0]);
                 candidate.Top = GetBucketHighPrice(buckets.FirstBucket + mountain[1]);
-                if (!System.Linq.Enumerable.Any<double[]>(record.PriceRanges, new System.Func<double[], bool>(candidate.IsSufficientOverlap)))
+                if (!System.Linq.Enumerable.Any<double[]>(record.DeletedBergRanges, new System.Func<double[], bool>(candidate.IsSufficientOverlap)))
                 {
-                    NORSAREL.ProfileZone zone = this.CreateZone(record, "TELLETRO_" + session.SessionKey + "_", NORSAREL.ZoneKind.Berg, record.BarCount++, candidate.Bottom, candidate.Top, this.GetBarTime(session, mountain[4]), "", dayLabel);
+                    NORSAREL.ProfileZone zone = this.CreateZone(record, "TELLETRO_" + session.SessionKey + "_", NORSAREL.ZoneKind.Berg, record.NextZoneIndex++, candidate.Bottom, candidate.Top, this.GetBarTime(session, mountain[4]), "", dayLabel);
                     // Absolute rows, FirstBucket plus the relative index, are stored so mountains
                     // from different profiles can be compared row by row.
                     zone.BottomRow = buckets.FirstBucket + mountain[0];
@@ -823,10 +823,10 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                         bool overlapped = false;
                         foreach (NORSAREL.SessionRecord later in sessions)
                         {
-                            // Only records with a higher ZoneCount are treated as later. The
+                            // Only records with a higher SessionIndex are treated as later. The
                             // overlap test uses the same inclusive absolute rows as the matching
                             // in AddBergZones.
-                            if (later.ZoneCount > record.ZoneCount)
+                            if (later.SessionIndex > record.SessionIndex)
                             {
                                 foreach (NORSAREL.ProfileZone other in later.Zones)
                                 {
