@@ -40,14 +40,14 @@ namespace NORSAREL.Tests
             private readonly object r;
             public Report(object report) { r = report; }
             private T F<T>(string name) => (T)Harness.Get(r, name);
-            public int[] Bias => F<int[]>("ZoneIndexes");
-            public string[] Names => F<string[]>("ZoneNames");
-            public List<string> Notes => F<List<string>>("DeletedNames");
-            public List<int> NoteBias => F<List<int>>("DeletedBars");
-            public int Lead => F<int>("Count");
-            public int LeadSetup => F<int>("Version");
-            public string LeadText => F<string>("LastDeleted");
-            public string Flip => F<string>("LastRestored");
+            public int[] Bias => F<int[]>("SetupBias");
+            public string[] Names => F<string[]>("SetupTexts");
+            public List<string> Notes => F<List<string>>("Notes");
+            public List<int> NoteBias => F<List<int>>("NoteBias");
+            public int Lead => F<int>("Bias");
+            public int LeadSetup => F<int>("LeadSetup");
+            public string LeadText => F<string>("LeadText");
+            public string Flip => F<string>("FlipText");
         }
 
         private static Report Info(Harness h) => new Report(h.Get("BiasInfo"));

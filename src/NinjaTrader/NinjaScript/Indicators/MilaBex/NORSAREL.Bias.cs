@@ -334,7 +334,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             // Slots 1..5 hold trend, IB, structure, VA trend and spike, in the order used by
             // GetSetupName.
             for (int i = 0; i < 6; i++)
-                report.ZoneNames[i] = "–";
+                report.SetupTexts[i] = "–";
             // Evaluation runs up to LastPeriod - 1; the last period itself is never read.
             int lastPeriod = session.LastPeriod - 1;
             SessionRecord prior = GetDayByIndex(0);
@@ -367,8 +367,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             if (trendZone != null)
             {
                 // A long zone gives 1 with label SPL; any other gives -1 with SPS.
-                report.ZoneIndexes[1] = trendZone.IsLong ? 1 : -1;
-                report.ZoneNames[1] = string.Format("{0} – {1} {2}–{3} ({4})", GetBiasName(report.ZoneIndexes[1]), trendZone.IsLong ? "SPL" : "SPS",
+                report.SetupBias[1] = trendZone.IsLong ? 1 : -1;
+                report.SetupTexts[1] = string.Format("{0} – {1} {2}–{3} ({4})", GetBiasName(report.SetupBias[1]), trendZone.IsLong ? "SPL" : "SPS",
                     FormatPrice(trendZone.Bottom), FormatPrice(trendZone.Top), FormatTime(trendZone.StartTime));
                 flipTrend = string.Format(UiText.Localize("Kontextwechsel bei Schluss {0} {1}", "Context change on close {0} {1}"),
                     trendZone.IsLong ? UiText.Localize("unter", "below") : UiText.Localize("über", "above"),
@@ -389,16 +389,16 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                         continue;
                     if (close > session.IbHigh + tol)
                     {
-                        report.ZoneIndexes[2] = 1;
+                        report.SetupBias[2] = 1;
                         ibFake = null;
-                        report.ZoneNames[2] = UiText.Localize("LONG – Schluss über IB High ", "LONG – close above IB High ") + FormatPrice(session.IbHigh)
+                        report.SetupTexts[2] = UiText.Localize("LONG – Schluss über IB High ", "LONG – close above IB High ") + FormatPrice(session.IbHigh)
                             + " (" + FormatTime(GetBarTime(session, k)) + ")";
                     }
                     else if (close < session.IbLow - tol)
                     {
-                        report.ZoneIndexes[2] = -1;
+                        report.SetupBias[2] = -1;
                         ibFake = null;
-                        report.ZoneNames[2] = UiText.Localize("SHORT – Schluss unter IB Low ", "SHORT – close below IB Low ") + FormatPrice(session.IbLow)
+                        report.SetupTexts[2] = UiText.Localize("SHORT – Schluss unter IB Low ", "SHORT – close below IB Low ") + FormatPrice(session.IbLow)
                             + " (" + FormatTime(GetBarTime(session, k)) + ")";
                     }
                     else if (high > session.IbHigh + tol)
@@ -412,13 +412,13 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                             + UiText.Localize(") – Gegenrichtung wahrscheinlich", ") – counter-move likely");
                     }
                 }
-                if (report.ZoneIndexes[2] != 0)
-                    flipIb = UiText.Localize("kippt bei Schluss ", "flips on close ") + (report.ZoneIndexes[2] == 1
+                if (report.SetupBias[2] != 0)
+                    flipIb = UiText.Localize("kippt bei Schluss ", "flips on close ") + (report.SetupBias[2] == 1
                         ? UiText.Localize("unter IB Low ", "below IB Low ") + FormatPrice(session.IbLow)
                         : UiText.Localize("über IB High ", "above IB High ") + FormatPrice(session.IbHigh));
             }
             else
-                report.ZoneNames[2] = DescribeIbStatus(session);
+                report.SetupTexts[2] = DescribeIbStatus(session);
 
             // Struktur: Open Drive oder Tail an Marke
             int structureBias = 0;
@@ -460,22 +460,22 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 ProfileZone counter = day.Zones.FirstOrDefault(z => z.Kind == counterKind && !z.IsFilled);
                 // An opposite unfilled tail turns the result into BALANCE (2), but only while
                 // there is no IB breakout.
-                if (counter != null && report.ZoneIndexes[2] == 0)
+                if (counter != null && report.SetupBias[2] == 0)
                 {
-                    report.ZoneIndexes[3] = 2;
-                    report.ZoneNames[3] = "BALANCE – " + structureText + UiText.Localize(" und Gegen-", " and counter-") + BuildZoneLabel(counter)
+                    report.SetupBias[3] = 2;
+                    report.SetupTexts[3] = "BALANCE – " + structureText + UiText.Localize(" und Gegen-", " and counter-") + BuildZoneLabel(counter)
                         + " " + FormatPrice(counter.Bottom) + "–" + FormatPrice(counter.Top);
                     flipStructure = UiText.Localize("kippt bei IB-Ausbruch", "flips on IB breakout");
                 }
                 else
                 {
-                    report.ZoneIndexes[3] = structureBias;
-                    report.ZoneNames[3] = GetBiasName(structureBias) + " – " + structureText;
+                    report.SetupBias[3] = structureBias;
+                    report.SetupTexts[3] = GetBiasName(structureBias) + " – " + structureText;
                 }
             }
             else if (!session.HasRth || double.IsNaN(session.RthOpenPrice) || lastPeriod < openIndex + 1)
             {
-                report.ZoneNames[3] = UiText.Localize("– kein Tail an Marke; Open Drive ", "– no Tail at mark; Open Drive ") + (session.HasRth
+                report.SetupTexts[3] = UiText.Localize("– kein Tail an Marke; Open Drive ", "– no Tail at mark; Open Drive ") + (session.HasRth
                     ? UiText.Localize("ab ", "from ") + UiText.Localize("RTH-Open ", "RTH open ") + FormatTime(session.RthOpenTime) + UiText.Localize(" + 2 Perioden", " + 2 periods")
                     : UiText.Localize("inaktiv (keine RTH-Session)", "inactive (no RTH session)"));
             }
@@ -484,9 +484,9 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             double priorVah = GetZonePrice(prior, ZoneKind.VAH);
             double priorVal = GetZonePrice(prior, ZoneKind.VAL);
             if (prior == null)
-                report.ZoneNames[4] = UiText.Localize("– Vortag nicht geladen (mehr Tage laden)", "– prior day not loaded (load more days)");
+                report.SetupTexts[4] = UiText.Localize("– Vortag nicht geladen (mehr Tage laden)", "– prior day not loaded (load more days)");
             else if (!session.IsIbComplete && (!VaTrendEarly || lastPeriod < IbPeriods - 1))
-                report.ZoneNames[4] = UiText.Localize("– wird ab Schluss der IB bewertet", "– evaluated from IB close");
+                report.SetupTexts[4] = UiText.Localize("– wird ab Schluss der IB bewertet", "– evaluated from IB close");
             else if (!double.IsNaN(priorVah) && !double.IsNaN(priorVal))
             {
                 // Today's value area comes from a rebuilt profile. Both edges must clear the prior
@@ -495,13 +495,13 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 double vah = GetBucketLowPrice(buffer.FirstBucket + buffer.VahRow);
                 double val = GetBucketLowPrice(buffer.FirstBucket + buffer.ValRow);
                 if (vah > priorVah + tol && val > priorVal + tol)
-                    report.ZoneIndexes[4] = 1;
+                    report.SetupBias[4] = 1;
                 else if (vah < priorVah - tol && val < priorVal - tol)
-                    report.ZoneIndexes[4] = -1;
-                report.ZoneNames[4] = (report.ZoneIndexes[4] == 0
+                    report.SetupBias[4] = -1;
+                report.SetupTexts[4] = (report.SetupBias[4] == 0
                         ? UiText.Localize("– VA heute überlappend/gemischt", "– VA today overlapping/mixed")
-                        : GetBiasName(report.ZoneIndexes[4]) + UiText.Localize(" – VA heute ", " – VA today ")
-                            + (report.ZoneIndexes[4] == 1 ? UiText.Localize("höher", "higher") : UiText.Localize("tiefer", "lower"))
+                        : GetBiasName(report.SetupBias[4]) + UiText.Localize(" – VA heute ", " – VA today ")
+                            + (report.SetupBias[4] == 1 ? UiText.Localize("höher", "higher") : UiText.Localize("tiefer", "lower"))
                             + UiText.Localize(" als gestern", " than yesterday"))
                     + UiText.Localize(" (heute ", " (today ") + FormatPrice(val) + "–" + FormatPrice(vah)
                     + UiText.Localize(", gestern ", ", yesterday ") + FormatPrice(priorVal) + "–" + FormatPrice(priorVah) + ")"
@@ -510,14 +510,14 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
             // Spike-Open
             if (prior == null)
-                report.ZoneNames[5] = UiText.Localize("– Vortag nicht geladen (mehr Tage laden)", "– prior day not loaded (load more days)");
+                report.SetupTexts[5] = UiText.Localize("– Vortag nicht geladen (mehr Tage laden)", "– prior day not loaded (load more days)");
             else if (double.IsNaN(session.RthOpenPrice))
-                report.ZoneNames[5] = DescribeSessionStatus(session);
+                report.SetupTexts[5] = DescribeSessionStatus(session);
             if (prior != null && !double.IsNaN(session.RthOpenPrice))
             {
                 List<ProfileZone> spikes = prior.Zones.Where(z => z.IsSpike && !z.IsFilled).ToList();
                 if (spikes.Count == 0)
-                    report.ZoneNames[5] = UiText.Localize("– kein Spike in der letzten Periode des Vortags", "– no spike in the last period of the prior day");
+                    report.SetupTexts[5] = UiText.Localize("– kein Spike in der letzten Periode des Vortags", "– no spike in the last period of the prior day");
                 if (spikes.Count > 0)
                 {
                     // The zone spans the whole union of unfilled prior-day spikes.
@@ -560,16 +560,16 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                     string spikeRange = " " + FormatPrice(spikeLow) + "–" + FormatPrice(spikeHigh);
                     // When spike direction opposes the VA trend, the spike becomes a target note
                     // and slot 5 stays 0.
-                    if (spikeBias != 0 && report.ZoneIndexes[4] == -spikeBias)
+                    if (spikeBias != 0 && report.SetupBias[4] == -spikeBias)
                     {
-                        report.ZoneNames[5] = UiText.Localize("Ziel statt Bias – ", "Target instead of bias – ") + spikeText + spikeRange
+                        report.SetupTexts[5] = UiText.Localize("Ziel statt Bias – ", "Target instead of bias – ") + spikeText + spikeRange
                             + UiText.Localize(", VA-Trend hat Vorrang", ", VA trend takes priority");
-                        report.Record(UiText.Localize("Spike-Zone", "spike zone") + spikeRange + UiText.Localize(" ist Ziel (V3-S04)", " is target (V3-S04)"), 0);
+                        report.AddNote(UiText.Localize("Spike-Zone", "spike zone") + spikeRange + UiText.Localize(" ist Ziel (V3-S04)", " is target (V3-S04)"), 0);
                     }
                     else
                     {
-                        report.ZoneIndexes[5] = spikeBias;
-                        report.ZoneNames[5] = (spikeBias == 0 ? "– " : GetBiasName(spikeBias) + " – ") + spikeText + spikeRange;
+                        report.SetupBias[5] = spikeBias;
+                        report.SetupTexts[5] = (spikeBias == 0 ? "– " : GetBiasName(spikeBias) + " – ") + spikeText + spikeRange;
                     }
                 }
             }
@@ -577,12 +577,12 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             // Führendes Setup
             for (int i = 1; i <= 5; i++)
             {
-                if (report.ZoneIndexes[i] == 0)
+                if (report.SetupBias[i] == 0)
                     continue;
-                report.Count = report.ZoneIndexes[i];
-                report.Version = i;
-                report.LastDeleted = GetSetupName(i) + ": " + report.ZoneNames[i].Substring(report.ZoneNames[i].IndexOf('–') + 1).Trim();
-                report.LastRestored = i == 1 ? flipTrend : i == 2 ? flipIb : i == 3 ? flipStructure : "";
+                report.Bias = report.SetupBias[i];
+                report.LeadSetup = i;
+                report.LeadText = GetSetupName(i) + ": " + report.SetupTexts[i].Substring(report.SetupTexts[i].IndexOf('–') + 1).Trim();
+                report.FlipText = i == 1 ? flipTrend : i == 2 ? flipIb : i == 3 ? flipStructure : "";
                 break;
             }
 
@@ -599,24 +599,24 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                     double vaLow = hasRth ? session.PriorRthVal : priorVal;
                     string label = hasRth ? UiText.Localize("Vortages-RTH-", "prior-day RTH ") : UiText.Localize("Vortages-", "prior-day ");
                     if (session.RthOpenPrice > rangeHigh || session.RthOpenPrice < rangeLow)
-                        report.Record(UiText.Localize("Open außerhalb der ", "Open outside the ") + label
+                        report.AddNote(UiText.Localize("Open außerhalb der ", "Open outside the ") + label
                             + UiText.Localize("Range – große Bewegung erwartet (V2-S02)", "range – large move expected (V2-S02)"), 0);
                     if (!double.IsNaN(vaHigh) && session.RthOpenPrice > vaHigh)
-                        report.Record(UiText.Localize("Open über der ", "Open above the ") + label + "VA (V7-S06)", 1);
+                        report.AddNote(UiText.Localize("Open über der ", "Open above the ") + label + "VA (V7-S06)", 1);
                     else if (!double.IsNaN(vaLow) && session.RthOpenPrice < vaLow)
-                        report.Record(UiText.Localize("Open unter der ", "Open below the ") + label + "VA (V7-S06)", -1);
+                        report.AddNote(UiText.Localize("Open unter der ", "Open below the ") + label + "VA (V7-S06)", -1);
                 }
                 // A new extreme must be about one tick beyond the prior one. For example, a prior
                 // max of 100 with tick 0.25 needs at least 100.125.
                 bool newHigh = session.MaxPrice >= prior.Profile.MaxPrice + TickSize - tol;
                 bool newLow = session.MinPrice <= prior.Profile.MinPrice - TickSize + tol;
                 if (!newHigh && !newLow)
-                    report.Record(UiText.Localize("Inside Day: Vortageshoch ", "Inside Day: prior-day high ") + FormatPrice(prior.Profile.MaxPrice)
+                    report.AddNote(UiText.Localize("Inside Day: Vortageshoch ", "Inside Day: prior-day high ") + FormatPrice(prior.Profile.MaxPrice)
                         + UiText.Localize(" und -tief ", " and low ") + FormatPrice(prior.Profile.MinPrice)
                         + UiText.Localize(" offen (V4-D02)", " open (V4-D02)"), 0);
             }
             if (ibFake != null)
-                report.Record(ibFake, ibFake.StartsWith(UiText.Localize("IB Fake oben", "IB Fake up")) ? -1 : 1);
+                report.AddNote(ibFake, ibFake.StartsWith(UiText.Localize("IB Fake oben", "IB Fake up")) ? -1 : 1);
             return report;
         }
 

@@ -111,10 +111,10 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 				return;
 			}
 
-			string header = "BIAS " + GetBiasName(bias.Count) + (bias.Version > 0 ? "  –  " + bias.LastDeleted : "");
-			lines.Add(new LedgeRecord { Text = header, TextBrush = BrushForBias(bias.Count), IsHeader = true });
-			if (!string.IsNullOrEmpty(bias.LastRestored))
-				lines.Add(new LedgeRecord { Text = "   " + bias.LastRestored, TextBrush = BrushForBias(bias.Count) });
+			string header = "BIAS " + GetBiasName(bias.Bias) + (bias.LeadSetup > 0 ? "  –  " + bias.LeadText : "");
+			lines.Add(new LedgeRecord { Text = header, TextBrush = BrushForBias(bias.Bias), IsHeader = true });
+			if (!string.IsNullOrEmpty(bias.FlipText))
+				lines.Add(new LedgeRecord { Text = "   " + bias.FlipText, TextBrush = BrushForBias(bias.Bias) });
 
 			string phase = DescribePhase(currentSession);
 			if (phase != null)
@@ -122,15 +122,15 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
 			if (PanelDetailed)
 			{
-				// ZoneNames and ZoneIndexes are read at indexes 1..5. The setup whose number
-				// equals bias.Version is shown bold.
+				// SetupTexts and SetupBias are read at indexes 1..5. The setup whose number
+				// equals bias.LeadSetup is shown bold.
 				for (int setup = 1; setup <= 5; setup++)
 				{
 					lines.Add(new LedgeRecord
 					{
-						Text = string.Format("{0} {1}: {2}", setup, GetSetupName(setup), bias.ZoneNames[setup]),
-						TextBrush = bias.ZoneIndexes[setup] != 0 ? BrushForBias(bias.ZoneIndexes[setup]) : NeutralBrush,
-						IsHeader = setup == bias.Version
+						Text = string.Format("{0} {1}: {2}", setup, GetSetupName(setup), bias.SetupTexts[setup]),
+						TextBrush = bias.SetupBias[setup] != 0 ? BrushForBias(bias.SetupBias[setup]) : NeutralBrush,
+						IsHeader = setup == bias.LeadSetup
 					});
 				}
 			}
@@ -159,12 +159,12 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 				lines.Add(new LedgeRecord { Text = text, TextBrush = rangeBias == 0 ? OpenRangeBrush : BrushForBias(rangeBias) });
 			}
 
-			for (int i = 0; i < bias.DeletedNames.Count; i++)
+			for (int i = 0; i < bias.Notes.Count; i++)
 			{
 				lines.Add(new LedgeRecord
 				{
-					Text = UiText.Localize("Hinweis: ", "Note: ") + bias.DeletedNames[i],
-					TextBrush = bias.DeletedBars[i] == 0 ? Brushes.White : BrushForBias(bias.DeletedBars[i])
+					Text = UiText.Localize("Hinweis: ", "Note: ") + bias.Notes[i],
+					TextBrush = bias.NoteBias[i] == 0 ? Brushes.White : BrushForBias(bias.NoteBias[i])
 				});
 			}
 
@@ -173,13 +173,13 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			// Long is greyed under a short bias (-1) and Short under a long bias (1).
 			lines.Add(new LedgeRecord
 			{
-				Text = FormatZoneLine(UiText.Localize("Long suchen", "Look for Long"), longZone, bias.Count == -1, LongZoneChangedTime),
-				TextBrush = longZone == null || bias.Count == -1 ? NeutralBrush : LongBrush
+				Text = FormatZoneLine(UiText.Localize("Long suchen", "Look for Long"), longZone, bias.Bias == -1, LongZoneChangedTime),
+				TextBrush = longZone == null || bias.Bias == -1 ? NeutralBrush : LongBrush
 			});
 			lines.Add(new LedgeRecord
 			{
-				Text = FormatZoneLine(UiText.Localize("Short suchen", "Look for Short"), shortZone, bias.Count == 1, ShortZoneChangedTime),
-				TextBrush = shortZone == null || bias.Count == 1 ? NeutralBrush : ShortBrush
+				Text = FormatZoneLine(UiText.Localize("Short suchen", "Look for Short"), shortZone, bias.Bias == 1, ShortZoneChangedTime),
+				TextBrush = shortZone == null || bias.Bias == 1 ? NeutralBrush : ShortBrush
 			});
 			PanelLines = lines;
 		}

@@ -462,28 +462,28 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
         private class BiasReport
         {
-            public int Count;
-            public int Version;
+            public int Bias;
+            public int LeadSetup;
 
             /// <summary>
-            /// Appends to DeletedNames and DeletedBars together, so entry i in one list matches
+            /// Appends to Notes and NoteBias together, so entry i in one list matches
             /// entry i in the other. Any removal must take from both lists.
             /// </summary>
-            public void Record(string name, int bar)
+            public void AddNote(string text, int bias)
             {
-                DeletedNames.Add(name);
-                DeletedBars.Add(bar);
+                Notes.Add(text);
+                NoteBias.Add(bias);
             }
 
-            public string LastDeleted = "";
-            public string LastRestored = "";
+            public string LeadText = "";
+            public string FlipText = "";
             /// <summary>
             /// Fixed at six slots. Indexes 0 to 5 are valid, and writing to a seventh index throws.
             /// </summary>
-            public int[] ZoneIndexes = new int[6];
-            public string[] ZoneNames = new string[6];
-            public List<string> DeletedNames = new List<string>();
-            public List<int> DeletedBars = new List<int>();
+            public int[] SetupBias = new int[6];
+            public string[] SetupTexts = new string[6];
+            public List<string> Notes = new List<string>();
+            public List<int> NoteBias = new List<int>();
         }
 
         private class LedgeRecord

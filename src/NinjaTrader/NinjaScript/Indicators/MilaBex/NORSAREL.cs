@@ -560,7 +560,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             var report = BiasInfo;
             // A bias of -1 marks the long zone as against the bias and +1 marks the short zone.
             // Any other value marks neither.
-            int bias = report == null ? 0 : report.Count;
+            int bias = report == null ? 0 : report.Bias;
             RenderZoneHighlight(chartControl, chartScale, NearestLongZone, true, bias == -1, LongZoneChangedTime);
             RenderZoneHighlight(chartControl, chartScale, NearestShortZone, false, bias == 1, ShortZoneChangedTime);
         }
