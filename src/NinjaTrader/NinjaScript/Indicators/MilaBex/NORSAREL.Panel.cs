@@ -98,27 +98,27 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			{
 				// A fresh list is assigned instead of clearing the old one, so DrawPanel, which
 				// reads PanelLines once, never sees a half-filled list.
-				PanelLines = new List<LedgeRecord>();
+				PanelLines = new List<PanelLine>();
 				return;
 			}
 
-			List<LedgeRecord> lines = new List<LedgeRecord>();
+			List<PanelLine> lines = new List<PanelLine>();
 			BiasReport bias = BiasInfo;
 			if (currentSession == null)
 			{
-				lines.Add(new LedgeRecord { Text = UiText.Localize("NORSAREL – keine laufende Session", "NORSAREL – no running session"), TextBrush = NeutralBrush, IsHeader = true });
+				lines.Add(new PanelLine { Text = UiText.Localize("NORSAREL – keine laufende Session", "NORSAREL – no running session"), TextBrush = NeutralBrush, IsHeader = true });
 				PanelLines = lines;
 				return;
 			}
 
 			string header = "BIAS " + GetBiasName(bias.Bias) + (bias.LeadSetup > 0 ? "  –  " + bias.LeadText : "");
-			lines.Add(new LedgeRecord { Text = header, TextBrush = BrushForBias(bias.Bias), IsHeader = true });
+			lines.Add(new PanelLine { Text = header, TextBrush = BrushForBias(bias.Bias), IsHeader = true });
 			if (!string.IsNullOrEmpty(bias.FlipText))
-				lines.Add(new LedgeRecord { Text = "   " + bias.FlipText, TextBrush = BrushForBias(bias.Bias) });
+				lines.Add(new PanelLine { Text = "   " + bias.FlipText, TextBrush = BrushForBias(bias.Bias) });
 
 			string phase = DescribePhase(currentSession);
 			if (phase != null)
-				lines.Add(new LedgeRecord { Text = phase, TextBrush = Brushes.LightGray });
+				lines.Add(new PanelLine { Text = phase, TextBrush = Brushes.LightGray });
 
 			if (PanelDetailed)
 			{
@@ -126,7 +126,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 				// equals bias.LeadSetup is shown bold.
 				for (int setup = 1; setup <= 5; setup++)
 				{
-					lines.Add(new LedgeRecord
+					lines.Add(new PanelLine
 					{
 						Text = string.Format("{0} {1}: {2}", setup, GetSetupName(setup), bias.SetupTexts[setup]),
 						TextBrush = bias.SetupBias[setup] != 0 ? BrushForBias(bias.SetupBias[setup]) : NeutralBrush,
@@ -141,27 +141,27 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			if (ShowOvernight && currentSession.HasOvernightRange)
 			{
 				string text = FormatRangeText("Overnight", true, currentSession.SessionBegin, currentSession.RthOpenTime, currentSession.OvernightHigh, currentSession.OvernightLow, price, out rangeBias);
-				lines.Add(new LedgeRecord { Text = text, TextBrush = rangeBias == 0 ? OvernightBrush : BrushForBias(rangeBias) });
+				lines.Add(new PanelLine { Text = text, TextBrush = rangeBias == 0 ? OvernightBrush : BrushForBias(rangeBias) });
 			}
 			if (currentSession.HasAsiaRange && currentSession.AsiaHigh != double.MinValue)
 			{
 				string text = FormatRangeText(UiText.Localize("Asia-Range", "Asia range"), currentSession.IsAsiaComplete, currentSession.AsiaRangeStart, currentSession.AsiaRangeEnd, currentSession.AsiaHigh, currentSession.AsiaLow, price, out rangeBias);
-				lines.Add(new LedgeRecord { Text = text, TextBrush = rangeBias == 0 ? AsiaBrush : BrushForBias(rangeBias) });
+				lines.Add(new PanelLine { Text = text, TextBrush = rangeBias == 0 ? AsiaBrush : BrushForBias(rangeBias) });
 			}
 			if (currentSession.HasEuropeRange && currentSession.EuropeHigh != double.MinValue)
 			{
 				string text = FormatRangeText(UiText.Localize("Europa-Range", "Europe range"), currentSession.IsEuropeComplete, currentSession.EuropeRangeStart, currentSession.EuropeRangeEnd, currentSession.EuropeHigh, currentSession.EuropeLow, price, out rangeBias);
-				lines.Add(new LedgeRecord { Text = text, TextBrush = rangeBias == 0 ? EuropeBrush : BrushForBias(rangeBias) });
+				lines.Add(new PanelLine { Text = text, TextBrush = rangeBias == 0 ? EuropeBrush : BrushForBias(rangeBias) });
 			}
 			if (currentSession.HasOpenRange && currentSession.OpenRangeHigh != double.MinValue)
 			{
 				string text = FormatRangeText("Open Range", currentSession.IsOpenRangeComplete, currentSession.OpenRangeStart, currentSession.OpenRangeEnd, currentSession.OpenRangeHigh, currentSession.OpenRangeLow, price, out rangeBias);
-				lines.Add(new LedgeRecord { Text = text, TextBrush = rangeBias == 0 ? OpenRangeBrush : BrushForBias(rangeBias) });
+				lines.Add(new PanelLine { Text = text, TextBrush = rangeBias == 0 ? OpenRangeBrush : BrushForBias(rangeBias) });
 			}
 
 			for (int i = 0; i < bias.Notes.Count; i++)
 			{
-				lines.Add(new LedgeRecord
+				lines.Add(new PanelLine
 				{
 					Text = UiText.Localize("Hinweis: ", "Note: ") + bias.Notes[i],
 					TextBrush = bias.NoteBias[i] == 0 ? Brushes.White : BrushForBias(bias.NoteBias[i])
@@ -171,12 +171,12 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			ProfileZone longZone = NearestLongZone;
 			ProfileZone shortZone = NearestShortZone;
 			// Long is greyed under a short bias (-1) and Short under a long bias (1).
-			lines.Add(new LedgeRecord
+			lines.Add(new PanelLine
 			{
 				Text = FormatZoneLine(UiText.Localize("Long suchen", "Look for Long"), longZone, bias.Bias == -1, LongZoneChangedTime),
 				TextBrush = longZone == null || bias.Bias == -1 ? NeutralBrush : LongBrush
 			});
-			lines.Add(new LedgeRecord
+			lines.Add(new PanelLine
 			{
 				Text = FormatZoneLine(UiText.Localize("Short suchen", "Look for Short"), shortZone, bias.Bias == 1, ShortZoneChangedTime),
 				TextBrush = shortZone == null || bias.Bias == 1 ? NeutralBrush : ShortBrush
@@ -280,7 +280,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
 		private void DrawPanel()
 		{
-			List<LedgeRecord> lines = PanelLines;
+			List<PanelLine> lines = PanelLines;
 			if (!ShowPanel || lines == null || lines.Count == 0)
 				return;
 
@@ -294,7 +294,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			{
 				float width = 0f;
 				float height = 0f;
-				foreach (LedgeRecord line in lines)
+				foreach (PanelLine line in lines)
 				{
 					// Layouts are measured before anything is drawn so that the background box can
 					// be sized to the widest line and the total height.
@@ -500,7 +500,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
 			// Keeps the zone's earlier fill state and last touch so that UndoLastDelete can put
 			// them back exactly.
-			AlertRecord record = new AlertRecord { Session = hitSession, Zone = hit, IsTriggered = hit.IsFilled, TriggeredAt = hit.TestedAt };
+			DeletedZoneRecord record = new DeletedZoneRecord { Session = hitSession, Zone = hit, WasFilled = hit.IsFilled, PriorTestedAt = hit.TestedAt };
 			hit.IsDeleted = true;
 			if (!hit.IsFilled)
 			{
@@ -514,8 +514,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			{
 				// The same array is added to DeletedBergRanges and kept in the record, because undo
 				// removes it by reference and double[] has no value equality.
-				record.Levels = new double[] { hit.Bottom, hit.Top };
-				hitSession.DeletedBergRanges.Add(record.Levels);
+				record.BergRange = new double[] { hit.Bottom, hit.Top };
+				hitSession.DeletedBergRanges.Add(record.BergRange);
 				RecalculateSession(hitSession);
 			}
 			DeletedZones.Add(record);
@@ -530,16 +530,16 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 				return;
 
 			// Undo is last-in, first-out over DeletedZones.
-			AlertRecord record = DeletedZones[DeletedZones.Count - 1];
+			DeletedZoneRecord record = DeletedZones[DeletedZones.Count - 1];
 			DeletedZones.RemoveAt(DeletedZones.Count - 1);
 			record.Zone.IsDeleted = false;
-			record.Zone.IsFilled = record.IsTriggered;
-			record.Zone.TestedAt = record.TriggeredAt;
-			if (record.Levels != null)
+			record.Zone.IsFilled = record.WasFilled;
+			record.Zone.TestedAt = record.PriorTestedAt;
+			if (record.BergRange != null)
 			{
 				// Recalculation may have dropped the zone from the session, so it is put back
 				// before the session is recalculated again.
-				record.Session.DeletedBergRanges.Remove(record.Levels);
+				record.Session.DeletedBergRanges.Remove(record.BergRange);
 				if (!record.Session.Zones.Contains(record.Zone))
 					record.Session.Zones.Add(record.Zone);
 				RecalculateSession(record.Session);

@@ -230,8 +230,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         {
             public static readonly ZoneFilterCache Instance = new ZoneFilterCache();
             public static Func<ProfileZone, bool> BergFilter;
+            public static Func<ProfileZone, bool> NotFilledFilter;
             public static Func<ProfileZone, bool> OpenBergFilter;
-            public static Func<ProfileZone, bool> SinglePrintFilter;
             public static Func<ProfileZone, bool> PendingTailFilter;
 
             public bool IsBerg(ProfileZone zone) { return zone.Kind == ZoneKind.Berg; }
@@ -263,19 +263,19 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         private class DoubleTailCandidate
         {
             public ZoneKind Kind;
-            public int Session;
-            public bool MatchesKindAndSession(ProfileZone zone) { return zone.Kind == Kind && zone.PeriodKey == Session; }
+            public int PeriodKey;
+            public bool MatchesKindAndPeriodKey(ProfileZone zone) { return zone.Kind == Kind && zone.PeriodKey == PeriodKey; }
         }
 
         private class HiddenRangeFilter
         {
-            public int Session;
+            public int PeriodKey;
             public double Low;
             public double High;
             // A hidden single print of the same period that spans the run already covers it.
             public bool IsHiddenInRange(ProfileZone zone)
             {
-                return zone.Kind == ZoneKind.HiddenSinglePrint && zone.PeriodKey == Session && zone.Bottom <= Low && zone.Top >= High;
+                return zone.Kind == ZoneKind.HiddenSinglePrint && zone.PeriodKey == PeriodKey && zone.Bottom <= Low && zone.Top >= High;
             }
         }
 

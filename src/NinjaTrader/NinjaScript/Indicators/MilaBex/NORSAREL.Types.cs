@@ -124,12 +124,12 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         private HashSet<string> KnownZoneNames = new HashSet<string>();
         private BiasReport BiasInfo = new BiasReport();
         private int lastProcessedBar = -2;
-        private List<LedgeRecord> PanelLines = new List<LedgeRecord>();
+        private List<PanelLine> PanelLines = new List<PanelLine>();
         /// <summary>
         /// Deletions live only in this instance's memory, which is why the delete button's tooltip
         /// says a zone stays deleted only until reload.
         /// </summary>
-        private List<AlertRecord> DeletedZones = new List<AlertRecord>();
+        private List<DeletedZoneRecord> DeletedZones = new List<DeletedZoneRecord>();
 
         /// <summary>
         /// Static, so every NORSAREL instance in the process shares this value, and it outlives any
@@ -449,15 +449,15 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         private class ExtendedZoneData
         {
             public DateTime Time;
-            public double Price;
-            public double Height;
-            public bool IsFilled;
+            public double Bottom;
+            public double Top;
+            public bool IsLine;
             public System.Windows.Media.Brush Fill;
             public string Caption;
-            public bool IsHighlighted;
+            public bool IsProvisional;
             public bool IsDashed;
-            public bool IsBold;
-            public int Size;
+            public bool IsViolated;
+            public int LineWidth;
         }
 
         private class BiasReport
@@ -486,7 +486,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             public List<int> NoteBias = new List<int>();
         }
 
-        private class LedgeRecord
+        private class PanelLine
         {
             public string Text;
             public System.Windows.Media.Brush TextBrush;
@@ -506,13 +506,13 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             public List<double[]> DeletedBergRanges = new List<double[]>();
         }
 
-        private class AlertRecord
+        private class DeletedZoneRecord
         {
             public SessionRecord Session;
             public ProfileZone Zone;
-            public bool IsTriggered;
-            public DateTime TriggeredAt;
-            public double[] Levels;
+            public bool WasFilled;
+            public DateTime PriorTestedAt;
+            public double[] BergRange;
         }
 
         /// <summary>

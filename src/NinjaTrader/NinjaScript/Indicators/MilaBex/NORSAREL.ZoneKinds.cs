@@ -456,8 +456,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                                 candidate.Kind = buying ? NORSAREL.ZoneKind.DoubleTailLow : NORSAREL.ZoneKind.DoubleTailHigh;
                                 // PeriodKey 2000 + period, together with the kind, identifies a
                                 // double tail, so each period yields at most one per side.
-                                candidate.Session = 2000 + period;
-                                if (!System.Linq.Enumerable.Any<NORSAREL.ProfileZone>(record.Zones, new System.Func<NORSAREL.ProfileZone, bool>(candidate.MatchesKindAndSession))) {
+                                candidate.PeriodKey = 2000 + period;
+                                if (!System.Linq.Enumerable.Any<NORSAREL.ProfileZone>(record.Zones, new System.Func<NORSAREL.ProfileZone, bool>(candidate.MatchesKindAndPeriodKey))) {
                                     // A hidden tail of the same period and side is
                                     // replaced. Its id is period * 2 plus 1 for buying. Example:
                                     // period 5 buying removes id 11.
@@ -477,7 +477,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                                     bottomRow = buying ? edge : edge - rows + 1;
                                     topRow = buying ? edge + rows - 1 : edge;
                                     zone = this.CreateZone(record, "TELLETRO_" + session.SessionKey + "_", candidate.Kind, record.NextZoneIndex++, GetBucketLowPrice(bottomRow), GetBucketHighPrice(topRow), this.GetBarTime(session, period), "", session.SessionDate.ToString("dd.MM."));
-                                    zone.PeriodKey = candidate.Session;
+                                    zone.PeriodKey = candidate.PeriodKey;
                                     if (draw && record.IsFinal) {
                                         this.DrawZoneIfVisible(record, zone, session.LastBarTime);
                                     }
@@ -530,7 +530,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                             // PeriodKey 3000 + period marks hidden single prints.
                             // filter.IsHiddenInRange decides whether an existing zone already
                             // covers this run.
-                            filter.Session = 3000 + period;
+                            filter.PeriodKey = 3000 + period;
                             filter.Low = GetBucketLowPrice(firstRow);
                             filter.High = GetBucketHighPrice(lastRow);
                             if (System.Linq.Enumerable.Any<NORSAREL.ProfileZone>(record.Zones, new System.Func<NORSAREL.ProfileZone, bool>(filter.IsHiddenInRange)))
@@ -565,7 +565,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                             }
 
                             NORSAREL.ProfileZone zone = this.CreateZone(record, "TELLETRO_" + session.SessionKey + "_", NORSAREL.ZoneKind.HiddenSinglePrint, record.NextZoneIndex++, filter.Low, filter.High, this.GetBarTime(session, period), "", session.SessionDate.ToString("dd.MM."));
-                            zone.PeriodKey = filter.Session;
+                            zone.PeriodKey = filter.PeriodKey;
                             zone.IsLong = upward;
                             RefreshZoneLabels(zone);
                             if (draw && record.IsFinal) {
@@ -699,7 +699,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 }
             }
             // Breakout tracking gets only the new mountains that are not filled.
-            this.UpdateZoneBreakouts(record, System.Linq.Enumerable.ToList<NORSAREL.ProfileZone>(System.Linq.Enumerable.Where<NORSAREL.ProfileZone>(newBergs, NORSAREL.ZoneFilterCache.OpenBergFilter ?? (NORSAREL.ZoneFilterCache.OpenBergFilter = new System.Func<NORSAREL.ProfileZone, bool>(NORSAREL.ZoneFilterCache.Instance.IsNotFilled)))), draw);
+            this.UpdateZoneBreakouts(record, System.Linq.Enumerable.ToList<NORSAREL.ProfileZone>(System.Linq.Enumerable.Where<NORSAREL.ProfileZone>(newBergs, NORSAREL.ZoneFilterCache.NotFilledFilter ?? (NORSAREL.ZoneFilterCache.NotFilledFilter = new System.Func<NORSAREL.ProfileZone, bool>(NORSAREL.ZoneFilterCache.Instance.IsNotFilled)))), draw);
         }
 
         // Test und Akzeptanz je Berg fuer den aktuellen Bar
@@ -707,7 +707,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         {
             foreach (NORSAREL.SessionRecord record in sessions)
             {
-                foreach (NORSAREL.ProfileZone zone in System.Linq.Enumerable.ToList<NORSAREL.ProfileZone>(System.Linq.Enumerable.Where<NORSAREL.ProfileZone>(record.Zones, NORSAREL.ZoneFilterCache.SinglePrintFilter ?? (NORSAREL.ZoneFilterCache.SinglePrintFilter = new System.Func<NORSAREL.ProfileZone, bool>(NORSAREL.ZoneFilterCache.Instance.IsOpenBerg)))))
+                foreach (NORSAREL.ProfileZone zone in System.Linq.Enumerable.ToList<NORSAREL.ProfileZone>(System.Linq.Enumerable.Where<NORSAREL.ProfileZone>(record.Zones, NORSAREL.ZoneFilterCache.OpenBergFilter ?? (NORSAREL.ZoneFilterCache.OpenBergFilter = new System.Func<NORSAREL.ProfileZone, bool>(NORSAREL.ZoneFilterCache.Instance.IsOpenBerg)))))
                 {
                     // Side 0 means the zone's side has not been fixed yet. The first bar
                     // fixes it from the close: 1 when the close is above zone.Top, otherwise -1

@@ -310,15 +310,15 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                     if (!IsZoneVisible(z) || !IsExtendedToRightEdge(z)) continue;
                     ExtendedZoneData item = new ExtendedZoneData();
                     item.Time  = z.StartTime;
-                    item.Price  = z.Bottom;
-                    item.Height  = z.Top;
-                    item.IsFilled   = z.IsLine;
+                    item.Bottom  = z.Bottom;
+                    item.Top  = z.Top;
+                    item.IsLine   = z.IsLine;
                     item.Fill = GetZoneBrush(z);
                     item.Caption    = FormatZoneLabel(z);
-                    item.IsHighlighted = z.IsProvisional;
-                    item.IsBold   = z.IsViolated;
+                    item.IsProvisional = z.IsProvisional;
+                    item.IsViolated   = z.IsViolated;
                     item.IsDashed  = z.IsLevel && !z.IsNaked || z.IsLine && z.IsViolated;
-                    item.Size  = GetZoneLineWidth(z);
+                    item.LineWidth  = GetZoneLineWidth(z);
                     extended.Add(item);
                 }
             }

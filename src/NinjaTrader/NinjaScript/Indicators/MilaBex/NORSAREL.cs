@@ -337,7 +337,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 BiasInfo = new BiasReport();
                 lastProcessedBar = -2;
                 lastSession = null;
-                PanelLines = new List<LedgeRecord>();
+                PanelLines = new List<PanelLine>();
                 LastLongZoneName = null;
                 statusText = null;
                 NearestLongZone = null;
@@ -514,19 +514,18 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                     if (xL >= right) continue;            // noch nicht gebildet → ausblenden
                     // Zones that began before the visible range are drawn from the left edge.
                     if (xL < left) xL = left;
-                    float y1 = chartScale.GetYByValue(vl.Height);
-                    float y2 = chartScale.GetYByValue(vl.Price);
+                    float y1 = chartScale.GetYByValue(vl.Top);
+                    float y2 = chartScale.GetYByValue(vl.Bottom);
                     using (DxBrush b = vl.Fill.ToDxBrush(RenderTarget)) {
-                        // Filled zones shrink to a line at Price. Dashed ones are drawn as 2 px
-                        // segments every 6 px. Opacity is 0.5 when highlighted, 0.6 when dashed
-                        // and 1 otherwise.
-                        if (vl.IsFilled) { b.Opacity = vl.IsHighlighted ? 0.5f : vl.IsDashed ? 0.6f : 1f; if (vl.IsDashed) for (float x = xL; x < right; x += 6) RenderTarget.DrawLine(new Vector2(x, y2), new Vector2(Math.Min(x + 2, right), y2), b, 1f); else RenderTarget.DrawLine(new Vector2(xL, y2), new Vector2(right, y2), b, (float)vl.Size); b.Opacity = 1f; }
+                        // Lines are drawn at Bottom. Dashed ones are drawn as 2 px segments every
+                        // 6 px. Opacity is 0.5 when provisional, 0.6 when dashed and 1 otherwise.
+                        if (vl.IsLine) { b.Opacity = vl.IsProvisional ? 0.5f : vl.IsDashed ? 0.6f : 1f; if (vl.IsDashed) for (float x = xL; x < right; x += 6) RenderTarget.DrawLine(new Vector2(x, y2), new Vector2(Math.Min(x + 2, right), y2), b, 1f); else RenderTarget.DrawLine(new Vector2(xL, y2), new Vector2(right, y2), b, (float)vl.LineWidth); b.Opacity = 1f; }
                         else {
-                            // The area runs from Height to Price and is at least 1 px tall, so a
+                            // The area runs from Top to Bottom and is at least 1 px tall, so a
                             // flat zone still shows.
                             var rect = new RectangleF(xL, y1, right - xL, Math.Max(1f, y2 - y1));
-                            bool muted = vl.IsHighlighted || vl.IsBold;
-                            // Highlighted or bold areas get half the fill, but never below 1
+                            bool muted = vl.IsProvisional || vl.IsViolated;
+                            // Provisional or violated areas get half the fill, but never below 1
                             // percent. At AreaOpacity 25 this gives 12 through integer division,
                             // so opacity 0.12.
                             float fill = muted ? Math.Max(1, AreaOpacity / 2) : AreaOpacity;
