@@ -41,7 +41,7 @@ namespace NORSAREL.Tests
             I.TicksPerRow = ticksPerRow;
             Set("sessionIterator", new SessionIterator(Minutes));
             Set("rowTicks", ticksPerRow);
-            Set("highPrice", tick * ticksPerRow);
+            Set("rowHeight", tick * ticksPerRow);
             Call("InitializeTimeZones");
         }
 

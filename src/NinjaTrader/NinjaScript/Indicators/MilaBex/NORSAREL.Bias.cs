@@ -320,11 +320,11 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             bool hasOpen = !double.IsNaN(currentSession.RthOpenPrice);
             // The session is compared by reference, so a new SessionData object with equal values
             // still triggers a rebuild.
-            if (object.ReferenceEquals(lastSession, currentSession) && lastProcessedBar == currentSession.LastPeriod && lastHadIbClose == hasOpen)
+            if (object.ReferenceEquals(reportSession, currentSession) && reportPeriod == currentSession.LastPeriod && reportHadOpen == hasOpen)
                 return;
-            lastSession = currentSession;
-            lastProcessedBar = currentSession.LastPeriod;
-            lastHadIbClose = hasOpen;
+            reportSession = currentSession;
+            reportPeriod = currentSession.LastPeriod;
+            reportHadOpen = hasOpen;
             BiasInfo = BuildReport(currentSession, currentDay);
         }
 

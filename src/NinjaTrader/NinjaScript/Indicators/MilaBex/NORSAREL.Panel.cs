@@ -74,15 +74,14 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			// time.
 			string longId = NearestLongZone == null ? "" : NearestLongZone.Id;
 			string shortId = NearestShortZone == null ? "" : NearestShortZone.Id;
-			if (longId != LastLongZoneName)
+			if (longId != LastLongZoneId)
 			{
-				LastLongZoneName = longId;
+				LastLongZoneId = longId;
 				LongZoneChangedTime = CurrentBarTime;
 			}
-			// Here statusText holds the last short zone id.
-			if (shortId != statusText)
+			if (shortId != LastShortZoneId)
 			{
-				statusText = shortId;
+				LastShortZoneId = shortId;
 				ShortZoneChangedTime = CurrentBarTime;
 			}
 		}
@@ -345,19 +344,19 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		#region Buttons & Maus
 		private void AttachButtons()
 		{
-			// IsRefreshPending prevents attaching twice. The work is queued on the chart's
+			// ButtonsAttached prevents attaching twice. The work is queued on the chart's
 			// dispatcher.
-			if (ChartControl == null || IsRefreshPending)
+			if (ChartControl == null || ButtonsAttached)
 				return;
-			IsRefreshPending = true;
+			ButtonsAttached = true;
 			ChartControl.Dispatcher.InvokeAsync(new Action(AttachToChart));
 		}
 
 		private void DetachButtons()
 		{
-			if (ChartControl == null || !IsRefreshPending)
+			if (ChartControl == null || !ButtonsAttached)
 				return;
-			IsRefreshPending = false;
+			ButtonsAttached = false;
 			ChartControl.Dispatcher.InvokeAsync(new Action(DetachFromChart));
 		}
 
@@ -378,7 +377,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
 		private void UpdateButtonVisibility()
 		{
-			if (OwnerChart == null || DrawButton == null)
+			if (OwnerChart == null || DeleteButton == null)
 				return;
 
 			bool active = false;
@@ -392,10 +391,10 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			}
 
 			Visibility visibility = active ? Visibility.Visible : Visibility.Collapsed;
-			DrawButton.Visibility = visibility;
-			ExtraButton.Visibility = visibility;
+			DeleteButton.Visibility = visibility;
+			UndoButton.Visibility = visibility;
 			if (!active)
-				SetDrawMode(false);
+				SetDeleteMode(false);
 		}
 
 		private void OnTabSelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -403,31 +402,31 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			UpdateButtonVisibility();
 		}
 
-		private void SetDrawMode(bool on)
+		private void SetDeleteMode(bool on)
 		{
-			IsDrawing = on;
-			if (DrawButton != null)
-				DrawButton.Background = on ? Brushes.DarkRed : Brushes.Transparent;
+			IsDeleteMode = on;
+			if (DeleteButton != null)
+				DeleteButton.Background = on ? Brushes.DarkRed : Brushes.Transparent;
 			if (ChartControl != null)
 				ChartControl.Cursor = on ? Cursors.Cross : null;
 		}
 
-		private void OnDrawButtonClick(object sender, RoutedEventArgs e)
+		private void OnDeleteButtonClick(object sender, RoutedEventArgs e)
 		{
-			SetDrawMode(!IsDrawing);
+			SetDeleteMode(!IsDeleteMode);
 		}
 
-		private void OnCancelButtonClick(object sender, RoutedEventArgs e)
+		private void OnUndoButtonClick(object sender, RoutedEventArgs e)
 		{
-			SetDrawMode(false);
-			TriggerCustomEvent(OnChartEvent, null);
+			SetDeleteMode(false);
+			TriggerCustomEvent(OnUndoEvent, null);
 		}
 
 		private void OnKeyDown(object sender, KeyEventArgs e)
 		{
-			if (IsDrawing && e.Key == Key.Escape)
+			if (IsDeleteMode && e.Key == Key.Escape)
 			{
-				SetDrawMode(false);
+				SetDeleteMode(false);
 				e.Handled = true;
 			}
 		}
@@ -437,7 +436,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			ClickContext click = new ClickContext();
 			click.Owner = this;
 			// Clicks pass through unless draw mode is on. Draw mode ends after one click.
-			if (!IsDrawing || ChartControl == null)
+			if (!IsDeleteMode || ChartControl == null)
 				return;
 
 			e.Handled = true;
@@ -445,7 +444,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			// Mouse positions are converted to device pixels to match chart coordinates.
 			click.Horizontal = ChartingExtensions.ConvertToHorizontalPixels(position.X, ChartControl.PresentationSource);
 			click.Vertical = ChartingExtensions.ConvertToVerticalPixels(position.Y, ChartControl.PresentationSource);
-			SetDrawMode(false);
+			SetDeleteMode(false);
 			// click.Execute is queued with TriggerCustomEvent instead of running on the UI thread.
 			TriggerCustomEvent(click.Execute, null);
 		}

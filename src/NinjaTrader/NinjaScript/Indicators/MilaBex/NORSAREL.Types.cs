@@ -119,11 +119,11 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         /// <summary>
         /// HashSet.Add returns false for a key it already holds, so each key is taken only once.
         /// </summary>
-        private HashSet<string> seenKeys = new HashSet<string>();
-        private List<ExtendedZoneData> labels = new List<ExtendedZoneData>();
-        private HashSet<string> KnownZoneNames = new HashSet<string>();
+        private HashSet<string> developingZoneIds = new HashSet<string>();
+        private List<ExtendedZoneData> extendedZones = new List<ExtendedZoneData>();
+        private HashSet<string> ReferenceLineTags = new HashSet<string>();
         private BiasReport BiasInfo = new BiasReport();
-        private int lastProcessedBar = -2;
+        private int reportPeriod = -2;
         private List<PanelLine> PanelLines = new List<PanelLine>();
         /// <summary>
         /// Deletions live only in this instance's memory, which is why the delete button's tooltip
@@ -148,18 +148,18 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
             // The tooltip is the user-facing rule for delete mode: one click deletes one zone or
             // mountain, and Esc or another button click cancels.
-            DrawButton = CreateButton(
+            DeleteButton = CreateButton(
                 UiText.Localize("Zone löschen", "Delete Zone"),
                 UiText.Localize("Lösch-Modus: der nächste Klick auf eine Zone oder einen Berg löscht sie bis zum Neuladen. Esc oder erneuter Klick bricht ab.",
                       "Delete mode: the next click on a zone or mountain deletes it until reload. Esc or another click cancels."));
-            DrawButton.Click += OnDrawButtonClick;
-            ExtraButton = CreateButton(
+            DeleteButton.Click += OnDeleteButtonClick;
+            UndoButton = CreateButton(
                 UiText.Localize("Rückgängig", "Undo"),
                 UiText.Localize("Zuletzt gelöschte Zone wiederherstellen", "Restore last deleted zone"));
-            ExtraButton.Click += OnCancelButtonClick;
+            UndoButton.Click += OnUndoButtonClick;
 
-            OwnerChart.MainMenu.Add(DrawButton);
-            OwnerChart.MainMenu.Add(ExtraButton);
+            OwnerChart.MainMenu.Add(DeleteButton);
+            OwnerChart.MainMenu.Add(UndoButton);
             OwnerChart.MainTabControl.SelectionChanged += OnTabSelectionChanged;
             // Preview events tunnel from the window down, so these handlers see clicks and keys
             // before the chart's own handlers do.
@@ -183,24 +183,24 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 ChartControl.PreviewKeyDown -= OnKeyDown;
                 // Only delete mode changes the cursor, so it is reset only while that mode is
                 // active.
-                if (IsDrawing) ChartControl.Cursor = null;
+                if (IsDeleteMode) ChartControl.Cursor = null;
             }
-            IsDrawing = false;
+            IsDeleteMode = false;
             if (OwnerChart != null)
             {
                 OwnerChart.MainTabControl.SelectionChanged -= OnTabSelectionChanged;
                 // Unsubscribe before removing, so the removed button no longer keeps this instance
                 // reachable through its Click handler.
-                if (DrawButton != null) { DrawButton.Click -= OnDrawButtonClick; OwnerChart.MainMenu.Remove(DrawButton); }
-                if (ExtraButton != null) { ExtraButton.Click -= OnCancelButtonClick; OwnerChart.MainMenu.Remove(ExtraButton); }
+                if (DeleteButton != null) { DeleteButton.Click -= OnDeleteButtonClick; OwnerChart.MainMenu.Remove(DeleteButton); }
+                if (UndoButton != null) { UndoButton.Click -= OnUndoButtonClick; OwnerChart.MainMenu.Remove(UndoButton); }
             }
-            DrawButton = null; ExtraButton = null; OwnerChart = null;
+            DeleteButton = null; UndoButton = null; OwnerChart = null;
         }
 
         /// <summary>
         /// The state argument is ignored; every call undoes one deletion.
         /// </summary>
-        private void OnChartEvent(object state)
+        private void OnUndoEvent(object state)
         {
             UndoLastDelete();
         }

@@ -253,12 +253,12 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                     this.DrawReferenceLine("TELLETRO_REF_ORL", "OR L" + openRangeSuffix, currentSession.OpenRangeStart, endTime, currentSession.OpenRangeLow, OpenRangeBrush, openRangeStyle, context.Names);
                 }
             }
-            // ToList copies the tags first, because KnownZoneNames is changed inside the loop.
-            foreach (string name in System.Linq.Enumerable.ToList<string>(System.Linq.Enumerable.Where<string>(KnownZoneNames, context.NameFilter ?? (context.NameFilter = new System.Func<string, bool>(context.IsNotInNameSet)))))
+            // ToList copies the tags first, because ReferenceLineTags is changed inside the loop.
+            foreach (string name in System.Linq.Enumerable.ToList<string>(System.Linq.Enumerable.Where<string>(ReferenceLineTags, context.NameFilter ?? (context.NameFilter = new System.Func<string, bool>(context.IsNotInNameSet)))))
             {
                 base.RemoveDrawObject(name);
                 base.RemoveDrawObject(name + "_L");
-                KnownZoneNames.Remove(name);
+                ReferenceLineTags.Remove(name);
             }
         }
 
@@ -271,20 +271,20 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 NinjaTrader.NinjaScript.DrawingTools.Draw.Text(this, tag + "_L", false, label + " " + this.FormatPrice(price), lineEnd, price, 10, brush, labelFont, System.Windows.TextAlignment.Right, System.Windows.Media.Brushes.Transparent, System.Windows.Media.Brushes.Transparent, 0);
             }
             drawn.Add(tag);
-            // Every tag is recorded in KnownZoneNames so that ClearDrawings and the cleanup in
+            // Every tag is recorded in ReferenceLineTags so that ClearDrawings and the cleanup in
             // DrawDayReferences can remove it and its "_L" label.
-            KnownZoneNames.Add(tag);
+            ReferenceLineTags.Add(tag);
         }
 
         private void ClearDrawings()
         {
             // A copy is iterated, and each label tag is removed along with its line.
-            foreach (string name in System.Linq.Enumerable.ToList<string>(KnownZoneNames))
+            foreach (string name in System.Linq.Enumerable.ToList<string>(ReferenceLineTags))
             {
                 base.RemoveDrawObject(name);
                 base.RemoveDrawObject(name + "_L");
             }
-            KnownZoneNames.Clear();
+            ReferenceLineTags.Clear();
         }
 
         // Marken fuer die Tail-Erkennung: offene Level frueherer Sessions, Value-Area-Grenzen und aktivierte Ranges

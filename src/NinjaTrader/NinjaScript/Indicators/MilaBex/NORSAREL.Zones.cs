@@ -299,7 +299,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
         private void CollectExtendedZones()
         {
-            // The new list replaces labels in one assignment, so labels is never seen half filled.
+            // The new list replaces extendedZones in one assignment, so it is never seen half filled.
             List<ExtendedZoneData> extended = new List<ExtendedZoneData>();
             for (int ci = 0; ci < sessions.Count; ci++)
             {
@@ -322,7 +322,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                     extended.Add(item);
                 }
             }
-            labels = extended;
+            extendedZones = extended;
         }
 
         private void ExtendClosedZones(DateTime time)
@@ -344,7 +344,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         private void UpdateDevelopingZones(DateTime time)
         {
             // Rebuilds the developing profile from scratch on each call. Its zones are drawn with
-            // the developing style, and their ids go into seenKeys.
+            // the developing style, and their ids go into developingZoneIds.
             HashSet<string> alive = new HashSet<string>();
             if (ShowDeveloping && currentSession != null && currentSession.PeriodsByLevel.Count > 0)
             {
@@ -357,7 +357,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                     {
                         DrawZone(z, time, true);
                         alive.Add(z.Id);
-                        seenKeys.Add(z.Id);
+                        developingZoneIds.Add(z.Id);
                     }
             }
             // With ShowDeveloping off, alive stays empty and the earlier developing drawings are
@@ -369,12 +369,12 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         {
             KeyFilter filter = new KeyFilter();
             filter.Names = alive;
-            // ToList copies the matches first, because seenKeys is changed inside the loop.
-            foreach (string id in seenKeys.Where(filter.IsNotExcluded).ToList())
+            // ToList copies the matches first, because developingZoneIds is changed inside the loop.
+            foreach (string id in developingZoneIds.Where(filter.IsNotExcluded).ToList())
             {
                 RemoveDrawObject(id);
                 RemoveDrawObject(id + "_L");
-                seenKeys.Remove(id);
+                developingZoneIds.Remove(id);
             }
         }
 
@@ -564,16 +564,16 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         }
 
         /// <summary>
-        /// highPrice is the row height in price. With 1.0, price 4500.75 falls in bucket 4500. The
-        /// 1e-6 keeps a price on a boundary from flooring into the bucket below through rounding.
+        /// With a rowHeight of 1.0, price 4500.75 falls in bucket 4500. The 1e-6 keeps a price on a
+        /// boundary from flooring into the bucket below through rounding.
         /// </summary>
-        private int GetPriceBucketIndex(double price) { return (int)Math.Floor(price / highPrice + 1e-6); }
-        private double GetBucketLowPrice(int bucket) { return Instrument.MasterInstrument.RoundToTickSize(bucket * highPrice); }
+        private int GetPriceBucketIndex(double price) { return (int)Math.Floor(price / rowHeight + 1e-6); }
+        private double GetBucketLowPrice(int bucket) { return Instrument.MasterInstrument.RoundToTickSize(bucket * rowHeight); }
         /// <summary>
         /// One tick below the next bucket's low, so bucket 4500 at a 0.25 tick spans 4500 to
         /// 4500.75.
         /// </summary>
-        private double GetBucketHighPrice(int bucket) { return Instrument.MasterInstrument.RoundToTickSize((bucket + 1) * highPrice - TickSize); }
+        private double GetBucketHighPrice(int bucket) { return Instrument.MasterInstrument.RoundToTickSize((bucket + 1) * rowHeight - TickSize); }
         /// <summary>
         /// Bar 0 sits at SessionBegin, and with PeriodMinutes 30, bar 3 is 90 minutes later.
         /// </summary>
@@ -611,11 +611,11 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             string tt = rd <= 1 ? global::Localization.UiText.Localize("letzter Tag", "last day") : global::Localization.UiText.Localize("noch " + rd + " Tage", rd + " days left");
             string txt = global::Localization.UiText.Localize("NORSAREL Testversion · ", "NORSAREL trial · ") + tt + " · vendor.example";
             bool last = rd <= 1;
-            if (panelHeaderFormat == null)
-                panelHeaderFormat = new TextFormat(NinjaTrader.Core.Globals.DirectWriteFactory, "Arial", FontWeight.Normal, FontStyle.Normal, 11f);
+            if (trialBannerFormat == null)
+                trialBannerFormat = new TextFormat(NinjaTrader.Core.Globals.DirectWriteFactory, "Arial", FontWeight.Normal, FontStyle.Normal, 11f);
             bool below = PanelPosition == NORSARELPanelPos.UntenRechts;
             const float margin = 5f, lift = 10f;
-            using (TextLayout lay = new TextLayout(NinjaTrader.Core.Globals.DirectWriteFactory, txt, panelHeaderFormat,
+            using (TextLayout lay = new TextLayout(NinjaTrader.Core.Globals.DirectWriteFactory, txt, trialBannerFormat,
                 Math.Max(100f, ChartPanel.W - 2 * 12f), 40f))
             {
                 float w = lay.Metrics.Width, h = lay.Metrics.Height;
@@ -657,7 +657,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                     if (slots == null) domain[ChartControl] = slots = new Hashtable();
                     // Remembers the chart so that UnregisterTrialSlot can find the entry after the
                     // chart reference is gone.
-                    renderState = ChartControl;
+                    trialSlotChart = ChartControl;
                     // Every instance on a chart writes the same key, so they share one entry.
                     slots["NORSAREL"] = new object[] { ChartPanel, below };
                     List<string> slotList = new List<string>();
@@ -680,9 +680,9 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         {
             try
             {
-                object chart = renderState;
+                object chart = trialSlotChart;
                 if (chart == null) return;
-                renderState = null;
+                trialSlotChart = null;
                 Hashtable domain = GetTrialSlotTable();
                 lock (domain)
                 {
@@ -718,11 +718,11 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         {
             if (RenderTarget == null || ChartPanel == null || String.IsNullOrEmpty(text))
                 return;
-            if (panelTextFormat == null)
-                panelTextFormat = new TextFormat(NinjaTrader.Core.Globals.DirectWriteFactory, "Arial", FontWeight.Bold, FontStyle.Normal, 15f);
+            if (cornerTextFormat == null)
+                cornerTextFormat = new TextFormat(NinjaTrader.Core.Globals.DirectWriteFactory, "Arial", FontWeight.Bold, FontStyle.Normal, 15f);
             float m = 8f;                        // Innenabstand Hintergrund um Text
             float pad = 12f;                     // Abstand vom Chart-Rand
-            using (TextLayout lay = new TextLayout(NinjaTrader.Core.Globals.DirectWriteFactory, text, panelTextFormat,
+            using (TextLayout lay = new TextLayout(NinjaTrader.Core.Globals.DirectWriteFactory, text, cornerTextFormat,
                 Math.Max(100f, ChartPanel.W - 2 * pad), 240f))
             {
                 float w = lay.Metrics.Width, h = lay.Metrics.Height;

@@ -37,39 +37,39 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         private SessionData currentSession;
         private SessionRecord currentDay;
         private SessionIterator sessionIterator;
-        private double highPrice;
+        private double rowHeight;
         private int rowTicks;
         private bool ZonesEnabled;
         private SimpleFont labelFont;
         private int CachedBarIndex;
         private int bergSerial;
         private double barOpen;
-        private SessionData lastSession;
-        private string LastLongZoneName;
-        private string statusText;
+        private SessionData reportSession;
+        private string LastLongZoneId;
+        private string LastShortZoneId;
         private DateTime LongZoneChangedTime;
         private DateTime ShortZoneChangedTime;
         private DateTime CurrentBarTime;
         private ProfileZone NearestLongZone;
         private ProfileZone NearestShortZone;
-        private bool lastHadIbClose;
+        private bool reportHadOpen;
         private TimeZoneInfo etZone;
         private TimeZoneInfo easternTimeZone;
         private TimeZoneInfo jstZone;
         private TimeZoneInfo europeTimeZone;
         private bool disposed;
         private bool changeHooked;
-        private TextFormat panelTextFormat;
-        private TextFormat panelHeaderFormat;
+        private TextFormat cornerTextFormat;
+        private TextFormat trialBannerFormat;
         private string licenseMessage;
         private const int largeSentinel = 1000000;
         private NinjaTrader.Gui.Chart.Chart OwnerChart;
-        private Button DrawButton;
-        private Button ExtraButton;
-        private bool IsDrawing;
-        private bool IsRefreshPending;
+        private Button DeleteButton;
+        private Button UndoButton;
+        private bool IsDeleteMode;
+        private bool ButtonsAttached;
         private ChartScale PriceScale;
-        private object renderState;
+        private object trialSlotChart;
         private NORSARELSessionMode activeSessionMode;
         private DateTime lastSessionBegin;
         private DateTime prevSessionBegin;
@@ -327,28 +327,28 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 // The row height in price is TickSize times the ticks per row. For example, 0.25 ×
                 // 4 = 1.0 point per row.
                 rowTicks = GetTicksPerRow();
-                highPrice = TickSize * rowTicks;
+                rowHeight = TickSize * rowTicks;
                 labelFont = new SimpleFont("Arial", 10);
                 sessions.Clear();
-                seenKeys.Clear();
-                KnownZoneNames.Clear();
+                developingZoneIds.Clear();
+                ReferenceLineTags.Clear();
                 CachedBarIndex = 0;
                 bergSerial = 0;
                 BiasInfo = new BiasReport();
-                lastProcessedBar = -2;
-                lastSession = null;
+                reportPeriod = -2;
+                reportSession = null;
                 PanelLines = new List<PanelLine>();
-                LastLongZoneName = null;
-                statusText = null;
+                LastLongZoneId = null;
+                LastShortZoneId = null;
                 NearestLongZone = null;
                 NearestShortZone = null;
                 CurrentBarTime = DateTime.MinValue;
                 currentSession = null;
                 currentDay = null;
                 ZonesEnabled = false;
-                labels = new List<ExtendedZoneData>();
+                extendedZones = new List<ExtendedZoneData>();
                 DeletedZones.Clear();
-                lastHadIbClose = false;
+                reportHadOpen = false;
                 InitializeTimeZones();
                 disposed = false;
 
@@ -390,15 +390,15 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 }
                 // DirectWrite formats must be disposed explicitly. Nulling them makes a second
                 // Terminated pass harmless.
-                if (panelTextFormat != null)
+                if (cornerTextFormat != null)
                 {
-                    panelTextFormat.Dispose();
-                    panelTextFormat = null;
+                    cornerTextFormat.Dispose();
+                    cornerTextFormat = null;
                 }
-                if (panelHeaderFormat != null)
+                if (trialBannerFormat != null)
                 {
-                    panelHeaderFormat.Dispose();
-                    panelHeaderFormat = null;
+                    trialBannerFormat.Dispose();
+                    trialBannerFormat = null;
                 }
                 UnregisterTrialSlot();
             }
@@ -414,8 +414,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             // primary series are ignored, so the chart's own bar type does not change the results.
             if (BarsInProgress != 1) return;
             // Waits until both series have data and the minute series has at least two bars.
-            // highPrice is the row height in price, so zero here means no usable row size.
-            if (CurrentBars[0] < 0 || CurrentBars[1] < 1 || highPrice <= 0) return;
+            // Zero rowHeight means no usable row size.
+            if (CurrentBars[0] < 0 || CurrentBars[1] < 1 || rowHeight <= 0) return;
 
             var localTime = Times[1][0];
             // A minute bar is stamped with its close time, so its opening is one minute earlier.
@@ -496,7 +496,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
         private void RenderLevels(ChartControl chartControl, ChartScale chartScale)
         {
-            var list = labels;
+            var list = extendedZones;
             if (list == null || list.Count == 0 || RenderTarget == null || ChartPanel == null) return;
 
             float left = ChartPanel.X;
