@@ -41,32 +41,27 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			set { panelFontSize = value; }
 		}
 
-		/// <summary>
-		/// Backed by panelDirty. Any other code in the class that writes that field changes this
-		/// user setting and what gets saved.
-		/// </summary>
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "VaTrendEarly", Description = "VaTrendEarly_d", Order = 5, GroupName = "Grp_BiasPanel")]
 		public bool VaTrendEarly
 		{
-			get { return panelDirty; }
-			set { panelDirty = value; }
+			get { return vaTrendEarly; }
+			set { vaTrendEarly = value; }
 		}
 
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "HighlightSearchZones", Description = "HighlightSearchZones_d", Order = 6, GroupName = "Grp_BiasPanel")]
 		public bool HighlightSearchZones
 		{
-			get { return bergVisible; }
-			set { bergVisible = value; }
+			get { return highlightSearchZones; }
+			set { highlightSearchZones = value; }
 		}
 
 		[Range(1, 10)]
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "HighlightWidth", Order = 7, GroupName = "Grp_BiasPanel")]
 		public int HighlightWidth
 		{
-			// Backed by bergLevelCount. A write to that field elsewhere bypasses the 1 to 10 range
-			// and is saved as the highlight width.
-			get { return bergLevelCount; }
-			set { bergLevelCount = value; }
+			// The 1 to 10 range applies only to edits made through the grid.
+			get { return highlightWidth; }
+			set { highlightWidth = value; }
 		}
 
 		/// <summary>
@@ -77,10 +72,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "HighlightFillOpacity", Description = "HighlightFillOpacity_d", Order = 8, GroupName = "Grp_BiasPanel")]
 		public int HighlightFillOpacity
 		{
-			// Backed by bergSmallCount, so the saved opacity is whatever that field holds when
-			// settings are written.
-			get { return bergSmallCount; }
-			set { bergSmallCount = value; }
+			get { return highlightFillOpacity; }
+			set { highlightFillOpacity = value; }
 		}
 
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "HighlightLabel", Order = 9, GroupName = "Grp_BiasPanel")]
@@ -163,16 +156,15 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "ShowLabels", Order = 1, GroupName = "Grp_Darstellung")]
 		public bool ShowLabels
 		{
-			// Backed by hiddenBuyVisible. Anything toggling that field also toggles this setting.
-			get { return hiddenBuyVisible; }
-			set { hiddenBuyVisible = value; }
+			get { return showLabels; }
+			set { showLabels = value; }
 		}
 
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "ZoneLabelBornTime", Description = "ZoneLabelBornTime_d", Order = 2, GroupName = "Grp_Darstellung")]
 		public bool ZoneLabelBornTime
 		{
-			get { return hiddenSellVisible; }
-			set { hiddenSellVisible = value; }
+			get { return zoneLabelBornTime; }
+			set { zoneLabelBornTime = value; }
 		}
 
 		/// <summary>
@@ -198,20 +190,17 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "LineWidth", Order = 3, GroupName = "Grp_Darstellung")]
 		public int LineWidth
 		{
-			// Backed by labelRow, so the 1 to 10 range applies only to edits made through the
-			// grid.
-			get { return labelRow; }
-			set { labelRow = value; }
+			// The 1 to 10 range applies only to edits made through the grid.
+			get { return lineWidth; }
+			set { lineWidth = value; }
 		}
 
 		[XmlIgnore]
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "PocBrush", Order = 10, GroupName = "Grp_Darstellung")]
 		public Brush PocBrush
 		{
-			// Backed by longBrushCache, so the saved PocBrush is whatever that field holds when
-			// settings are written.
-			get { return longBrushCache; }
-			set { longBrushCache = value; }
+			get { return pocBrush; }
+			set { pocBrush = value; }
 		}
 		[Browsable(false)]
 		public string PocBrushSerializable
@@ -224,8 +213,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "ValueAreaBrush", Order = 11, GroupName = "Grp_Darstellung")]
 		public Brush ValueAreaBrush
 		{
-			get { return shortBrushCache; }
-			set { shortBrushCache = value; }
+			get { return valueAreaBrush; }
+			set { valueAreaBrush = value; }
 		}
 		[Browsable(false)]
 		public string ValueAreaBrushSerializable
@@ -238,8 +227,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "BuyingTailBrush", Order = 12, GroupName = "Grp_Darstellung")]
 		public Brush BuyingTailBrush
 		{
-			get { return balanceBrushCache; }
-			set { balanceBrushCache = value; }
+			get { return buyingTailBrush; }
+			set { buyingTailBrush = value; }
 		}
 		[Browsable(false)]
 		public string BuyingTailBrushSerializable
@@ -252,8 +241,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "SellingTailBrush", Order = 13, GroupName = "Grp_Darstellung")]
 		public Brush SellingTailBrush
 		{
-			get { return neutralBrushCache; }
-			set { neutralBrushCache = value; }
+			get { return sellingTailBrush; }
+			set { sellingTailBrush = value; }
 		}
 		[Browsable(false)]
 		public string SellingTailBrushSerializable
@@ -294,8 +283,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "SinglePrintLongBrush", Order = 16, GroupName = "Grp_Darstellung")]
 		public Brush SinglePrintLongBrush
 		{
-			get { return asiaBrushCache; }
-			set { asiaBrushCache = value; }
+			get { return singlePrintLongBrush; }
+			set { singlePrintLongBrush = value; }
 		}
 		[Browsable(false)]
 		public string SinglePrintLongBrushSerializable
@@ -308,8 +297,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "SinglePrintShortBrush", Order = 17, GroupName = "Grp_Darstellung")]
 		public Brush SinglePrintShortBrush
 		{
-			get { return europeBrushCache; }
-			set { europeBrushCache = value; }
+			get { return singlePrintShortBrush; }
+			set { singlePrintShortBrush = value; }
 		}
 		[Browsable(false)]
 		public string SinglePrintShortBrushSerializable
@@ -322,8 +311,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "PoorHighLowBrush", Order = 18, GroupName = "Grp_Darstellung")]
 		public Brush PoorHighLowBrush
 		{
-			get { return openRangeBrushCache; }
-			set { openRangeBrushCache = value; }
+			get { return poorHighLowBrush; }
+			set { poorHighLowBrush = value; }
 		}
 		[Browsable(false)]
 		public string PoorHighLowBrushSerializable
@@ -336,8 +325,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "LedgeBrush", Order = 19, GroupName = "Grp_Darstellung")]
 		public Brush LedgeBrush
 		{
-			get { return bergBrushCache; }
-			set { bergBrushCache = value; }
+			get { return ledgeBrush; }
+			set { ledgeBrush = value; }
 		}
 		[Browsable(false)]
 		public string LedgeBrushSerializable
@@ -350,8 +339,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "SpikeBrush", Order = 20, GroupName = "Grp_Darstellung")]
 		public Brush SpikeBrush
 		{
-			get { return bergSupportBrushCache; }
-			set { bergSupportBrushCache = value; }
+			get { return spikeBrush; }
+			set { spikeBrush = value; }
 		}
 		[Browsable(false)]
 		public string SpikeBrushSerializable
@@ -364,8 +353,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "DayRefBrush", Order = 21, GroupName = "Grp_Darstellung")]
 		public Brush DayRefBrush
 		{
-			get { return bergResistBrushCache; }
-			set { bergResistBrushCache = value; }
+			get { return dayRefBrush; }
+			set { dayRefBrush = value; }
 		}
 		[Browsable(false)]
 		public string DayRefBrushSerializable
@@ -378,8 +367,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "IbBrush", Order = 22, GroupName = "Grp_Darstellung")]
 		public Brush IbBrush
 		{
-			get { return bergSmallBrushCache; }
-			set { bergSmallBrushCache = value; }
+			get { return ibBrush; }
+			set { ibBrush = value; }
 		}
 		[Browsable(false)]
 		public string IbBrushSerializable
@@ -449,8 +438,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "ShowRthLevels", Description = "ShowRthLevels_d", Order = 1, GroupName = "Grp_Ranges")]
 		public bool ShowRthLevels
 		{
-			get { return asiaVisible; }
-			set { asiaVisible = value; }
+			get { return showRthLevels; }
+			set { showRthLevels = value; }
 		}
 
 		/// <summary>
@@ -460,22 +449,22 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "PrevExtremesAsMark", Description = "PrevExtremesAsMark_d", Order = 6, GroupName = "Grp_Marken")]
 		public bool PrevExtremesAsMark
 		{
-			get { return asiaPending; }
-			set { asiaPending = value; }
+			get { return prevExtremesAsMark; }
+			set { prevExtremesAsMark = value; }
 		}
 
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "ShowOvernight", Description = "ShowOvernight_d", Order = 2, GroupName = "Grp_Ranges")]
 		public bool ShowOvernight
 		{
-			get { return europeVisible; }
-			set { europeVisible = value; }
+			get { return showOvernight; }
+			set { showOvernight = value; }
 		}
 
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "ShowAsiaRange", Description = "ShowAsiaRange_d", Order = 3, GroupName = "Grp_Ranges")]
 		public bool ShowAsiaRange
 		{
-			get { return europePending; }
-			set { europePending = value; }
+			get { return showAsiaRange; }
+			set { showAsiaRange = value; }
 		}
 
 		/// <summary>
@@ -486,20 +475,16 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "AsiaStartEt", Description = "AsiaStartEt_d", Order = 4, GroupName = "Grp_Ranges")]
 		public DateTime AsiaStartEt
 		{
-			// Backed by asiaStartCache. The value saved is whatever that field holds, including
-			// any change made to it outside the grid.
-			get { return asiaStartCache; }
-			set { asiaStartCache = value; }
+			get { return asiaStartEt; }
+			set { asiaStartEt = value; }
 		}
 
 		[PropertyEditor("NinjaTrader.Gui.Tools.TimeEditorKey")]
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "AsiaEndJst", Description = "AsiaEndJst_d", Order = 5, GroupName = "Grp_Ranges")]
 		public DateTime AsiaEndJst
 		{
-			// Backed by asiaEndCache. The same holds as for AsiaStartEt: writes to the field
-			// elsewhere change the saved setting.
-			get { return asiaEndCache; }
-			set { asiaEndCache = value; }
+			get { return asiaEndJst; }
+			set { asiaEndJst = value; }
 		}
 
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "AsiaAsMark", Description = "AsiaAsMark_d", Order = 7, GroupName = "Grp_Marken")]
@@ -516,8 +501,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "ShowEuropeRange", Description = "ShowEuropeRange_d", Order = 6, GroupName = "Grp_Ranges")]
 		public bool ShowEuropeRange
 		{
-			get { return openRangePending; }
-			set { openRangePending = value; }
+			get { return showEuropeRange; }
+			set { showEuropeRange = value; }
 		}
 
 		[PropertyEditor("NinjaTrader.Gui.Tools.TimeEditorKey")]
@@ -546,8 +531,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "ShowOpenRange", Description = "ShowOpenRange_d", Order = 9, GroupName = "Grp_Ranges")]
 		public bool ShowOpenRange
 		{
-			get { return rthPending; }
-			set { rthPending = value; }
+			get { return showOpenRange; }
+			set { showOpenRange = value; }
 		}
 
 		/// <summary>
@@ -577,8 +562,8 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "RthLevelBrush", Order = 27, GroupName = "Grp_Darstellung")]
 		public Brush RthLevelBrush
 		{
-			get { return poorHighLowBrushCache; }
-			set { poorHighLowBrushCache = value; }
+			get { return rthLevelBrush; }
+			set { rthLevelBrush = value; }
 		}
 		[Browsable(false)]
 		public string RthLevelBrushSerializable

@@ -137,31 +137,28 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		{ get { return activeSessionMode; } set { activeSessionMode = value; } }
 
 		/// <summary>
-		/// Edited with the grid's time editor. WindowStart and WindowEnd are stored in
-		/// lastSessionBegin and prevSessionBegin, and RthStartEt and RthEndEt in lastSessionEnd and
-		/// prevSessionEnd. Code using these times reads those fields, so each property must stay
-		/// paired with its field.
+		/// Edited with the grid's time editor.
 		/// </summary>
 		[PropertyEditor("NinjaTrader.Gui.Tools.TimeEditorKey")]
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "WindowStart", Description = "WindowStart_d", Order = 2, GroupName = "Grp_Session")]
 		public DateTime WindowStart
-		{ get { return lastSessionBegin; } set { lastSessionBegin = value; } }
+		{ get { return windowStart; } set { windowStart = value; } }
 
 		[PropertyEditor("NinjaTrader.Gui.Tools.TimeEditorKey")]
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "WindowEnd", Description = "WindowEnd_d", Order = 3, GroupName = "Grp_Session")]
 		public DateTime WindowEnd
-		{ get { return prevSessionBegin; } set { prevSessionBegin = value; } }
+		{ get { return windowEnd; } set { windowEnd = value; } }
 
 		// --- RTH-Start/Ende (US-Zeit ET) ---
 		[PropertyEditor("NinjaTrader.Gui.Tools.TimeEditorKey")]
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "RthStartEt", Description = "RthStartEt_d", Order = 4, GroupName = "Grp_Session")]
 		public DateTime RthStartEt
-		{ get { return lastSessionEnd; } set { lastSessionEnd = value; } }
+		{ get { return rthStartEt; } set { rthStartEt = value; } }
 
 		[PropertyEditor("NinjaTrader.Gui.Tools.TimeEditorKey")]
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "RthEndEt", Description = "RthEndEt_d", Order = 5, GroupName = "Grp_Session")]
 		public DateTime RthEndEt
-		{ get { return prevSessionEnd; } set { prevSessionEnd = value; } }
+		{ get { return rthEndEt; } set { rthEndEt = value; } }
 
 		/// <summary>
 		/// Range limits are applied by the property grid only. The setters copy values unchanged,
@@ -173,28 +170,19 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		{ get { return periodMinutes; } set { periodMinutes = value; } }
 
 		/// <summary>
-		/// Unlike the other row settings, 0 is accepted here. The value is stored in
-		/// prevSessionSerial.
+		/// Unlike the other row settings, 0 is accepted here.
 		/// </summary>
 		[Range(0, 1000), Display(ResourceType = typeof(global::Localization.UiText), Name = "TicksPerRow", Description = "TicksPerRow_d", Order = 2, GroupName = "Grp_Profil")]
 		public int TicksPerRow
-		{ get { return prevSessionSerial; } set { prevSessionSerial = value; } }
+		{ get { return ticksPerRow; } set { ticksPerRow = value; } }
 
-		/// <summary>
-		/// Stored in sessionBarCount.
-		/// </summary>
 		[Range(1, 100), Display(ResourceType = typeof(global::Localization.UiText), Name = "ValueAreaPercent", Order = 3, GroupName = "Grp_Profil")]
 		public int ValueAreaPercent
-		{ get { return sessionBarCount; } set { sessionBarCount = value; } }
+		{ get { return valueAreaPercent; } set { valueAreaPercent = value; } }
 
-		/// <summary>
-		/// MinTailRows is stored in LastRenderedZoneCount, MinSinglePrintRows in lastRefreshKey,
-		/// MinSpikeRows in hiddenRowCount and NakedLookbackSessions in ledgeRowCount. Keep each
-		/// pairing when renaming either side.
-		/// </summary>
 		[Range(1, 100), Display(ResourceType = typeof(global::Localization.UiText), Name = "MinTailRows", Description = "MinTailRows_d", Order = 4, GroupName = "Grp_Profil")]
 		public int MinTailRows
-		{ get { return LastRenderedZoneCount; } set { LastRenderedZoneCount = value; } }
+		{ get { return minTailRows; } set { minTailRows = value; } }
 
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "IgnoreLastPeriodTails", Description = "IgnoreLastPeriodTails_d", Order = 5, GroupName = "Grp_Profil")]
 		public bool IgnoreLastPeriodTails
@@ -202,7 +190,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
 		[Range(1, 100), Display(ResourceType = typeof(global::Localization.UiText), Name = "MinSinglePrintRows", Order = 6, GroupName = "Grp_Profil")]
 		public int MinSinglePrintRows
-		{ get { return lastRefreshKey; } set { lastRefreshKey = value; } }
+		{ get { return minSinglePrintRows; } set { minSinglePrintRows = value; } }
 
 		/// <summary>
 		/// Both ledge limits share the range 2 to 50 and are set independently. Nothing here keeps
@@ -222,7 +210,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
 		[Range(1, 100), Display(ResourceType = typeof(global::Localization.UiText), Name = "MinSpikeRows", Description = "MinSpikeRows_d", Order = 10, GroupName = "Grp_Profil")]
 		public int MinSpikeRows
-		{ get { return hiddenRowCount; } set { hiddenRowCount = value; } }
+		{ get { return minSpikeRows; } set { minSpikeRows = value; } }
 
 		[Range(1, 10), Display(ResourceType = typeof(global::Localization.UiText), Name = "IbPeriods", Description = "IbPeriods_d", Order = 6, GroupName = "Grp_Session")]
 		public int IbPeriods
@@ -230,28 +218,26 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
 		[Range(0, 500), Display(ResourceType = typeof(global::Localization.UiText), Name = "NakedLookbackSessions", Description = "NakedLookbackSessions_d", Order = 12, GroupName = "Grp_Profil")]
 		public int NakedLookbackSessions
-		{ get { return ledgeRowCount; } set { ledgeRowCount = value; } }
+		{ get { return nakedLookbackSessions; } set { nakedLookbackSessions = value; } }
 
 		/// <summary>
-		/// The per-instrument tolerances are stored in singlePrintRows, poorHighLowRows,
-		/// breakoutRows and bergRows, in that order. Each accepts 0 to 100, and 0 is a valid
-		/// setting.
+		/// Each per-instrument tolerance accepts 0 to 100, and 0 is a valid setting.
 		/// </summary>
 		[Range(0, 100), Display(ResourceType = typeof(global::Localization.UiText), Name = "ToleranceNQ", Description = "ToleranceNQ_d", Order = 1, GroupName = "Grp_Marken")]
 		public int ToleranceNQ
-		{ get { return singlePrintRows; } set { singlePrintRows = value; } }
+		{ get { return toleranceNQ; } set { toleranceNQ = value; } }
 
 		[Range(0, 100), Display(ResourceType = typeof(global::Localization.UiText), Name = "ToleranceES", Order = 2, GroupName = "Grp_Marken")]
 		public int ToleranceES
-		{ get { return poorHighLowRows; } set { poorHighLowRows = value; } }
+		{ get { return toleranceES; } set { toleranceES = value; } }
 
 		[Range(0, 100), Display(ResourceType = typeof(global::Localization.UiText), Name = "ToleranceRTY", Order = 3, GroupName = "Grp_Marken")]
 		public int ToleranceRTY
-		{ get { return breakoutRows; } set { breakoutRows = value; } }
+		{ get { return toleranceRTY; } set { toleranceRTY = value; } }
 
 		[Range(0, 100), Display(ResourceType = typeof(global::Localization.UiText), Name = "ToleranceOther", Order = 4, GroupName = "Grp_Marken")]
 		public int ToleranceOther
-		{ get { return bergRows; } set { bergRows = value; } }
+		{ get { return toleranceOther; } set { toleranceOther = value; } }
 
 		[Range(1, 20), Display(ResourceType = typeof(global::Localization.UiText), Name = "ClusterMinLevels", Description = "ClusterMinLevels_d", Order = 5, GroupName = "Grp_Marken")]
 		public int ClusterMinLevels
@@ -300,13 +286,9 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		public bool ShowPoc
 		{ get { return pocVisible; } set { pocVisible = value; } }
 
-		/// <summary>
-		/// ShowValueArea is stored in pocPending, beside ShowPoc's pocVisible. The two flags are
-		/// set independently.
-		/// </summary>
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "ShowValueArea", Order = 2, GroupName = "Grp_ZonenAnz")]
 		public bool ShowValueArea
-		{ get { return pocPending; } set { pocPending = value; } }
+		{ get { return showValueArea; } set { showValueArea = value; } }
 
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "ShowTails", Order = 4, GroupName = "Grp_ZonenAnz")]
 		public bool ShowTails
@@ -324,17 +306,14 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		public bool ShowPoorHighLow
 		{ get { return showPoorHighLow; } set { showPoorHighLow = value; } }
 
-		/// <summary>
-		/// ShowLedges is stored in hiddenTailsVisible and ShowSpikes in hiddenTailsPending.
-		/// </summary>
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "ShowLedges", Order = 10, GroupName = "Grp_ZonenAnz")]
 		public bool ShowLedges
-		{ get { return hiddenTailsVisible; } set { hiddenTailsVisible = value; } }
+		{ get { return showLedges; } set { showLedges = value; } }
 
 		// --- Zonen anzeigen: Spikes (MFP) ---
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "ShowSpikes", Description = "ShowSpikes_d", Order = 11, GroupName = "Grp_ZonenAnz")]
 		public bool ShowSpikes
-		{ get { return hiddenTailsPending; } set { hiddenTailsPending = value; } }
+		{ get { return showSpikes; } set { showSpikes = value; } }
 
 		// --- Zonen anzeigen: Gehandelte Level ---
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "ShowTradedLevels", Description = "ShowTradedLevels_d", Order = 3, GroupName = "Grp_ZonenAnz")]
@@ -346,28 +325,22 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		public bool ShowDayRefs
 		{ get { return showDayRefs; } set { showDayRefs = value; } }
 
-		/// <summary>
-		/// ShowDoubleTails is stored in poorHighLowVisible and ShowHiddenSP in poorHighLowPending.
-		/// </summary>
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "ShowDoubleTails", Description = "ShowDoubleTails_d", Order = 6, GroupName = "Grp_ZonenAnz")]
 		public bool ShowDoubleTails
-		{ get { return poorHighLowVisible; } set { poorHighLowVisible = value; } }
+		{ get { return showDoubleTails; } set { showDoubleTails = value; } }
 
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "ShowHiddenSP", Description = "ShowHiddenSP_d", Order = 8, GroupName = "Grp_ZonenAnz")]
 		public bool ShowHiddenSP
-		{ get { return poorHighLowPending; } set { poorHighLowPending = value; } }
+		{ get { return showHiddenSP; } set { showHiddenSP = value; } }
 
 		// --- Zonen anzeigen: Berge ---
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "ShowBerge", Description = "ShowBerge_d", Order = 1, GroupName = "Grp_Berge")]
 		public bool ShowBerge
-		{ get { return ledgesVisible; } set { ledgesVisible = value; } }
+		{ get { return showBerge; } set { showBerge = value; } }
 
-		/// <summary>
-		/// ShowBerge is stored in ledgesVisible and ShowSmallBerge in ledgesPending.
-		/// </summary>
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "ShowSmallBerge", Description = "ShowSmallBerge_d", Order = 2, GroupName = "Grp_Berge")]
 		public bool ShowSmallBerge
-		{ get { return ledgesPending; } set { ledgesPending = value; } }
+		{ get { return showSmallBerge; } set { showSmallBerge = value; } }
 
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "ShowCoveredBerge", Description = "ShowCoveredBerge_d", Order = 3, GroupName = "Grp_Berge")]
 		public bool ShowCoveredBerge
@@ -389,13 +362,9 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 		public bool ShowDeveloping
 		{ get { return showDeveloping; } set { showDeveloping = value; } }
 
-		/// <summary>
-		/// ExtendZones is stored in dayRefsVisible, which is separate from showDayRefs behind
-		/// ShowDayRefs.
-		/// </summary>
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "ExtendZones", Order = 5, GroupName = "Grp_ZonenVerh")]
 		public bool ExtendZones
-		{ get { return dayRefsVisible; } set { dayRefsVisible = value; } }
+		{ get { return extendZones; } set { extendZones = value; } }
 
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "ExtendMode", Description = "ExtendMode_d", Order = 6, GroupName = "Grp_ZonenVerh")]
 		public NORSARELExtendMode ExtendMode
@@ -420,21 +389,16 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			get { return activeZoneMode == NORSARELZoneMode.Vorläufig; }
 		}
 
-		/// <summary>
-		/// KeepTestedZones is stored in doubleTailsVisible, ShowPanel in doubleTailsPending and
-		/// PanelDetailed in hiddenSinglePrintsVisible. Each property must stay paired with its
-		/// field.
-		/// </summary>
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "KeepTestedZones", Description = "KeepTestedZones_d", Order = 7, GroupName = "Grp_ZonenVerh")]
 		public bool KeepTestedZones
-		{ get { return doubleTailsVisible; } set { doubleTailsVisible = value; } }
+		{ get { return keepTestedZones; } set { keepTestedZones = value; } }
 
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "ShowPanel", Order = 1, GroupName = "Grp_BiasPanel")]
 		public bool ShowPanel
-		{ get { return doubleTailsPending; } set { doubleTailsPending = value; } }
+		{ get { return showPanel; } set { showPanel = value; } }
 
 		[Display(ResourceType = typeof(global::Localization.UiText), Name = "PanelDetailed", Description = "PanelDetailed_d", Order = 2, GroupName = "Grp_BiasPanel")]
 		public bool PanelDetailed
-		{ get { return hiddenSinglePrintsVisible; } set { hiddenSinglePrintsVisible = value; } }
+		{ get { return panelDetailed; } set { panelDetailed = value; } }
 	}
 }

@@ -97,14 +97,10 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         public string EuropeBrushSerializable
         { get { return Serialize.BrushToString(EuropeBrush); } set { EuropeBrush = Serialize.StringToBrush(value); } }
 
-        /// <summary>
-        /// This property reads and writes alertBrushCache, so any code reading that field gets the
-        /// open-range brush.
-        /// </summary>
         [XmlIgnore]
         [Display(ResourceType = typeof(UiText), Name = "OpenRangeBrush", Order = 31, GroupName = "Grp_Darstellung")]
         public System.Windows.Media.Brush OpenRangeBrush
-        { get { return alertBrushCache; } set { alertBrushCache = value; } }
+        { get { return openRangeBrush; } set { openRangeBrush = value; } }
 
         [Browsable(false)]
         public string OpenRangeBrushSerializable
