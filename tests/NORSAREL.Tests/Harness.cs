@@ -77,11 +77,11 @@ namespace NORSAREL.Tests
             Minutes.CurrentBar = Minutes.Count - 1;
             Set("barOpen", o);
             Set("CachedBarIndex", Minutes.CurrentBar);
-            Call("ProcessLevelTouches", close, h, l, c);
+            Call("ProcessZoneTouches", close, h, l, c);
             if (I.SessionMode == NORSARELSessionMode.GanzeSession)
                 Call("ProcessSessionBar", close.AddMinutes(-1), close, h, l, c);
             else
-                Call("ProcessBar", close.AddMinutes(-1), close, h, l, c);
+                Call("ProcessWindowBar", close.AddMinutes(-1), close, h, l, c);
             Set("CurrentBarTime", close);
             if (Get("currentSession") != null) Call("UpdateNearestZones", c);
         }

@@ -173,8 +173,8 @@ namespace NORSAREL.Tests
             var h = ZoneKit.Session(1);
             object record = ZoneKit.Record(h, false, ZoneKit.Zone("BuyingTail", 96, 99.75));
             object kind = Enum.Parse(typeof(Ind).GetNestedType("ZoneKind", BindingFlags.NonPublic), "HiddenBuyingTail");
-            Assert.False((bool)h.Call("HasZoneTouching", record, kind, 104.75, 101.0));
-            Assert.True((bool)h.Call("HasZoneTouching", record, kind, 104.75, 100.25));
+            Assert.False((bool)h.Call("HasOverlappingTail", record, kind, 104.75, 101.0));
+            Assert.True((bool)h.Call("HasOverlappingTail", record, kind, 104.75, 100.25));
         }
 
         /// <summary>Sessions of one period (09:00–09:30) on consecutive days, each 100-104: only POC 102, VAH 104, VAL 100.</summary>

@@ -93,7 +93,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 while (eHi + 1 <= limitHi && smoothed[eHi + 1] >= core) eHi++;
                 // This is checked after the neighbour limits are computed, so a dropped mountain
                 // still bounds the mountains beside it.
-                if (CountPrintsInRange(f, s, eLo, eHi) < BergMinPeriods)
+                if (CountPeriodsInRange(f, s, eLo, eHi) < BergMinPeriods)
                     continue;
                 // mLo and mHi stay at int.MaxValue and int.MinValue when no row in the range has
                 // entries in PeriodsByLevel.
@@ -155,7 +155,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         }
 
         /// <summary>Anzahl verschiedener Perioden in einer Reihen-Spanne des Profils.</summary>
-        private static int CountPrintsInRange(SessionData f, BucketBuffer s, int eLo, int eHi)
+        private static int CountPeriodsInRange(SessionData f, BucketBuffer s, int eLo, int eHi)
         {
             // A period printing on several rows counts once.
             HashSet<int> seen = new HashSet<int>();
@@ -252,7 +252,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             return (r.Kind == ZoneKind.BuyingTail || r.Kind == ZoneKind.SellingTail) && (!r.IsFilled || r.IsDeleted || NoHiddenFromTails);
         }
 
-        private bool HasZoneTouching(SessionRecord record, ZoneKind kind, double top, double bottom)
+        private bool HasOverlappingTail(SessionRecord record, ZoneKind kind, double top, double bottom)
         {
             // Any kind other than HiddenBuyingTail is matched against SellingTail.
             ZoneKind tailKind = kind == ZoneKind.HiddenBuyingTail ? ZoneKind.BuyingTail : ZoneKind.SellingTail;
@@ -260,7 +260,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 && r.Top >= bottom - GetTolerance() * TickSize && r.Bottom <= top + GetTolerance() * TickSize);
         }
 
-        private void RemoveHiddenTails(SessionRecord record)
+        private void RemoveCoveredHiddenTails(SessionRecord record)
         {
             List<ProfileZone> tails = record.Zones.Where(IsActiveTail).ToList();
             if (tails.Count == 0)
@@ -392,23 +392,23 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                         report.SetupBias[2] = 1;
                         ibFake = null;
                         report.SetupTexts[2] = UiText.Localize("LONG – Schluss über IB High ", "LONG – close above IB High ") + FormatPrice(session.IbHigh)
-                            + " (" + FormatTime(GetBarTime(session, k)) + ")";
+                            + " (" + FormatTime(GetPeriodStart(session, k)) + ")";
                     }
                     else if (close < session.IbLow - tol)
                     {
                         report.SetupBias[2] = -1;
                         ibFake = null;
                         report.SetupTexts[2] = UiText.Localize("SHORT – Schluss unter IB Low ", "SHORT – close below IB Low ") + FormatPrice(session.IbLow)
-                            + " (" + FormatTime(GetBarTime(session, k)) + ")";
+                            + " (" + FormatTime(GetPeriodStart(session, k)) + ")";
                     }
                     else if (high > session.IbHigh + tol)
                     {
-                        ibFake = UiText.Localize("IB Fake oben (", "IB Fake up (") + FormatTime(GetBarTime(session, k))
+                        ibFake = UiText.Localize("IB Fake oben (", "IB Fake up (") + FormatTime(GetPeriodStart(session, k))
                             + UiText.Localize(") – Gegenrichtung wahrscheinlich", ") – counter-move likely");
                     }
                     else if (low < session.IbLow - tol)
                     {
-                        ibFake = UiText.Localize("IB Fake unten (", "IB Fake down (") + FormatTime(GetBarTime(session, k))
+                        ibFake = UiText.Localize("IB Fake unten (", "IB Fake down (") + FormatTime(GetPeriodStart(session, k))
                             + UiText.Localize(") – Gegenrichtung wahrscheinlich", ") – counter-move likely");
                     }
                 }
@@ -437,7 +437,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 if (up != down)
                 {
                     structureBias = up ? 1 : -1;
-                    structureTime = GetBarTime(session, openIndex + 1);
+                    structureTime = GetPeriodStart(session, openIndex + 1);
                     structureText = "Open Drive " + (up ? UiText.Localize("aufwärts", "up") : UiText.Localize("abwärts", "down"));
                 }
             }
@@ -546,12 +546,12 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                             if (close > spikeHigh + tol)
                             {
                                 spikeBias = 1;
-                                spikeText = UiText.Localize("Schluss über Spike-Zone (", "Close above spike zone (") + FormatTime(GetBarTime(session, k)) + ")";
+                                spikeText = UiText.Localize("Schluss über Spike-Zone (", "Close above spike zone (") + FormatTime(GetPeriodStart(session, k)) + ")";
                             }
                             else if (close < spikeLow - tol)
                             {
                                 spikeBias = -1;
-                                spikeText = UiText.Localize("Schluss unter Spike-Zone (", "Close below spike zone (") + FormatTime(GetBarTime(session, k)) + ")";
+                                spikeText = UiText.Localize("Schluss unter Spike-Zone (", "Close below spike zone (") + FormatTime(GetPeriodStart(session, k)) + ")";
                             }
                         }
                         if (spikeBias == 0)

@@ -591,7 +591,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 				{
 					buffer.BucketCounts[row] = periods.Count;
 					// Only the first listed period of a row is kept. -1 marks an empty row, which
-					// GetLevelSummary skips and HasSignificantCount never counts for a limit of 0
+					// GetLevelSummary skips and HasPeriodAtOrAfter never counts for a limit of 0
 					// or more.
 					buffer.FirstPeriods[row] = periods[0];
 					// TotalCount ends as the total print count over all rows, which is the base for
@@ -656,7 +656,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 				}
 			}
 			// VahRow holds the upper row of the value area and ValRow the lower one.
-			// DrawValueAreaLevels reads them as VAH and VAL in that order.
+			// AddValueAreaLevels reads them as VAH and VAL in that order.
 			buffer.VahRow = upper;
 			buffer.ValRow = lower;
 
@@ -684,7 +684,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 				GetLevelSummary(buffer, 0, bottomTail - 1, data.LastPeriod, out firstPeriod, out lastPeriodOnly);
 				// Example: with MinTailRows 2, bottom counts 1,1,3 give a tail over rows 0..1.
 				// BuyingTailTopRow is its top row and BuyingTailPeriod its earliest period.
-				if (bottomTail >= MinTailRows && !(IgnoreLastPeriodTails && lastPeriodOnly) && !HasSignificantCount(buffer, 0, bottomTail - 1, periodLimit))
+				if (bottomTail >= MinTailRows && !(IgnoreLastPeriodTails && lastPeriodOnly) && !HasPeriodAtOrAfter(buffer, 0, bottomTail - 1, periodLimit))
 				{
 					buffer.HasBuyingTail = true;
 					buffer.BuyingTailTopRow = bottomTail - 1;
@@ -692,7 +692,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 				}
 
 				GetLevelSummary(buffer, rows - topTail, rows - 1, data.LastPeriod, out firstPeriod, out lastPeriodOnly);
-				if (topTail >= MinTailRows && !(IgnoreLastPeriodTails && lastPeriodOnly) && !HasSignificantCount(buffer, rows - topTail, rows - 1, periodLimit))
+				if (topTail >= MinTailRows && !(IgnoreLastPeriodTails && lastPeriodOnly) && !HasPeriodAtOrAfter(buffer, rows - topTail, rows - 1, periodLimit))
 				{
 					buffer.HasSellingTail = true;
 					buffer.SellingTailBottomRow = rows - topTail;
@@ -703,14 +703,14 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 				GetLevelSummary(buffer, 0, bottomTail - 1, data.LastPeriod, out firstPeriod, out lastPeriodOnly);
 				// Tails of at least one row but shorter than MinTailRows only record their
 				// earliest period.
-				if (bottomTail >= 1 && bottomTail < MinTailRows && !(IgnoreLastPeriodTails && lastPeriodOnly) && !HasSignificantCount(buffer, 0, bottomTail - 1, periodLimit))
+				if (bottomTail >= 1 && bottomTail < MinTailRows && !(IgnoreLastPeriodTails && lastPeriodOnly) && !HasPeriodAtOrAfter(buffer, 0, bottomTail - 1, periodLimit))
 				{
 					buffer.HasPoorLow = true;
 					buffer.PoorLowPeriod = firstPeriod;
 				}
 
 				GetLevelSummary(buffer, rows - topTail, rows - 1, data.LastPeriod, out firstPeriod, out lastPeriodOnly);
-				if (topTail >= 1 && topTail < MinTailRows && !(IgnoreLastPeriodTails && lastPeriodOnly) && !HasSignificantCount(buffer, rows - topTail, rows - 1, periodLimit))
+				if (topTail >= 1 && topTail < MinTailRows && !(IgnoreLastPeriodTails && lastPeriodOnly) && !HasPeriodAtOrAfter(buffer, rows - topTail, rows - 1, periodLimit))
 				{
 					buffer.HasPoorHigh = true;
 					buffer.PoorHighPeriod = firstPeriod;
@@ -741,7 +741,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 					while (end + 1 <= last && buffer.BucketCounts[end + 1] <= 1)
 						end++;
 
-					if (end - row + 1 >= MinSinglePrintRows && !HasSignificantCount(buffer, row, end, singlePrintLimit))
+					if (end - row + 1 >= MinSinglePrintRows && !HasPeriodAtOrAfter(buffer, row, end, singlePrintLimit))
 					{
 						int firstPeriod;
 						bool lastPeriodOnly;
@@ -801,7 +801,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 				// neighbour did. The check count < span rejects a period whose whole range is
 				// alone. In the stored entry, 1 marks the low side and 0 the high side.
 				for (int row = lowest[period];
-					row <= highest[period] && ContainsLevel(data, buffer, period, row) && !ContainsLevel(data, buffer, period - 1, row) && !ContainsLevel(data, buffer, period + 1, row);
+					row <= highest[period] && IsPeriodAtRow(data, buffer, period, row) && !IsPeriodAtRow(data, buffer, period - 1, row) && !IsPeriodAtRow(data, buffer, period + 1, row);
 					row++)
 					count++;
 				if (count >= MinHiddenTailRows && count < span)
@@ -809,7 +809,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
 				count = 0;
 				for (int row = highest[period];
-					row >= lowest[period] && ContainsLevel(data, buffer, period, row) && !ContainsLevel(data, buffer, period - 1, row) && !ContainsLevel(data, buffer, period + 1, row);
+					row >= lowest[period] && IsPeriodAtRow(data, buffer, period, row) && !IsPeriodAtRow(data, buffer, period - 1, row) && !IsPeriodAtRow(data, buffer, period + 1, row);
 					row--)
 					count++;
 				if (count >= MinHiddenTailRows && count < span)
@@ -874,7 +874,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			}
 		}
 
-		private bool ContainsLevel(SessionData data, BucketBuffer buffer, int period, int row)
+		private bool IsPeriodAtRow(SessionData data, BucketBuffer buffer, int period, int row)
 		{
 			// Period 0 has no earlier neighbour, so it is compared only with the next period.
 			if (period < 0)
@@ -883,7 +883,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 			return data.PeriodsByLevel.TryGetValue(buffer.FirstBucket + row, out list) && list.Contains(period);
 		}
 
-		private static bool HasSignificantCount(BucketBuffer buffer, int from, int to, int limit)
+		private static bool HasPeriodAtOrAfter(BucketBuffer buffer, int from, int to, int limit)
 		{
 			for (int row = from; row <= to; row++)
 			{
@@ -912,7 +912,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 				firstPeriod = 0;
 		}
 
-		private void DrawValueAreaLevels(SessionRecord session, string prefix, string suffix)
+		private void AddValueAreaLevels(SessionRecord session, string prefix, string suffix)
 		{
 			SessionData data = session.Profile;
 			BucketBuffer buffer = session.Buckets;

@@ -95,7 +95,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 session.EuropeRangeEnd = end;
             }
 
-            // Vortag: High/Low der Session, RTH-High/-Low und RTH-VAH/-VAL (ComputeSessionLevels).
+            // Vortag: High/Low der Session, RTH-High/-Low und RTH-VAH/-VAL (ComputeRthLevels).
             SessionRecord prior = FindPreviousSession();
             if (prior == null || prior.Profile == null)
                 return;
@@ -125,7 +125,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                     session.RthOpenPrice = barOpen;
                 if (inRth && session.RthProfile != null)
                     UpdateSessionProfile(session.RthProfile, barTime, localTime, high, low, close);
-                DateTime ibEnd = GetBarTime(session, session.RthOpenPeriod + IbPeriods);
+                DateTime ibEnd = GetPeriodStart(session, session.RthOpenPeriod + IbPeriods);
                 TrackRange(session.RthOpenTime, ibEnd, barTime, localTime, high, low, ref session.IbHigh, ref session.IbLow, ref session.IsIbComplete);
             }
             // HasOvernightRange: an overnight bar, open before the RTH open, has been taken.

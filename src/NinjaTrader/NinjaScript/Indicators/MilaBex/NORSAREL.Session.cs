@@ -13,7 +13,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         {
             // Levels of sessions further back than NakedLookbackSessions from the newest closed
             // session are hidden before the new one is added.
-            MarkNakedLevels(sessions.Count - 1);
+            HideLevelsBeyondLookback(sessions.Count - 1);
             // IsFinal: its zones are drawn while it runs, as after its close.
             currentDay = new SessionRecord { Profile = currentSession, IsRunning = true, IsFinal = true, SessionIndex = sessions.Count };
             sessions.Add(currentDay);
@@ -55,7 +55,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             if (currentSession.ClosedPeriod < currentSession.LastPeriod)
             {
                 currentSession.ClosedPeriod = currentSession.LastPeriod;
-                ProcessProfileBar(currentSession, currentSession.LastPeriod);
+                ProcessClosedPeriod(currentSession, currentSession.LastPeriod);
             }
             record.IsRunning = false;
             if (currentSession.PeriodsByLevel.Count > 0)
@@ -63,9 +63,9 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 record.Buckets = BuildProfile(currentSession, false);
                 ConfirmZones(record);
                 AddProfileZones(record, record.Buckets, true, false, new HashSet<ProfileZone>());
-                DrawValueAreaLevels(record, "TELLETRO_", "");
+                AddValueAreaLevels(record, "TELLETRO_", "");
                 AddSpikeZones(record, currentSession, record.Buckets);
-                ComputeSessionLevels(record);
+                ComputeRthLevels(record);
                 if (ZonesEnabled)
                     foreach (ProfileZone zone in record.Zones)
                         DrawZoneIfVisible(record, zone, currentSession.LastBarTime);
@@ -75,7 +75,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         }
 
         // Zeitfenster-Modus: eine Session ist das Fenster WindowStart–WindowEnd jedes Tages.
-        private void ProcessBar(DateTime barTime, DateTime localTime, double high, double low, double close)
+        private void ProcessWindowBar(DateTime barTime, DateTime localTime, double high, double low, double close)
         {
             DateTime start = barTime.Date + WindowStart.TimeOfDay;
             if (start > barTime) start = start.AddDays(-1);
@@ -131,7 +131,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         /// </summary>
         private void UpdateZones()
         {
-            CheckLevelCrossings();
+            EraseTradedLevels();
             if (!ShowProvisionalTails || currentSession == null || currentSession.PeriodsByLevel.Count == 0) return;
             HashSet<ProfileZone> seen = new HashSet<ProfileZone>();
             AddProfileZones(currentDay, BuildProfile(currentSession, true), false, true, seen);
@@ -175,11 +175,11 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 // {low row, high row, period, side}: side 1 is the low side, a hidden buying tail.
                 ZoneKind kind = span[3] == 1 ? ZoneKind.HiddenBuyingTail : ZoneKind.HiddenSellingTail;
                 double bottom = GetBucketLowPrice(first + span[0]), top = GetBucketHighPrice(first + span[1]);
-                if (NoHiddenFromTails && HasZoneTouching(record, kind, top, bottom)) continue;
+                if (NoHiddenFromTails && HasOverlappingTail(record, kind, top, bottom)) continue;
                 ProfileZone zone = AddZone(record, kind, bottom, top, span[2], true, false, seen);
                 if (zone != null) zone.PeriodKey = span[2] * 2 + span[3];
             }
-            RemoveHiddenTails(record);
+            RemoveCoveredHiddenTails(record);
             foreach (int[] gap in buckets.Ledges)
             {
                 // {first period, length, side, row}: side 1 is a run of equal highs.
@@ -190,7 +190,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             // A running session takes only closed periods; a double tail of P also needs P + 1 closed.
             int lastPeriod = record.IsRunning ? session.LastPeriod - 1 : session.LastPeriod;
             AddDoubleTailZones(record, record.IsRunning ? lastPeriod - 1 : lastPeriod, false);
-            AddSinglePrintZones(record, lastPeriod - 1, false);
+            AddHiddenSinglePrintZones(record, lastPeriod - 1, false);
             AddBergZones(record, buckets, false);
             RecountTailTouches(record, buckets, false);
         }
@@ -202,7 +202,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         private ProfileZone AddZone(SessionRecord record, ZoneKind kind, double price1, double price2, int period, bool create, bool provisional, HashSet<ProfileZone> seen)
         {
             SessionData session = record.Profile;
-            DateTime start = GetBarTime(session, period);
+            DateTime start = GetPeriodStart(session, period);
             double low = Math.Min(price1, price2), high = Math.Max(price1, price2);
             double slack = TickSize * 0.5;
             ProfileZone zone = record.Zones.FirstOrDefault(z => z.Kind == kind && z.StartTime == start && z.Bottom <= high + slack && z.Top >= low - slack);

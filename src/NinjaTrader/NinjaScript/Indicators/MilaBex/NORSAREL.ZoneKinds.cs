@@ -3,7 +3,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
     public partial class NORSAREL : NinjaTrader.Gui.NinjaScript.IndicatorRenderBase
     {
         // berechnet die dyn. RTH-Level-Marken aus dem Eltern-Profil und legt sie als Zonen an
-        private void ComputeSessionLevels(NORSAREL.SessionRecord record)
+        private void ComputeRthLevels(NORSAREL.SessionRecord record)
         {
             NORSAREL.SessionData session = record == null ? null : record.Profile;
             if (session == null || session.RthProfile == null || session.RthLevelsComputed || session.RthProfile.PeriodsByLevel.Count == 0) {
@@ -60,7 +60,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             if (!session.HasRth || double.IsNaN(session.RthOpenPrice)) {
                 return this.DescribeSessionStatus(session);
             }
-            return global::Localization.UiText.Localize("– IB läuft bis ", "– IB running until ") + this.FormatTime(this.GetBarTime(session, session.RthOpenPeriod + IbPeriods));
+            return global::Localization.UiText.Localize("– IB läuft bis ", "– IB running until ") + this.FormatTime(this.GetPeriodStart(session, session.RthOpenPeriod + IbPeriods));
         }
 
         private string DescribePhase(NORSAREL.SessionData session)
@@ -73,7 +73,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             }
             // The checks run in order, and each later one assumes the earlier ones passed.
             if (!session.IsIbComplete) {
-                return global::Localization.UiText.Localize("Phase: RTH, IB läuft bis ", "Phase: RTH, IB running until ") + this.FormatTime(this.GetBarTime(session, session.RthOpenPeriod + IbPeriods));
+                return global::Localization.UiText.Localize("Phase: RTH, IB läuft bis ", "Phase: RTH, IB running until ") + this.FormatTime(this.GetPeriodStart(session, session.RthOpenPeriod + IbPeriods));
             }
             if (session.EndsAfterRth && session.LastBarTime >= session.RthEndTime) {
                 return global::Localization.UiText.Localize("Phase: nach RTH-Schluss (", "Phase: after RTH close (") + this.FormatTime(session.RthEndTime) + ")";
@@ -122,7 +122,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             // rowCount 20 and bottom rows 0–2 give a spike over buckets FirstBucket to FirstBucket
             // + 2. Each zone takes the current record.NextZoneIndex and advances it.
             if (lowRows >= MinSpikeRows && lowRows < rowCount) {
-                this.CreateZone(record, prefix, NORSAREL.ZoneKind.SpikeLow, record.NextZoneIndex++, GetBucketLowPrice(buckets.FirstBucket), GetBucketHighPrice(buckets.FirstBucket + lowRows - 1), this.GetBarTime(session, lastPeriod), "", dayLabel);
+                this.CreateZone(record, prefix, NORSAREL.ZoneKind.SpikeLow, record.NextZoneIndex++, GetBucketLowPrice(buckets.FirstBucket), GetBucketHighPrice(buckets.FirstBucket + lowRows - 1), this.GetPeriodStart(session, lastPeriod), "", dayLabel);
             }
             int highRows = 0;
             // Same scan from the top row downward.
@@ -130,11 +130,11 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 highRows++;
             }
             if (highRows >= MinSpikeRows && highRows < rowCount) {
-                this.CreateZone(record, prefix, NORSAREL.ZoneKind.SpikeHigh, record.NextZoneIndex++, GetBucketLowPrice(buckets.LastBucket - highRows + 1), GetBucketHighPrice(buckets.LastBucket), this.GetBarTime(session, lastPeriod), "", dayLabel);
+                this.CreateZone(record, prefix, NORSAREL.ZoneKind.SpikeHigh, record.NextZoneIndex++, GetBucketLowPrice(buckets.LastBucket - highRows + 1), GetBucketHighPrice(buckets.LastBucket), this.GetPeriodStart(session, lastPeriod), "", dayLabel);
             }
         }
 
-        private void MarkNakedLevels(int sessionIndex)
+        private void HideLevelsBeyondLookback(int sessionIndex)
         {
             if (NakedLookbackSessions <= 0) {
                 return;
@@ -155,7 +155,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             }
         }
 
-        private void CheckLevelCrossings()
+        private void EraseTradedLevels()
         {
             foreach (NORSAREL.SessionRecord record in sessions) {
                 foreach (NORSAREL.ProfileZone zone in record.Zones) {
@@ -206,13 +206,13 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             if (ShowDayRefs && currentSession != null && currentSession.PeriodsByLevel.Count > 0) {
                 System.DateTime dayStart = currentSession.SessionBegin;
                 if (!double.IsNaN(currentSession.RthOpenPrice)) {
-                    this.DrawReferenceLine("TELLETRO_REF_OPEN", "Open", this.GetBarTime(currentSession, currentSession.RthOpenPeriod), endTime, currentSession.RthOpenPrice, DayRefBrush, NinjaTrader.Gui.DashStyleHelper.DashDot, context.Names);
+                    this.DrawReferenceLine("TELLETRO_REF_OPEN", "Open", this.GetPeriodStart(currentSession, currentSession.RthOpenPeriod), endTime, currentSession.RthOpenPrice, DayRefBrush, NinjaTrader.Gui.DashStyleHelper.DashDot, context.Names);
                 }
                 NORSAREL.SessionRecord previous;
                 // Initial-balance lines are drawn only once IsIbComplete is set. They start at the
                 // bar RthOpenPeriod + IbPeriods.
                 if (currentSession.IsIbComplete) {
-                    System.DateTime ibEnd = this.GetBarTime(currentSession, currentSession.RthOpenPeriod + IbPeriods);
+                    System.DateTime ibEnd = this.GetPeriodStart(currentSession, currentSession.RthOpenPeriod + IbPeriods);
                     this.DrawReferenceLine("TELLETRO_REF_IBH", "IB H", ibEnd, endTime, currentSession.IbHigh, IbBrush, NinjaTrader.Gui.DashStyleHelper.Dash, context.Names);
                     this.DrawReferenceLine("TELLETRO_REF_IBL", "IB L", ibEnd, endTime, currentSession.IbLow, IbBrush, NinjaTrader.Gui.DashStyleHelper.Dash, context.Names);
                 }
@@ -476,7 +476,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                                     // and 118–120 selling.
                                     bottomRow = buying ? edge : edge - rows + 1;
                                     topRow = buying ? edge + rows - 1 : edge;
-                                    zone = this.CreateZone(record, "TELLETRO_" + session.SessionKey + "_", candidate.Kind, record.NextZoneIndex++, GetBucketLowPrice(bottomRow), GetBucketHighPrice(topRow), this.GetBarTime(session, period), "", session.SessionDate.ToString("dd.MM."));
+                                    zone = this.CreateZone(record, "TELLETRO_" + session.SessionKey + "_", candidate.Kind, record.NextZoneIndex++, GetBucketLowPrice(bottomRow), GetBucketHighPrice(topRow), this.GetPeriodStart(session, period), "", session.SessionDate.ToString("dd.MM."));
                                     zone.PeriodKey = candidate.PeriodKey;
                                     if (draw && record.IsFinal) {
                                         this.DrawZoneIfVisible(record, zone, session.LastBarTime);
@@ -490,7 +490,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         }
 
         // hidden single prints innerhalb einer Periode
-        private void AddSinglePrintZones(NORSAREL.SessionRecord record, int lastPeriod, bool draw)
+        private void AddHiddenSinglePrintZones(NORSAREL.SessionRecord record, int lastPeriod, bool draw)
         {
             NORSAREL.SessionData session = record.Profile;
             if (lastPeriod < 1) {
@@ -522,7 +522,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                             // Every row in the run must have been traded in a period before period
                             // - 1. The loop stops at the first row that was not.
                             for (int row = firstRow; row <= lastRow & covered; row++) {
-                                covered = HasTpoBelow(session, row, period - 1);
+                                covered = HasTpoBefore(session, row, period - 1);
                             }
                             if (!covered) {
                                 continue;
@@ -564,7 +564,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                                 upward = !double.IsNaN(previousMid) && previousMid < mid;
                             }
 
-                            NORSAREL.ProfileZone zone = this.CreateZone(record, "TELLETRO_" + session.SessionKey + "_", NORSAREL.ZoneKind.HiddenSinglePrint, record.NextZoneIndex++, filter.Low, filter.High, this.GetBarTime(session, period), "", session.SessionDate.ToString("dd.MM."));
+                            NORSAREL.ProfileZone zone = this.CreateZone(record, "TELLETRO_" + session.SessionKey + "_", NORSAREL.ZoneKind.HiddenSinglePrint, record.NextZoneIndex++, filter.Low, filter.High, this.GetPeriodStart(session, period), "", session.SessionDate.ToString("dd.MM."));
                             zone.PeriodKey = filter.PeriodKey;
                             zone.IsLong = upward;
                             RefreshZoneLabels(zone);
@@ -592,7 +592,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         /// This returns true if any period before the given one traded the row, and false when the
         /// row was never traded.
         /// </summary>
-        private static bool HasTpoBelow(NORSAREL.SessionData session, int level, int period)
+        private static bool HasTpoBefore(NORSAREL.SessionData session, int level, int period)
         {
             System.Collections.Generic.List<int> periods;
             if (!session.PeriodsByLevel.TryGetValue(level, out periods)) {
@@ -632,7 +632,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 candidate.Top = GetBucketHighPrice(buckets.FirstBucket + mountain[1]);
                 if (!System.Linq.Enumerable.Any<double[]>(record.DeletedBergRanges, new System.Func<double[], bool>(candidate.IsSufficientOverlap)))
                 {
-                    NORSAREL.ProfileZone zone = this.CreateZone(record, "TELLETRO_" + session.SessionKey + "_", NORSAREL.ZoneKind.Berg, record.NextZoneIndex++, candidate.Bottom, candidate.Top, this.GetBarTime(session, mountain[4]), "", dayLabel);
+                    NORSAREL.ProfileZone zone = this.CreateZone(record, "TELLETRO_" + session.SessionKey + "_", NORSAREL.ZoneKind.Berg, record.NextZoneIndex++, candidate.Bottom, candidate.Top, this.GetPeriodStart(session, mountain[4]), "", dayLabel);
                     // Absolute rows, FirstBucket plus the relative index, are stored so mountains
                     // from different profiles can be compared row by row.
                     zone.BottomRow = buckets.FirstBucket + mountain[0];

@@ -41,7 +41,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             zone.StartTime      = time;
             // IsLong has to be set before the label is built, because BuildZoneLabel reads it.
             if (kind == ZoneKind.SinglePrint && session.Profile != null)
-                zone.IsLong = ResolveSessionBias(session.Profile, GetPriceBucketIndex(zone.Bottom), GetPriceBucketIndex(zone.Top), (zone.Bottom + zone.Top) / 2.0);
+                zone.IsLong = IsSinglePrintLong(session.Profile, GetPriceBucketIndex(zone.Bottom), GetPriceBucketIndex(zone.Top), (zone.Bottom + zone.Top) / 2.0);
             zone.DayLabel       = dayLabel;
             // A zone is never tested against bars at or before CreatedAt. Without a current
             // session it gets MinValue, so no bar is excluded.
@@ -56,7 +56,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         /// Compares the minute first traded at the first populated bucket scanned up from lowBucket
         /// with the first one scanned down from highBucket.
         /// </summary>
-        private bool ResolveSessionBias(SessionData profile, int lowBucket, int highBucket, double midPrice)
+        private bool IsSinglePrintLong(SessionData profile, int lowBucket, int highBucket, double midPrice)
         {
             int first = -1, last = -1;
             // The loop step resets first to -1 because a failed TryGetValue writes 0 into it.
@@ -106,7 +106,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             zone.Label = zone.IsProvisional ? BuildZoneLabel(zone) + "? " + zone.DayLabel : zone.PlainLabel;
         }
 
-        private void ProcessLevelTouches(DateTime time, double barHigh, double barLow, double closePrice)
+        private void ProcessZoneTouches(DateTime time, double barHigh, double barLow, double closePrice)
         {
             // Tests the minute before time, so a bar stamped exactly at the window end still
             // counts as inside; the window end is exclusive.
@@ -211,22 +211,22 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             int ci = currentSession.LastPeriod - 1;
             if (ci < 0 || currentSession.ClosedPeriod >= ci) return;
             currentSession.ClosedPeriod = ci;
-            ProcessProfileBar(currentSession, ci);
+            ProcessClosedPeriod(currentSession, ci);
         }
 
-        private void ProcessProfileBar(SessionData session, int ci)
+        private void ProcessClosedPeriod(SessionData session, int ci)
         {
             double barClose, barHigh, barLow;
             // Nothing happens unless all three maps hold this index.
             if (!session.CloseByPeriod.TryGetValue(ci, out barClose) || !session.HighByPeriod.TryGetValue(ci, out barHigh) || !session.LowByPeriod.TryGetValue(ci, out barLow))
                 return;
             // The bar's end time, clamped so no test is stamped after the session window.
-            DateTime time = GetBarTime(session, ci + 1);
+            DateTime time = GetPeriodStart(session, ci + 1);
             if (time > session.LastBarTime) time = session.LastBarTime;
             // Order matters: the traverse test, then the close test, then Berg acceptance, then
             // overlap marking. This way Bergs see the bar after the zones have been settled.
             if (BreakOnTraverse)
-                TestZonesInRange(time, GetBarTime(session, ci), barHigh, barLow);
+                TestZonesInRange(time, GetPeriodStart(session, ci), barHigh, barLow);
             if (BreakMode == NORSARELBreakMode.Periodenschluss)
                 TestZonesAtPrice(time, barClose);
             UpdateBergAcceptance(time, barHigh, barLow, barClose);
@@ -271,7 +271,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         /// <summary>
         /// Redraws every zone of drawn sessions, the running one included, at time.
         /// </summary>
-        private void TestAllZones(DateTime time)
+        private void DrawAllZones(DateTime time)
         {
             for (int ci = 0; ci < sessions.Count; ci++)
             {
@@ -325,7 +325,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             extendedZones = extended;
         }
 
-        private void ExtendClosedZones(DateTime time)
+        private void ExtendOpenZones(DateTime time)
         {
             // In right-edge mode the open zones come from CollectExtendedZones, so nothing is
             // drawn here.
@@ -351,7 +351,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 SessionRecord developing = new SessionRecord();
                 developing.Profile = currentSession;
                 developing.Buckets = BuildProfile(currentSession, true);
-                DrawValueAreaLevels(developing, "ASPTPS_DEV_", "d");
+                AddValueAreaLevels(developing, "ASPTPS_DEV_", "d");
                 foreach (ProfileZone z in developing.Zones)
                     if (IsKindEnabled(z.Kind))
                     {
@@ -577,7 +577,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         /// <summary>
         /// Bar 0 sits at SessionBegin, and with PeriodMinutes 30, bar 3 is 90 minutes later.
         /// </summary>
-        private DateTime GetBarTime(SessionData session, int bar) { return session.SessionBegin.AddMinutes(bar * PeriodMinutes); }
+        private DateTime GetPeriodStart(SessionData session, int bar) { return session.SessionBegin.AddMinutes(bar * PeriodMinutes); }
 
         /// <summary>
         /// Invariant culture keeps a decimal point whatever the machine's locale.

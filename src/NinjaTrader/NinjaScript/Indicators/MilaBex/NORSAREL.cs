@@ -433,13 +433,13 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 (CurrentBars[1] >= BarsArray[1].Count - 2);
             // Touches are checked before this bar updates the session, so they are tested against
             // the levels as they stood before the bar.
-            ProcessLevelTouches(localTime, high, low, close);
+            ProcessZoneTouches(localTime, high, low, close);
             // Whole-session mode follows the trading-hours session boundaries. Other modes go
             // through the configured time window.
             if (SessionMode == NORSARELSessionMode.GanzeSession)
                 ProcessSessionBar(localBarOpenTime, localTime, high, low, close);
             else
-                ProcessBar(localBarOpenTime, localTime, high, low, close);
+                ProcessWindowBar(localBarOpenTime, localTime, high, low, close);
             CurrentBarTime = localTime;
 
             // Nearest zones are only searched once a session exists.
@@ -447,20 +447,20 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 
             if (barsComplete)
             {
-                // The first complete bar tests every stored zone against history once and prints a
-                // summary. Later bars only extend closed zones. ZonesEnabled is reset in
-                // DataLoaded, so a reload tests everything again.
+                // The first complete bar draws every stored zone once and prints a summary. Later
+                // bars only extend open zones. ZonesEnabled is reset in DataLoaded, so a reload
+                // draws everything again.
                 if (!ZonesEnabled)
                 {
                     ZonesEnabled = true;
-                    TestAllZones(localTime);
+                    DrawAllZones(localTime);
                     Print(string.Format(
                         UiText.Localize("NORSAREL {0}: {1} Sessions geladen, Zeilengröße {2} Ticks", "NORSAREL {0}: {1} sessions loaded, row size {2} ticks"),
                         Instrument.MasterInstrument.Name, sessions.Count, rowTicks));
                 }
                 else
                 {
-                    ExtendClosedZones(localTime);
+                    ExtendOpenZones(localTime);
                 }
                 UpdateDevelopingZones(localTime);
                 DrawDayReferences(localTime);
@@ -488,13 +488,13 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             PriceScale = chartScale;
             if (RenderTarget == null || ChartPanel == null) return;
 
-            RenderLevels(chartControl, chartScale);
+            RenderExtendedZones(chartControl, chartScale);
             RenderHighlights(chartControl, chartScale);
             DrawPanel();
             DrawTrialBanner();
         }
 
-        private void RenderLevels(ChartControl chartControl, ChartScale chartScale)
+        private void RenderExtendedZones(ChartControl chartControl, ChartScale chartScale)
         {
             var list = extendedZones;
             if (list == null || list.Count == 0 || RenderTarget == null || ChartPanel == null) return;
