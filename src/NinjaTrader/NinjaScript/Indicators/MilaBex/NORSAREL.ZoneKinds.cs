@@ -208,15 +208,14 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 if (!double.IsNaN(currentSession.RthOpenPrice)) {
                     this.DrawReferenceLine("TELLETRO_REF_OPEN", "Open", this.GetPeriodStart(currentSession, currentSession.RthOpenPeriod), endTime, currentSession.RthOpenPrice, DayRefBrush, NinjaTrader.Gui.DashStyleHelper.DashDot, context.Names);
                 }
-                NORSAREL.SessionRecord previous;
                 // Initial-balance lines are drawn only once IsIbComplete is set. They start at the
-                // bar RthOpenPeriod + IbPeriods.
+                // period RthOpenPeriod + IbPeriods.
                 if (currentSession.IsIbComplete) {
                     System.DateTime ibEnd = this.GetPeriodStart(currentSession, currentSession.RthOpenPeriod + IbPeriods);
                     this.DrawReferenceLine("TELLETRO_REF_IBH", "IB H", ibEnd, endTime, currentSession.IbHigh, IbBrush, NinjaTrader.Gui.DashStyleHelper.Dash, context.Names);
                     this.DrawReferenceLine("TELLETRO_REF_IBL", "IB L", ibEnd, endTime, currentSession.IbLow, IbBrush, NinjaTrader.Gui.DashStyleHelper.Dash, context.Names);
                 }
-                previous = FindPreviousSession();
+                NORSAREL.SessionRecord previous = FindPreviousSession();
                 if (previous != null) {
                     this.DrawReferenceLine("TELLETRO_REF_PDH", global::Localization.UiText.Localize("VT Hoch", "PD High"), dayStart, endTime, previous.Profile.MaxPrice, DayRefBrush, NinjaTrader.Gui.DashStyleHelper.DashDotDot, context.Names);
                     this.DrawReferenceLine("TELLETRO_REF_PDL", global::Localization.UiText.Localize("VT Tief", "PD Low"), dayStart, endTime, previous.Profile.MinPrice, DayRefBrush, NinjaTrader.Gui.DashStyleHelper.DashDotDot, context.Names);
@@ -291,7 +290,6 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         private System.Collections.Generic.List<double> CollectMarkLevels(NORSAREL.SessionRecord record, NORSAREL.BucketBuffer buckets, System.DateTime time)
         {
             System.Collections.Generic.List<double> marks = new System.Collections.Generic.List<double>();
-            NORSAREL.SessionData session;
             // Only records before this one in list order contribute. If the record is not in the
             // list, all records are scanned.
             foreach (NORSAREL.SessionRecord earlier in sessions) {
@@ -314,7 +312,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 marks.Add(GetBucketLowPrice(buckets.FirstBucket + buckets.VahRow));
                 marks.Add(GetBucketLowPrice(buckets.FirstBucket + buckets.ValRow));
             }
-            session = record.Profile;
+            NORSAREL.SessionData session = record.Profile;
             if (session != null) {
                 if (PrevExtremesAsMark) {
                     // One NaN check guards each pair.
@@ -425,13 +423,11 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
             int[] lowest, highest;
             this.ComputeRowExtremes(session, session.LastPeriod + 1, out lowest, out highest);
             foreach (NORSAREL.ProfileZone tail in tails) {
-                bool buying;
-                System.TimeSpan offset = tail.StartTime - session.SessionBegin;
                 // The tail's period is its minutes after SessionBegin divided by PeriodMinutes,
                 // rounded. Example: 90 minutes with PeriodMinutes 30 gives period 3. Only later
                 // periods, up to lastPeriod, can form the second tail.
-                int tailPeriod = (int)System.Math.Round(offset.TotalMinutes / PeriodMinutes);
-                buying = tail.Kind == NORSAREL.ZoneKind.BuyingTail;
+                int tailPeriod = (int)System.Math.Round((tail.StartTime - session.SessionBegin).TotalMinutes / PeriodMinutes);
+                bool buying = tail.Kind == NORSAREL.ZoneKind.BuyingTail;
                 for (int period = tailPeriod + 1; period <= lastPeriod; period++) {
                     NORSAREL.DoubleTailCandidate candidate = new NORSAREL.DoubleTailCandidate();
                     if (lowest[period] != int.MaxValue) {
@@ -462,8 +458,6 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                                     // replaced. Its id is period * 2 plus 1 for buying. Example:
                                     // period 5 buying removes id 11.
                                     NORSAREL.ZoneKind oldKind = buying ? NORSAREL.ZoneKind.HiddenBuyingTail : NORSAREL.ZoneKind.HiddenSellingTail;
-                                    int bottomRow, topRow;
-                                    NORSAREL.ProfileZone zone;
                                     // alte Marke derselben Periode entfernen
                                     for (int i = record.Zones.Count - 1; i >= 0; i--) {
                                         if (record.Zones[i].Kind == oldKind && record.Zones[i].PeriodKey == period * 2 + (buying ? 1 : 0)) {
@@ -474,9 +468,9 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                                     // A buying run extends upward from the edge, a selling run
                                     // downward. Example: edge 120 with 3 rows gives 120–122 buying
                                     // and 118–120 selling.
-                                    bottomRow = buying ? edge : edge - rows + 1;
-                                    topRow = buying ? edge + rows - 1 : edge;
-                                    zone = this.CreateZone(record, "TELLETRO_" + session.SessionKey + "_", candidate.Kind, record.NextZoneIndex++, GetBucketLowPrice(bottomRow), GetBucketHighPrice(topRow), this.GetPeriodStart(session, period), "", session.SessionDate.ToString("dd.MM."));
+                                    int bottomRow = buying ? edge : edge - rows + 1;
+                                    int topRow = buying ? edge + rows - 1 : edge;
+                                    NORSAREL.ProfileZone zone = this.CreateZone(record, "TELLETRO_" + session.SessionKey + "_", candidate.Kind, record.NextZoneIndex++, GetBucketLowPrice(bottomRow), GetBucketHighPrice(topRow), this.GetPeriodStart(session, period), "", session.SessionDate.ToString("dd.MM."));
                                     zone.PeriodKey = candidate.PeriodKey;
                                     if (draw && record.IsFinal) {
                                         this.DrawZoneIfVisible(record, zone, session.LastBarTime);

@@ -75,7 +75,6 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                 return (zone.IsLong ? "SPL" : "SPS") + (zone.IsBreakout ? String.Format(" 2W {0:0}%", zone.BreakoutPercent) : "");
             if (zone.Kind == ZoneKind.HiddenSinglePrint)
                 return zone.IsLong ? "vSPL" : "vSPS";
-            String kindLabel;
             if (zone.Kind == ZoneKind.Berg)
             {
                 // PeakCount as a share of PocCount, so PeakCount 3 and PocCount 4 give 75%. A
@@ -89,7 +88,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                     zone.IsCovered ? global::Localization.UiText.Localize(" überdeckt", " covered") : "",
                     zone.IsConfirmed ? global::Localization.UiText.Localize(" best.", " conf.") : "");
             }
-            kindLabel = GetKindCode(zone.Kind);
+            String kindLabel = GetKindCode(zone.Kind);
             // A single star marks any tail. Two stars mark a tail at least ClusterMinLevels long.
             if (zone.IsTailKind && zone.MarkCount > 0)
                 kindLabel += zone.MarkCount >= ClusterMinLevels ? "**" : "*";
