@@ -386,7 +386,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 				ChartTab chartTab = tab.Content as ChartTab;
 				// The buttons show only while this chart's tab is the selected one, and leaving
 				// the tab ends draw mode.
-				if (chartTab != null && chartTab.ChartControl == ChartControl && (object)tab == OwnerChart.MainTabControl.SelectedItem)
+				if (chartTab != null && chartTab.ChartControl == ChartControl && tab == OwnerChart.MainTabControl.SelectedItem)
 					active = true;
 			}
 

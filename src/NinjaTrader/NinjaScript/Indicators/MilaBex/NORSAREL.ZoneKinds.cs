@@ -788,7 +788,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         {
             // Only other visible, open, undeleted mountains count. They must start no earlier than
             // one period before the crossing began and lie beyond this zone on the breakout side.
-            System.DateTime since = zone.PendingSince.AddMinutes((double)(-PeriodMinutes));
+            System.DateTime since = zone.PendingSince.AddMinutes(-PeriodMinutes);
             foreach (NORSAREL.SessionRecord record in sessions)
             {
                 foreach (NORSAREL.ProfileZone other in record.Zones)

@@ -519,7 +519,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
                     using (DxBrush b = vl.Fill.ToDxBrush(RenderTarget)) {
                         // Lines are drawn at Bottom. Dashed ones are drawn as 2 px segments every
                         // 6 px. Opacity is 0.5 when provisional, 0.6 when dashed and 1 otherwise.
-                        if (vl.IsLine) { b.Opacity = vl.IsProvisional ? 0.5f : vl.IsDashed ? 0.6f : 1f; if (vl.IsDashed) for (float x = xL; x < right; x += 6) RenderTarget.DrawLine(new Vector2(x, y2), new Vector2(Math.Min(x + 2, right), y2), b, 1f); else RenderTarget.DrawLine(new Vector2(xL, y2), new Vector2(right, y2), b, (float)vl.LineWidth); b.Opacity = 1f; }
+                        if (vl.IsLine) { b.Opacity = vl.IsProvisional ? 0.5f : vl.IsDashed ? 0.6f : 1f; if (vl.IsDashed) for (float x = xL; x < right; x += 6) RenderTarget.DrawLine(new Vector2(x, y2), new Vector2(Math.Min(x + 2, right), y2), b, 1f); else RenderTarget.DrawLine(new Vector2(xL, y2), new Vector2(right, y2), b, vl.LineWidth); b.Opacity = 1f; }
                         else {
                             // The area runs from Top to Bottom and is at least 1 px tall, so a
                             // flat zone still shows.
