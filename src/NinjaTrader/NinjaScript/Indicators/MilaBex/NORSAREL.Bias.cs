@@ -13,7 +13,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
 {
     public partial class NORSAREL : IndicatorRenderBase
     {
-        #region Profile / Build
+        #region Berge
 
         /// <summary>Berge (Verteilungskerne) im geglätteten Profil suchen.</summary>
         private List<int[]> FindMountains(SessionData f, BucketBuffer s)
@@ -169,7 +169,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         }
         #endregion
 
-        #region Breakout / Use / Expiry
+        #region Breakout
 
         private void UpdateZoneBreakouts(SessionRecord record, List<ProfileZone> zones, bool notify)
         {
@@ -284,7 +284,7 @@ namespace NinjaTrader.NinjaScript.Indicators.MilaBex
         }
         #endregion
 
-        #region Context
+        #region Bias-Report
 
         private SessionRecord GetDayByIndex(int page)
         {
