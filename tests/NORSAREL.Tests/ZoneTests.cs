@@ -53,7 +53,7 @@ namespace NORSAREL.Tests
             f.SetValue(o, value is string s && f.FieldType.IsEnum ? Enum.Parse(f.FieldType, s) : value);
         }
 
-        /// <summary>A ProfileZone from lower to upper price (High holds the lower one).</summary>
+        /// <summary>A ProfileZone from lower to upper price.</summary>
         public static object Zone(string kind, double lower, double upper, params object[] fields) =>
             New("ProfileZone", new object[] { "Kind", kind, "Bottom", lower, "Top", upper, "Id", kind + lower }.Concat(fields).ToArray());
 
