@@ -11,7 +11,7 @@ namespace NORSAREL.Tests
 {
     public sealed class ProfileTests
     {
-        // Issue 4: periods 100-110 … 107-109 and a bar at 13:00 that closes the 09:00–13:00 session.
+        // Periods 100-110 … 107-109 and a bar at 13:00 that closes the 09:00–13:00 session.
         [Fact]
         public void SessionProfileIsBuiltAndClosedWithItsZones()
         {
@@ -73,7 +73,7 @@ namespace NORSAREL.Tests
             Assert.True((bool)Harness.Get(h.Sessions[1], "IsFinal"));
         }
 
-        // Issue 8: profile rules on a profile given row by row (from 100 up) as the periods that traded each row.
+        // Profile rules on a profile given row by row (from 100 up) as the periods that traded each row.
         private static object Profile(params int[][] rows)
         {
             object data = ZoneKit.New("SessionData");

@@ -76,7 +76,7 @@ namespace NORSAREL.Tests
         private static string Kinds(Harness h) => string.Join(", ", h.Zones()
             .Where(z => !Levels.Contains(z.Kind)).Select(ZoneKit.Show).OrderBy(s => s, StringComparer.Ordinal));
 
-        // Issue 6: each kind from a shaped session, at its prices and period, then closed at end, where
+        // Each kind from a shaped session, at its prices and period, then closed at end, where
         // the last period's close breaks no zone (traverse tests off). First: buying and selling tail,
         // single prints, ledge, spike, two mountains split by the single prints. Second: poor high,
         // hidden selling tail, double tail, hidden single print.
@@ -225,7 +225,7 @@ namespace NORSAREL.Tests
             Assert.False(tail.IsViolated);
         }
 
-        // Issue 8: zone rules.
+        // Zone rules.
         private static bool Breached(Harness h, object zone, double price, bool commit) => (bool)h.Call("IsZoneBreached", zone, price, commit);
 
         [Theory]
@@ -317,7 +317,7 @@ namespace NORSAREL.Tests
             Assert.Equal(-1, Harness.Get(berg, "Side"));
         }
 
-        // Issue 8: nearest Long/Short zones at price 100.
+        // Nearest Long/Short zones at price 100.
         [Fact]
         public void NearestZonesAreTheClosestQualifyingBelowAndAbove()
         {
